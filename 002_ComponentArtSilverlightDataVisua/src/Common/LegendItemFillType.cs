@@ -1,0 +1,16 @@
+using System;
+using System.Windows;
+
+namespace ComponentArt.Silverlight.DataVisualization.Common
+{
+      public enum LegendItemFillType
+      {
+            /// <summary>
+            /// None is zero, so it is the value of an unset field.
+            /// </summary>
+            None = 0,
+            Full,
+            Half,
+            CenterLine,
+      }
+}

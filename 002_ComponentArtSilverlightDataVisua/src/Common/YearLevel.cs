@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+
+namespace ComponentArt.Silverlight.DataVisualization.Common
+{
+    public class YearLevel : TimeLevel
+    {
+        public override TimeNode[] GetNodes(TimeContext context, DateTime start, DateTime end)
+        {
+            List<TimeNode> nodes = new List<TimeNode>();
+            System.Globalization.Calendar calendar = context.Calendar;
+
+            try
+            {
+                DateTime refDate = FirstDayOfYear(calendar, start.Date);
+                // founding keeps the calendar year the node is labelled with, while refDate
+                // carries the fiscal shift.
+                DateTime founding = refDate;
+                refDate = context.FiscalOffset.Apply(refDate, calendar);
+                while (refDate > start)
+                {
+                    refDate = calendar.AddYears(refDate, -1);
+                }
+                DateTime limit = calendar.AddYears(refDate, 1);
+                do
+                {
+                    if (limit > start)
+                        nodes.Add(new TimeNode(context, TimeUnit.Year, refDate, limit) { Ordinal = calendar.GetYear(founding), YearOrdinal = calendar.GetYear(founding) });
+                    refDate = limit;
+                    limit = calendar.AddYears(refDate, 1);
+                    founding = calendar.AddYears(founding, 1);
+
+                } while (refDate < end || refDate == start);
+            }
+            catch
+            {
+            }
+
+            return nodes.ToArray();
+        }
+
+    }
+}
