@@ -1,0 +1,44 @@
+using System;
+using NORVATEC.AIMS.DigitalDashboard;
+using Xunit;
+
+namespace DigitalDashboard.Tests
+{
+    public class DateTimeSubsTests
+    {
+        [Fact]
+        public void FiscalYearCutsItsQuartersBackFromTheYearEnd()
+        {
+            FiscalQuarter fourth = new FiscalYear(new DateTime(2024, 6, 30)).GetCurrentQuarter();
+            FiscalQuarter third = fourth.GetPreviousQuarter();
+
+            // Today lies outside the fiscal year ending 30 June 2024, so the fourth quarter is current.
+            Assert.Equal(new DateTime(2024, 4, 1), fourth.Start);
+            Assert.Equal(new DateTime(2024, 6, 30), fourth.End);
+            Assert.Equal(new DateTime(2024, 1, 1), third.Start);
+            Assert.Equal(new DateTime(2024, 3, 31), third.End);
+        }
+
+        [Fact]
+        public void WeeksRunSundayToSaturday()
+        {
+            DateTimeSubs subs = new DateTimeSubs();
+            DateTime wednesday = new DateTime(2026, 12, 16, 10, 30, 0);
+
+            Assert.Equal(new DateTime(2026, 12, 13, 10, 30, 0), subs.FirstDayOfWeek(wednesday));
+            Assert.Equal(new DateTime(2026, 12, 19, 10, 30, 0), subs.LastDayOfWeek(wednesday));
+            Assert.Equal(new DateTime(2024, 2, 29), subs.LastDayOfMonth(new DateTime(2024, 2, 10)));
+        }
+
+        [Fact]
+        public void PeriodFilterSpansTheFiscalYear()
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+
+            string filter = new DateTimeSubs().CreateDateTimeFilter("Prior Year", new DateTime(2024, 6, 30));
+
+            Assert.Equal("between '07/01/2022 00:00:00' and '06/30/2023 23:59:59'", filter);
+            Assert.Equal(3, new DateTimeSubs().GetMonthsCovered("Prior Qtr"));
+        }
+    }
+}
