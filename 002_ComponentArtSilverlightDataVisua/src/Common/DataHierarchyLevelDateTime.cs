@@ -82,7 +82,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
             TimeContext context = Hierarchy.TimeContext;
             // Start and end are the same instant, so the first node returned is the period that
             // contains it.
-            TimeNodeCollection nodes = timeLevel.GetNodes( context, dateTime, dateTime );
+            TimeNode[] nodes = timeLevel.GetNodes( context, dateTime, dateTime );
             return nodes[ 0 ];
         }
     }

@@ -11,6 +11,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
         /// Year | Month = 0x0A. Root is zero and sets no bit.
         /// </summary>
         Root         = 0x00,
+        Unspecified  = 0x00,
+        None         = 0x00,
         Decade       = 0x01,
         Year         = 0x02,
         Quarter      = 0x04,

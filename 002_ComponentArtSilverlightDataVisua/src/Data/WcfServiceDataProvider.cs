@@ -84,7 +84,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Data
 
       try
       {
-        if (this.objectSource == ObjectSourceState.NotSet)
+        if (this.objectSource == ObjectSource.Unset)
         {
           throw new Exception(ErrorMessageObjectNotSet);
         }
