@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Linq;
+using ComponentArt.Silverlight.DataVisualization.Data.MD;
 
 namespace ComponentArt.Silverlight.DataVisualization.Data.Olap.Xmla
 {

@@ -1,0 +1,423 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Linq;
+using System.Xml.Linq;
+using ComponentArt.Silverlight.DataVisualization.Data.Olap.Xmla;
+using ComponentArt.Silverlight.DataVisualization.Data.Olap.Xmla.Client;
+
+namespace ComponentArt.Silverlight.DataVisualization.Data.MD
+{
+    public enum ReadyState
+    {
+        Uninitialized,
+        Initializing,
+        Initialized
+    }
+
+    public class ReadyStateChangedEventArgs : EventArgs
+    {
+        public ReadyStateChangedEventArgs(ReadyState state)
+        {
+            State = state;
+        }
+
+        public ReadyState State { get; private set; }
+    }
+
+    public class Catalog
+    {
+        public string Name { get; set; }
+
+        public string Description { get; set; }
+    }
+
+    public class GetCatalogsCompletedEventArgs : AsyncCompletedEventArgs
+    {
+        public GetCatalogsCompletedEventArgs(List<Catalog> catalogs, Exception error, object userState) : base(error, false, userState) { Catalogs = catalogs; }
+
+        public List<Catalog> Catalogs { get; private set; }
+    }
+
+    public class GetCubesCompletedEventArgs : AsyncCompletedEventArgs
+    {
+        public GetCubesCompletedEventArgs(List<Cube> cubes, Exception error, object userState) : base(error, false, userState) { Cubes = cubes; }
+
+        public List<Cube> Cubes { get; private set; }
+    }
+
+    public class GetMeasureGroupsCompletedEventArgs : AsyncCompletedEventArgs
+    {
+        public GetMeasureGroupsCompletedEventArgs(List<MeasureGroup> measureGroups, Exception error, object userState) : base(error, false, userState) { MeasureGroups = measureGroups; }
+
+        public List<MeasureGroup> MeasureGroups { get; private set; }
+    }
+
+    public class GetMeasureGroupDimensionsCompletedEventArgs : AsyncCompletedEventArgs
+    {
+        public GetMeasureGroupDimensionsCompletedEventArgs(List<Dimension> dimensions, Exception error, object userState) : base(error, false, userState) { Dimensions = dimensions; }
+
+        public List<Dimension> Dimensions { get; private set; }
+    }
+
+    public class GetMembersCompletedEventArgs : AsyncCompletedEventArgs
+    {
+        public GetMembersCompletedEventArgs(List<Member> members, Exception error, object userState) : base(error, false, userState) { Members = members; }
+
+        public List<Member> Members { get; private set; }
+    }
+
+    public class GetChildMembersCompletedEventArgs : GetMembersCompletedEventArgs
+    {
+        public GetChildMembersCompletedEventArgs(List<Member> members, Exception error, object userState) : base(members, error, userState) { }
+    }
+
+    /// <summary>
+    /// A cube of an XML for Analysis service and a query on it: the hierarchies and members on
+    /// its axes, the measures and the filters. It reads the cube's structure once CubeName is
+    /// set, and runs the query again whenever the query changes.
+    /// </summary>
+    public class MdDataSource
+    {
+        private string cubeName;
+        private MdDataSet data;
+        private int columnCount;
+
+        public MdDataSource()
+        {
+            Axes = new AxisCollection() { new Axis(), new Axis() };
+            Measures = new MeasureCollection();
+            Filters = new FilterCollection();
+            foreach (Axis axis in Axes)
+                axis.AxisHierarchies.CollectionChanged += Query_Changed;
+            Measures.CollectionChanged += Query_Changed;
+            Filters.CollectionChanged += Query_Changed;
+        }
+
+        /// <summary>
+        /// Gets or sets the address of the XML for Analysis service.
+        /// </summary>
+        public Uri ServiceUri { get; set; }
+
+        public string CatalogName { get; set; }
+
+        /// <summary>
+        /// Gets or sets the cube queried; setting it reads the cube's structure from the service.
+        /// </summary>
+        public string CubeName
+        {
+            get { return cubeName; }
+            set
+            {
+                cubeName = value;
+                LoadCube();
+            }
+        }
+
+        public Cube Cube { get; private set; }
+
+        public AxisCollection Axes { get; private set; }
+
+        public MeasureCollection Measures { get; private set; }
+
+        public FilterCollection Filters { get; private set; }
+
+        public ReadyState CubeState { get; private set; }
+
+        public ReadyState DataState { get; private set; }
+
+        public bool IsInitialized
+        {
+            get { return CubeState == ReadyState.Initialized && DataState == ReadyState.Initialized; }
+        }
+
+        /// <summary>
+        /// Gets the error of the last request that failed, or null.
+        /// </summary>
+        public Exception Error { get; private set; }
+
+        public event EventHandler<ReadyStateChangedEventArgs> CubeStateChanged;
+        public event EventHandler<ReadyStateChangedEventArgs> DataStateChanged;
+        public event EventHandler<GetCatalogsCompletedEventArgs> GetCatalogsCompleted;
+        public event EventHandler<GetCubesCompletedEventArgs> GetCubesCompleted;
+        public event EventHandler<GetMeasureGroupsCompletedEventArgs> GetMeasureGroupsCompleted;
+        public event EventHandler<GetMeasureGroupDimensionsCompletedEventArgs> GetMeasureGroupDimensionsCompleted;
+        public event EventHandler<GetMembersCompletedEventArgs> GetMembersCompleted;
+        public event EventHandler<GetChildMembersCompletedEventArgs> GetChildMembersCompleted;
+
+        /// <summary>
+        /// Returns the cell where the tuple of the given row ordinal meets the tuple of the given
+        /// column ordinal, or null where the cell is empty.
+        /// </summary>
+        public Cell GetCellData(int rowOrdinal, int columnOrdinal)
+        {
+            if (data == null)
+                return null;
+            return data.CellData.GetCell(Axes.Count > 1 ? rowOrdinal * columnCount + columnOrdinal : columnOrdinal);
+        }
+
+        public void GetCatalogsAsync()
+        {
+            Discover(RequestType.DBSCHEMA_CATALOGS, null, (rows, error) =>
+            {
+                if (GetCatalogsCompleted != null)
+                    GetCatalogsCompleted(this, new GetCatalogsCompletedEventArgs(rows.Select(row => new Catalog() { Name = row["CATALOG_NAME"], Description = row["DESCRIPTION"] }).ToList(), error, null));
+            });
+        }
+
+        public void GetCubesAsync()
+        {
+            Discover(RequestType.MDSCHEMA_CUBES, null, (rows, error) =>
+            {
+                if (GetCubesCompleted != null)
+                    GetCubesCompleted(this, new GetCubesCompletedEventArgs(rows.Select(row => new Cube() { Name = row["CUBE_NAME"], Caption = row["CUBE_CAPTION"] ?? row["CUBE_NAME"], Description = row["DESCRIPTION"] }).ToList(), error, null));
+            }, "CATALOG_NAME", CatalogName);
+        }
+
+        public void GetMeasureGroupsAsync()
+        {
+            Discover(RequestType.MDSCHEMA_MEASUREGROUPS, null, (rows, error) =>
+            {
+                if (GetMeasureGroupsCompleted != null)
+                    GetMeasureGroupsCompleted(this, new GetMeasureGroupsCompletedEventArgs(rows.Select(row => ReadMeasureGroup(row)).ToList(), error, null));
+            }, "CATALOG_NAME", CatalogName, "CUBE_NAME", CubeName);
+        }
+
+        /// <summary>
+        /// Lists the cube's dimensions that the measure group can be sliced by.
+        /// </summary>
+        public void GetMeasureGroupDimensionsAsync(MeasureGroup measureGroup)
+        {
+            Discover(RequestType.MDSCHEMA_MEASUREGROUP_DIMENSIONS, null, (rows, error) =>
+            {
+                HashSet<string> names = new HashSet<string>(rows.Select(row => row["DIMENSION_UNIQUE_NAME"]));
+                List<Dimension> dimensions = Cube == null ? new List<Dimension>() : Cube.Dimensions.OfType<Dimension>().Where(dimension => names.Contains(dimension.UniqueName)).ToList();
+                if (GetMeasureGroupDimensionsCompleted != null)
+                    GetMeasureGroupDimensionsCompleted(this, new GetMeasureGroupDimensionsCompletedEventArgs(dimensions, error, null));
+            }, "CATALOG_NAME", CatalogName, "CUBE_NAME", CubeName, "MEASUREGROUP_NAME", measureGroup == null ? null : measureGroup.Name);
+        }
+
+        /// <summary>
+        /// Lists the members of a level.
+        /// </summary>
+        public void GetMembersAsync(Level level)
+        {
+            Discover(RequestType.MDSCHEMA_MEMBERS, null, (rows, error) =>
+            {
+                if (GetMembersCompleted != null)
+                    GetMembersCompleted(this, new GetMembersCompletedEventArgs(rows.Select(row => ReadMember(row, level)).ToList(), error, null));
+            }, "CATALOG_NAME", CatalogName, "CUBE_NAME", CubeName, "LEVEL_UNIQUE_NAME", level.UniqueName);
+        }
+
+        /// <summary>
+        /// Lists the children of a member; the user state comes back with the answer.
+        /// </summary>
+        public void GetChildMembersAsync(Member member, object userState)
+        {
+            // TREE_OP 1 asks for the children of the member named.
+            Discover(RequestType.MDSCHEMA_MEMBERS, userState, (rows, error) =>
+            {
+                if (GetChildMembersCompleted != null)
+                    GetChildMembersCompleted(this, new GetChildMembersCompletedEventArgs(rows.Select(row => ReadMember(row, null)).ToList(), error, userState));
+            }, "CATALOG_NAME", CatalogName, "CUBE_NAME", CubeName, "MEMBER_UNIQUE_NAME", member.UniqueName, "TREE_OP", "1");
+        }
+
+        /// <summary>
+        /// Runs the query and publishes its result on the axes.
+        /// </summary>
+        public void Refresh()
+        {
+            if (CubeState != ReadyState.Initialized)
+                return;
+            SetDataState(ReadyState.Initializing);
+            Request(XmlaMethod.Execute(XmlaQueryBuilder.ConstructQuery(this), CatalogName), null, (result, error) =>
+            {
+                if (error == null)
+                {
+                    data = new XmlaExecuteResponse(result).ReturnValue;
+                    for (int i = 0; i < Axes.Count && i < data.Axes.Count; i++)
+                    {
+                        Axes[i].Members = data.Axes[i].Members;
+                        Watch(Axes[i].Members);
+                    }
+                    columnCount = data.Axes.Count > 0 ? CountTuples(data.Axes[0].Members) : 0;
+                }
+                SetDataState(ReadyState.Initialized);
+            });
+        }
+
+        private void LoadCube()
+        {
+            if (ServiceUri == null || string.IsNullOrEmpty(CatalogName) || string.IsNullOrEmpty(cubeName))
+                return;
+            SetCubeState(ReadyState.Initializing);
+            Cube cube = new Cube() { Name = cubeName, Caption = cubeName };
+            Dictionary<string, Hierarchy> hierarchies = new Dictionary<string, Hierarchy>();
+            string[] restrictions = { "CATALOG_NAME", CatalogName, "CUBE_NAME", cubeName };
+            Discover(RequestType.MDSCHEMA_DIMENSIONS, null, (dimensionRows, error1) =>
+            {
+                foreach (IRowset row in dimensionRows)
+                {
+                    // Dimension type 2 is the measure dimension.
+                    DimensionBase dimension = row["DIMENSION_TYPE"] == "2" ? (DimensionBase)new MeasureDimension() : new Dimension();
+                    dimension.Name = row["DIMENSION_NAME"];
+                    dimension.UniqueName = row["DIMENSION_UNIQUE_NAME"];
+                    dimension.Caption = row["DIMENSION_CAPTION"] ?? dimension.Name;
+                    dimension.Description = row["DESCRIPTION"];
+                    cube.Dimensions.Add(dimension);
+                }
+                Discover(RequestType.MDSCHEMA_HIERARCHIES, null, (hierarchyRows, error2) =>
+                {
+                    foreach (IRowset row in hierarchyRows)
+                    {
+                        Dimension dimension = cube.Dimensions.OfType<Dimension>().FirstOrDefault(d => d.UniqueName == row["DIMENSION_UNIQUE_NAME"]);
+                        if (dimension == null)
+                            continue;
+                        Hierarchy hierarchy = new Hierarchy()
+                        {
+                            Name = row["HIERARCHY_NAME"],
+                            UniqueName = row["HIERARCHY_UNIQUE_NAME"],
+                            Caption = row["HIERARCHY_CAPTION"] ?? row["HIERARCHY_NAME"],
+                            DisplayFolder = row["HIERARCHY_DISPLAY_FOLDER"] ?? "",
+                            Description = row["DESCRIPTION"],
+                            DefaultMember = row["DEFAULT_MEMBER"],
+                            HierarchyOrigin = row["HIERARCHY_ORIGIN"] == "2" ? HierarchyOrigin.AttributeHierarchy : HierarchyOrigin.UserHierarchy,
+                            ParentDimension = dimension
+                        };
+                        dimension.Hierarchies.Add(hierarchy);
+                        hierarchies[hierarchy.UniqueName] = hierarchy;
+                    }
+                    Discover(RequestType.MDSCHEMA_LEVELS, null, (levelRows, error3) =>
+                    {
+                        foreach (IRowset row in levelRows)
+                        {
+                            Hierarchy hierarchy;
+                            if (hierarchies.TryGetValue(row["HIERARCHY_UNIQUE_NAME"] ?? "", out hierarchy))
+                                hierarchy.Levels.Add(new Level() { Name = row["LEVEL_NAME"], UniqueName = row["LEVEL_UNIQUE_NAME"], Caption = row["LEVEL_CAPTION"] ?? row["LEVEL_NAME"], LevelNumber = ToInt(row["LEVEL_NUMBER"]), ParentHierarchy = hierarchy });
+                        }
+                        LoadMeasures(cube, restrictions);
+                    }, restrictions);
+                }, restrictions);
+            }, restrictions);
+        }
+
+        private void LoadMeasures(Cube cube, string[] restrictions)
+        {
+            MeasureDimension measureDimension = cube.Dimensions.OfType<MeasureDimension>().FirstOrDefault();
+            Discover(RequestType.MDSCHEMA_MEASUREGROUPS, null, (groupRows, error1) =>
+            {
+                List<MeasureGroup> groups = groupRows.Select(row => ReadMeasureGroup(row)).ToList();
+                Discover(RequestType.MDSCHEMA_MEASURES, null, (measureRows, error2) =>
+                {
+                    foreach (IRowset row in measureRows)
+                    {
+                        MeasureGroup group = groups.FirstOrDefault(g => g.Name == row["MEASUREGROUP_NAME"]);
+                        Measure measure = new Measure()
+                        {
+                            Name = row["MEASURE_NAME"],
+                            UniqueName = row["MEASURE_UNIQUE_NAME"],
+                            Caption = row["MEASURE_CAPTION"] ?? row["MEASURE_NAME"],
+                            Description = row["DESCRIPTION"],
+                            Expression = row["EXPRESSION"],
+                            Units = row["MEASURE_UNITS"],
+                            NumericPrecision = ToInt(row["NUMERIC_PRECISION"]),
+                            NumericScale = ToInt(row["NUMERIC_SCALE"]),
+                            ParentMeasureGroup = group,
+                            ParentDimension = measureDimension
+                        };
+                        if (group != null)
+                            group.Measures.Add(measure);
+                    }
+                    if (measureDimension != null)
+                    {
+                        foreach (MeasureGroup group in groups)
+                        {
+                            group.ParentDimension = measureDimension;
+                            measureDimension.MeasureGroups.Add(group);
+                        }
+                    }
+                    Cube = cube;
+                    SetCubeState(ReadyState.Initialized);
+                    Refresh();
+                }, restrictions);
+            }, restrictions);
+        }
+
+        private static MeasureGroup ReadMeasureGroup(IRowset row)
+        {
+            return new MeasureGroup() { Name = row["MEASUREGROUP_NAME"], Caption = row["MEASUREGROUP_CAPTION"] ?? row["MEASUREGROUP_NAME"], Description = row["DESCRIPTION"] };
+        }
+
+        private static Member ReadMember(IRowset row, Level level)
+        {
+            return new Member() { Caption = row["MEMBER_CAPTION"] ?? row["MEMBER_NAME"], UniqueName = row["MEMBER_UNIQUE_NAME"], HierarchyName = row["HIERARCHY_UNIQUE_NAME"], Description = row["DESCRIPTION"], ParentLevel = level };
+        }
+
+        private static int ToInt(string value)
+        {
+            int number;
+            return int.TryParse(value, out number) ? number : 0;
+        }
+
+        private static int CountTuples(MemberNodeCollection nodes)
+        {
+            int count = 0;
+            foreach (MemberNode node in nodes)
+                count = Math.Max(count, Math.Max(node.Ordinal + 1, CountTuples(node.Children)));
+            return count;
+        }
+
+        // A member expanded or collapsed on an axis triggers the next query.
+        private void Watch(MemberNodeCollection nodes)
+        {
+            foreach (MemberNode node in nodes)
+            {
+                node.ExpansionChanged += (sender, e) =>
+                {
+                    ((MemberNode)sender).IsTrigger = true;
+                    Refresh();
+                    ((MemberNode)sender).IsTrigger = false;
+                };
+                Watch(node.Children);
+            }
+        }
+
+        private void Query_Changed(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            Refresh();
+        }
+
+        private void SetCubeState(ReadyState state)
+        {
+            CubeState = state;
+            if (CubeStateChanged != null)
+                CubeStateChanged(this, new ReadyStateChangedEventArgs(state));
+        }
+
+        private void SetDataState(ReadyState state)
+        {
+            DataState = state;
+            if (DataStateChanged != null)
+                DataStateChanged(this, new ReadyStateChangedEventArgs(state));
+        }
+
+        private void Discover(RequestType requestType, object userState, Action<List<IRowset>, Exception> completed, params string[] restrictions)
+        {
+            Request(XmlaMethod.Discover(requestType, CatalogName, restrictions), userState, (result, error) =>
+            {
+                RowsetCollection rows = error == null ? new XmlaDiscoverResponse(result, requestType).ReturnValue as RowsetCollection : null;
+                completed(rows ?? new List<IRowset>(), error);
+            });
+        }
+
+        private void Request(XmlaMethod method, object userState, Action<XElement, Exception> completed)
+        {
+            new XmlaClient(ServiceUri).BeginRequest(method, (sender, e) =>
+            {
+                Error = e.Error;
+                completed(e.Result as XElement, e.Error);
+            }, userState);
+        }
+    }
+}

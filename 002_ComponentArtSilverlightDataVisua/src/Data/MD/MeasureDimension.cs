@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+
+namespace ComponentArt.Silverlight.DataVisualization.Data.MD
+{
+    /// <summary>
+    /// The dimension that holds a cube's measures, grouped in measure groups.
+    /// </summary>
+    public class MeasureDimension : DimensionBase, IUniqueMember
+    {
+        public MeasureDimension()
+        {
+            MeasureGroups = new List<MeasureGroup>();
+        }
+
+        public List<MeasureGroup> MeasureGroups { get; private set; }
+    }
+}

@@ -1,0 +1,126 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Xml.Linq;
+using ComponentArt.Silverlight.DataVisualization.Data.MD;
+using ComponentArt.Silverlight.DataVisualization.Data.Olap.Xmla.Client;
+using ComponentArt.Silverlight.DataVisualization.Data.Soap;
+using Xunit;
+
+namespace DigitalDashboard.Tests
+{
+    public class XmlaTests
+    {
+        const string Envelope = "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>{0}</soap:Body></soap:Envelope>";
+
+        static string Rows(params string[] rows)
+        {
+            return string.Format(Envelope, "<DiscoverResponse xmlns=\"urn:schemas-microsoft-com:xml-analysis\"><return><root xmlns=\"urn:schemas-microsoft-com:xml-analysis:rowset\">"
+                + string.Concat(rows.Select(row => "<row>" + row + "</row>")) + "</root></return></DiscoverResponse>");
+        }
+
+        static string Tuple(string hierarchy, string name, int children, string parent)
+        {
+            return "<Tuple><Member Hierarchy=\"" + hierarchy + "\"><UName>" + hierarchy + ".&amp;[" + name + "]</UName><Caption>" + name
+                + "</Caption><CHILDREN_CARDINALITY>" + children + "</CHILDREN_CARDINALITY><PARENT_UNIQUE_NAME>" + parent + "</PARENT_UNIQUE_NAME></Member></Tuple>";
+        }
+
+        // Answers like an XMLA service for a cube Orders with a Date, a Product and a measure dimension.
+        static string OrdersCube(string request)
+        {
+            if (request.Contains("<Execute"))
+            {
+                string cells = string.Concat(new[] { 10, 20, 30, 40, 50, 60 }.Select((value, i) =>
+                    "<Cell CellOrdinal=\"" + i + "\"><Value>" + value + "</Value><FmtValue>$" + value + "</FmtValue></Cell>"));
+                return string.Format(Envelope, "<ExecuteResponse xmlns=\"urn:schemas-microsoft-com:xml-analysis\"><return><root xmlns=\"urn:schemas-microsoft-com:xml-analysis:mddataset\">"
+                    + "<OlapInfo><CubeInfo><Cube><CubeName>Orders</CubeName></Cube></CubeInfo></OlapInfo><Axes>"
+                    + "<Axis name=\"Axis0\"><Tuples>" + Tuple("[Date].[Year]", "2023", 0, "") + Tuple("[Date].[Year]", "2024", 0, "") + "</Tuples></Axis>"
+                    + "<Axis name=\"Axis1\"><Tuples>" + Tuple("[Product].[Category]", "Mountain", 0, "[Product].[Category].&amp;[Bikes]")
+                    + Tuple("[Product].[Category]", "Road", 0, "[Product].[Category].&amp;[Bikes]") + Tuple("[Product].[Category]", "Bikes", 2, "") + "</Tuples></Axis>"
+                    + "<Axis name=\"SlicerAxis\"><Tuples/></Axis></Axes><CellData>" + cells + "</CellData></root></return></ExecuteResponse>");
+            }
+            switch (Regex.Match(request, "<RequestType>(\\w+)</RequestType>").Groups[1].Value)
+            {
+                case "MDSCHEMA_DIMENSIONS":
+                    return Rows("<DIMENSION_NAME>Measures</DIMENSION_NAME><DIMENSION_UNIQUE_NAME>[Measures]</DIMENSION_UNIQUE_NAME><DIMENSION_TYPE>2</DIMENSION_TYPE>",
+                        "<DIMENSION_NAME>Product</DIMENSION_NAME><DIMENSION_UNIQUE_NAME>[Product]</DIMENSION_UNIQUE_NAME><DIMENSION_TYPE>3</DIMENSION_TYPE>");
+                case "MDSCHEMA_HIERARCHIES":
+                    return Rows("<HIERARCHY_NAME>Category</HIERARCHY_NAME><HIERARCHY_UNIQUE_NAME>[Product].[Category]</HIERARCHY_UNIQUE_NAME><DIMENSION_UNIQUE_NAME>[Product]</DIMENSION_UNIQUE_NAME>");
+                case "MDSCHEMA_LEVELS":
+                    return Rows("<LEVEL_NAME>Category</LEVEL_NAME><LEVEL_UNIQUE_NAME>[Product].[Category].[Category]</LEVEL_UNIQUE_NAME><LEVEL_NUMBER>1</LEVEL_NUMBER><HIERARCHY_UNIQUE_NAME>[Product].[Category]</HIERARCHY_UNIQUE_NAME>");
+                case "MDSCHEMA_MEASUREGROUPS":
+                    return Rows("<MEASUREGROUP_NAME>Sales</MEASUREGROUP_NAME>");
+                case "MDSCHEMA_MEASURES":
+                    return Rows("<MEASURE_NAME>Amount</MEASURE_NAME><MEASURE_UNIQUE_NAME>[Measures].[Amount]</MEASURE_UNIQUE_NAME><MEASUREGROUP_NAME>Sales</MEASUREGROUP_NAME>");
+            }
+            return Rows();
+        }
+
+        [Fact]
+        public void QueryPutsHierarchiesOnAxesAndFilteredMembersAndMeasuresInTheSlicer()
+        {
+            MdDataSource source = new MdDataSource() { CatalogName = "Sales", CubeName = "Orders" };
+            source.Axes[0].AxisHierarchies.Add(new Hierarchy() { UniqueName = "[Date].[Year]" });
+            source.Axes[1].AxisHierarchies.Add(new Hierarchy() { UniqueName = "[Product].[Category]" });
+            source.Measures.Add(new Measure() { UniqueName = "[Measures].[Amount]" });
+            MemberFilter regions = new MemberFilter() { Hierarchy = new Hierarchy() { UniqueName = "[Store].[Region]" } };
+            regions.Items.Add(new MemberFilterItem() { Member = new Member() { UniqueName = "[Store].[Region].&[West]" }, FilterType = MemberFilterType.Match });
+            regions.Items.Add(new MemberFilterItem() { Member = new Member() { UniqueName = "[Store].[Region].&[East]" }, FilterType = MemberFilterType.NotMatch });
+            source.Filters.Add(regions);
+
+            Assert.Equal("WITH MEMBER [Store].[Region].[FilterSet0] AS AGGREGATE( { [Store].[Region].&[West] } ) "
+                + "SELECT NON EMPTY { HIERARCHIZE( { [Date].[Year] }, POST ) } DIMENSION PROPERTIES CHILDREN_CARDINALITY, PARENT_UNIQUE_NAME ON 0, "
+                + "NON EMPTY { HIERARCHIZE( { [Product].[Category] }, POST ) } DIMENSION PROPERTIES CHILDREN_CARDINALITY, PARENT_UNIQUE_NAME ON 1 "
+                + "FROM [Orders] WHERE CROSSJOIN( [Store].[Region].[FilterSet0], { [Measures].[Amount] } )",
+                XmlaQueryBuilder.ConstructQuery(source));
+        }
+
+        [Fact]
+        public void DataSourceReadsTheCubeAndItsCellsFromTheService()
+        {
+            SynchronizationContext.SetSynchronizationContext(null);
+            using (LoopbackServer server = new LoopbackServer(OrdersCube))
+            using (ManualResetEvent loaded = new ManualResetEvent(false))
+            {
+                MdDataSource source = new MdDataSource() { ServiceUri = server.Uri, CatalogName = "Sales" };
+                source.DataStateChanged += (sender, e) => { if (e.State == ReadyState.Initialized) loaded.Set(); };
+                source.CubeName = "Orders";
+
+                Assert.True(loaded.WaitOne(10000), "the cube was not read");
+                Assert.Null(source.Error);
+                Assert.True(source.IsInitialized);
+                MeasureDimension measures = source.Cube.Dimensions.OfType<MeasureDimension>().Single();
+                Assert.Equal("[Measures].[Amount]", measures.MeasureGroups.Single().Measures.Single().UniqueName);
+                Hierarchy category = (Hierarchy)source.Cube.Dimensions.OfType<Dimension>().Single().Hierarchies.Single();
+                Assert.Equal("[Product].[Category].[Category]", category.Levels.Single().UniqueName);
+
+                MemberNode bikes = source.Axes[1].Members.Single();
+                Assert.Equal("Bikes", bikes.Member.Caption);
+                Assert.True(bikes.IsExpanded);
+                Assert.Equal(new[] { "Mountain", "Road" }, bikes.Children.Select(node => node.Member.Caption));
+                MemberNode year2024 = source.Axes[0].Members[1];
+                Assert.Equal("$40", source.GetCellData(bikes.Children[1].Ordinal, year2024.Ordinal).FormattedValue);
+                Assert.Equal(6, server.Requests);
+            }
+        }
+
+        [Fact]
+        public void AFaultInTheAnswerBecomesASoapFaultException()
+        {
+            SynchronizationContext.SetSynchronizationContext(null);
+            string fault = string.Format(Envelope, "<soap:Fault><faultcode>XMLAnalysisError.0xc10a0004</faultcode><faultstring>The cube was not found.</faultstring></soap:Fault>");
+            using (LoopbackServer server = new LoopbackServer(request => fault))
+            using (ManualResetEvent answered = new ManualResetEvent(false))
+            {
+                Exception error = null;
+                new XmlaClient(server.Uri).BeginRequest(XmlaMethod.Execute("SELECT FROM [Nothing]", "Sales"), (sender, e) => { error = e.Error; answered.Set(); });
+
+                Assert.True(answered.WaitOne(10000), "no answer");
+                SoapFaultException soapFault = Assert.IsType<SoapFaultException>(error);
+                Assert.Equal("The cube was not found.", soapFault.Message);
+                Assert.Equal("XMLAnalysisError.0xc10a0004", soapFault.SoapFault.FaultCode);
+            }
+        }
+    }
+}
