@@ -1,5 +1,7 @@
 // Stand-in for the members of Silverlight's Application that WPF's lacks: RootVisual, the page's
-// main element that the plug-in shows, and Host, the plug-in itself with the address it was loaded from.
+// main element that the plug-in shows; Host, the plug-in itself with the address it was loaded from;
+// UnhandledException, raised here from WPF's dispatcher; and the init parameters of the page, which
+// this host takes from the command line as key=value arguments.
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -10,6 +12,19 @@ namespace System.Windows
     {
         public Uri Source { get; } = new Uri(AppDomain.CurrentDomain.BaseDirectory);
     }
+
+    public class ApplicationUnhandledExceptionEventArgs : EventArgs
+    {
+        public ApplicationUnhandledExceptionEventArgs(Exception ex, bool handled)
+        {
+            ExceptionObject = ex;
+            Handled = handled;
+        }
+
+        public Exception ExceptionObject { get; set; }
+
+        public bool Handled { get; set; }
+    }
 }
 
 // In the global namespace, so that the members are seen wherever Application is, as its own are.
@@ -17,6 +32,7 @@ public static class SilverlightApplication
 {
     private static readonly Dictionary<Application, UIElement> rootVisuals = new Dictionary<Application, UIElement>();
     private static readonly SilverlightHost host = new SilverlightHost();
+    private static readonly Dictionary<Application, EventHandler<ApplicationUnhandledExceptionEventArgs>> unhandledHandlers = new Dictionary<Application, EventHandler<ApplicationUnhandledExceptionEventArgs>>();
 
     extension(Application app)
     {
@@ -27,5 +43,56 @@ public static class SilverlightApplication
         }
 
         public SilverlightHost Host { get { return host; } }
+
+        public EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException
+        {
+            get { EventHandler<ApplicationUnhandledExceptionEventArgs> handler; return unhandledHandlers.TryGetValue(app, out handler) ? handler : null; }
+            set
+            {
+                if (!unhandledHandlers.ContainsKey(app))
+                {
+                    app.DispatcherUnhandledException += (sender, e) =>
+                    {
+                        ApplicationUnhandledExceptionEventArgs args = new ApplicationUnhandledExceptionEventArgs(e.Exception, false);
+                        EventHandler<ApplicationUnhandledExceptionEventArgs> handler = unhandledHandlers[app];
+                        if (handler != null)
+                            handler(app, args);
+                        e.Handled = args.Handled;
+                    };
+                }
+                unhandledHandlers[app] = value;
+            }
+        }
+    }
+
+    extension(StartupEventArgs e)
+    {
+        public IDictionary<string, string> InitParams
+        {
+            get
+            {
+                Dictionary<string, string> parameters = new Dictionary<string, string>();
+                foreach (string argument in e.Args)
+                {
+                    int separator = argument.IndexOf('=');
+                    if (separator > 0)
+                        parameters[argument.Substring(0, separator)] = argument.Substring(separator + 1);
+                }
+                return parameters;
+            }
+        }
+    }
+}
+
+// Stand-in for Silverlight's KeyEventArgs.PlatformKeyCode: the key's code on the platform, which
+// is the virtual-key code here.
+public static class SilverlightKeyEventArgs
+{
+    extension(System.Windows.Input.KeyEventArgs e)
+    {
+        public int PlatformKeyCode
+        {
+            get { return System.Windows.Input.KeyInterop.VirtualKeyFromKey(e.Key); }
+        }
     }
 }

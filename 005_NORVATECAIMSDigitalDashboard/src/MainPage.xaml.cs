@@ -29,8 +29,6 @@ using NORVATEC.AIMS.DigitalDashboard.PredefinedCharts;
 
 namespace NORVATEC.AIMS.DigitalDashboard
 {
-	public delegate void ExportedEventHandler(Guid oDashboardID);
-
 	public partial class MainPage : UserControl
 	{
 		#region Private Members

@@ -7,8 +7,6 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
 {
     #region CompassControl Enums
 
-	public delegate void ResizingEventHandler(object sender, ResizingEventArgs e);
-
 	/// <summary>
 	/// None means no direction, and the eight values step clockwise starting from North.
 	/// </summary>

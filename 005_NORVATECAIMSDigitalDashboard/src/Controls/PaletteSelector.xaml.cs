@@ -52,7 +52,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
                 {
                     // The event is raised again with this control as sender. It is raised only
                     // when the new item is a Palette, so clearing the selection is not reported.
-                    SelectionChanged(this, new SelectionChangedEventArgs(e.RemovedItems, e.AddedItems));
+                    SelectionChanged(this, new SelectionChangedEventArgs(e.RoutedEvent, e.RemovedItems, e.AddedItems));
                 }
             }
         }
