@@ -96,3 +96,12 @@ public static class SilverlightKeyEventArgs
         }
     }
 }
+
+// Stand-in for Silverlight's Dispatcher.BeginInvoke(Action), which takes an anonymous method.
+public static class SilverlightDispatcher
+{
+    public static System.Windows.Threading.DispatcherOperation BeginInvoke(this System.Windows.Threading.Dispatcher dispatcher, System.Action action)
+    {
+        return dispatcher.BeginInvoke((System.Delegate)action);
+    }
+}

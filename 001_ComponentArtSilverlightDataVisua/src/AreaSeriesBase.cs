@@ -556,7 +556,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             source.SetValue(SeriesBase.AnimatorProperty, e.NewValue);
         }
 
-        public override Utils.Animator DefaultAnimator()
+        public override ComponentArt.Silverlight.DataVisualization.Utils.Animator DefaultAnimator()
         {
             // With no Animator set, a new default one is made on every call and kept in
             // createdAnimator; it is never written to the Animator property.
@@ -599,7 +599,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         internal LinearGradientBrush SeriesBrushHandlingColorShiftGradient()
         {
             // dim is read but not used below.
-            double dim = YAxisMapping.Dimension;
+            DataDimension dim = YAxisMapping.Dimension;
 
             // Both points use logical X 0 and the Z0 plane, so only their device positions along
             // the Y axis differ; the gradient runs over the whole Y axis range and not the data.

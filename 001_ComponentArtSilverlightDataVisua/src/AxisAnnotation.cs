@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using ComponentArt.Silverlight.DataVisualization.Charting.Utils;
 using System.Collections.ObjectModel;
 
 namespace ComponentArt.Silverlight.DataVisualization.Charting
@@ -402,13 +401,13 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         {
             // Copies the resolved Actual values rather than the raw properties, so the clone
             // carries concrete coordinates even where this scheme relied on fallbacks.
-            AxisAnnotationScheme result = Utils.Utils.Clone(this) as AxisAnnotationScheme;
+            AxisAnnotationScheme result = Utils.Clone(this) as AxisAnnotationScheme;
             //clone doesn't clone the object model node...
             result.objectModelNode = new ObjectModelNode(result);
 
             if (this.ActualLabelCoordinates != null)
             {
-                result.LabelCoordinates = Utils.Utils.Clone(this.ActualLabelCoordinates) as Coordinates;
+                result.LabelCoordinates = Utils.Clone(this.ActualLabelCoordinates) as Coordinates;
 
                 // TimeFormattingSchema is assigned again after cloning, so the clone refers to the
                 // same schema object as the source.
@@ -419,7 +418,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             }
             if (this.StripeCoordinates != null)
             {
-                result.StripeCoordinates = Utils.Utils.Clone(this.StripeCoordinates) as Coordinates;
+                result.StripeCoordinates = Utils.Clone(this.StripeCoordinates) as Coordinates;
 
                 if (result.StripeCoordinates is DateTimeHierarchyCoordinates)
                 {
@@ -428,7 +427,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             }
             if (this.ActualMajorGridLineCoordinates != null)
             {
-                result.MajorGridLineCoordinates = Utils.Utils.Clone(this.ActualMajorGridLineCoordinates) as Coordinates;
+                result.MajorGridLineCoordinates = Utils.Clone(this.ActualMajorGridLineCoordinates) as Coordinates;
 
                 if (result.MajorGridLineCoordinates is DateTimeHierarchyCoordinates)
                 {
@@ -438,7 +437,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
             if (this.ActualMinorGridLineCoordinates != null)
             {
-                result.MinorGridLineCoordinates = Utils.Utils.Clone(this.ActualMinorGridLineCoordinates) as Coordinates;
+                result.MinorGridLineCoordinates = Utils.Clone(this.ActualMinorGridLineCoordinates) as Coordinates;
 
                 if (result.MinorGridLineCoordinates is DateTimeHierarchyCoordinates)
                 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ComponentArt.Silverlight.DataVisualization.Charting.Utils;
 
 namespace ComponentArt.Silverlight.DataVisualization.Charting
 {
@@ -45,7 +44,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             if (obj == null) return;
             INamedObject namedObj = obj as INamedObject;
             if (namedObj == null)
-                Utils.Utils.ExceptionHandler(this, new System.Exception("Cannot add object type '" + obj.GetType().Name + "' to a(n) '" + this.GetType().Name + "'."));
+                Utils.ExceptionHandler(this, new System.Exception("Cannot add object type '" + obj.GetType().Name + "' to a(n) '" + this.GetType().Name + "'."));
             int replacedIndex = -1;
             // Keeps at most one item per Id: a match is replaced in place, so the order of the
             // list is kept.

@@ -186,7 +186,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 			var dcoord = coordinates as DateTimeCoordinates;
 			// Below the Day level the value is mapped as a point; from Day upward the interval's
 			// midpoint is used.
-			if (dcoord != null && dcoord.ActualDateLevel < DateTimeDataLevel.Day)
+			if (dcoord != null && dcoord.ActualDateLevel < DateTimeLevel.Day)
 				return coordinates.Axis.AxisMapping.Data2Logical(coord.Value);
 			else
 				return 0.5 * (coordinates.Axis.AxisMapping.Data2Logical(coord.Value, 0) + coordinates.Axis.AxisMapping.Data2Logical(coord.Value, 1));

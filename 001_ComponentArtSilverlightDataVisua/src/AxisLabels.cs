@@ -1,4 +1,3 @@
-using ComponentArt.Silverlight.Internal;
 
 namespace ComponentArt.Silverlight.DataVisualization.Charting 
 {

@@ -120,7 +120,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 			source.SetValue(SeriesBase.AnimatorProperty, e.NewValue);
 		}
 
-        public override Utils.Animator DefaultAnimator()
+        public override ComponentArt.Silverlight.DataVisualization.Utils.Animator DefaultAnimator()
         {
             // With no Animator set, a new default is made and kept in createdAnimator on each
             // call; the Animator property stays null.

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Threading;
-using ComponentArt.Silverlight.DataVisualization.Charting.Primitives;
 using ComponentArt.Silverlight.DataVisualization.Utils;
 
 namespace ComponentArt.Silverlight.DataVisualization.Charting

@@ -520,12 +520,12 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
       XAxis.AxisMapping.MinValue = xRangeStart;
       foreach (AxisChartAreaMember member in this.X1AxisAreaMembers)
       {
-        if (member is AxisScrollBar) { ((member as AxisScrollBar).RangeMinValue = xRangeStart); }
+        if (member is AxisScrollBar) { (member as AxisScrollBar).RangeMinValue = xRangeStart; }
       }
 
       foreach (AxisChartAreaMember member in this.X2AxisAreaMembers)
       {
-        if (member is AxisScrollBar) { ((member as AxisScrollBar).RangeMinValue = xRangeStart); }
+        if (member is AxisScrollBar) { (member as AxisScrollBar).RangeMinValue = xRangeStart; }
       }
     }
 
@@ -553,12 +553,12 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
       XAxis.AxisMapping.MaxValue = xRangeEnd;
       foreach (AxisChartAreaMember member in this.X1AxisAreaMembers)
       {
-        if (member is AxisScrollBar) { ((member as AxisScrollBar).RangeMaxValue = xRangeEnd); }
+        if (member is AxisScrollBar) { (member as AxisScrollBar).RangeMaxValue = xRangeEnd; }
       }
 
       foreach (AxisChartAreaMember member in this.X2AxisAreaMembers)
       {
-        if (member is AxisScrollBar) { ((member as AxisScrollBar).RangeMaxValue = xRangeEnd); }
+        if (member is AxisScrollBar) { (member as AxisScrollBar).RangeMaxValue = xRangeEnd; }
       }
     }
 

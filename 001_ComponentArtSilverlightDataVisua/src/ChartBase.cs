@@ -3365,7 +3365,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         private static void OnThemeChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             ChartBase chart = (ChartBase)o;
-            ComponentArt.Silverlight.DataVisualization.Utils.Theming.UpdateTheme(chart);
+            ComponentArt.Silverlight.DataVisualization.Theming.UpdateTheme(chart);
         }
 
         public ThemeVariant? ThemeVariant
@@ -3377,7 +3377,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         private static void OnThemeVariantChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             ChartBase chart = (ChartBase)o;
-            ComponentArt.Silverlight.DataVisualization.Utils.Theming.UpdateTheme(chart);
+            ComponentArt.Silverlight.DataVisualization.Theming.UpdateTheme(chart);
         }
 
         #endregion

@@ -9,7 +9,6 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.Windows.Input;
 
-using ComponentArt.Silverlight.DataVisualization.Charting.AnimatorImplementation;
 using ComponentArt.Silverlight.DataVisualization.Common;
 using ComponentArt.Silverlight.DataVisualization.Utils;
 using ComponentArt.Silverlight.DataVisualization.CalcEngine;

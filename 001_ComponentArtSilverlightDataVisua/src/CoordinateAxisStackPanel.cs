@@ -323,7 +323,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                             visual = Members[i].Visual;
                             // The visual is detached first because an element can have only one
                             // parent.
-                            visual.Detach();
+                            Utils.Detach(visual);
                             Children.Add(visual);
                             visual.HorizontalAlignment = HorizontalAlignment;
                             visual.VerticalAlignment = VerticalAlignment;
@@ -388,7 +388,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                                     if (!object.Equals(visualMember.Parent, this))
                                     {
                                         if (visualMember.Parent != null)
-                                            visualMember.Detach();
+                                            Utils.Detach(visualMember);
                                         if (i < indexOfScrollBar)
                                             Children.Insert(i, visualMember);
                                         else

@@ -1,5 +1,4 @@
 using System;
-using ComponentArt.Silverlight.DataVisualization.Charting.Utils;
 
 namespace ComponentArt.Silverlight.DataVisualization.Charting
 {
@@ -82,7 +81,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             }
             catch
             {
-                Utils.Utils.ExceptionHandler(this, new Exception("Cannot use coordinate '" + coordinate.ToString() + "' type '" + coordinate.GetType().Name + "' on a numeric type axis"));
+                Utils.ExceptionHandler(this, new Exception("Cannot use coordinate '" + coordinate.ToString() + "' type '" + coordinate.GetType().Name + "' on a numeric type axis"));
                 return 0;
             }
         }
@@ -98,7 +97,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             }
             catch
             {
-                Utils.Utils.ExceptionHandler(this, new Exception("Cannot use coordinate '" + coordinate.ToString() + "' type '" + coordinate.GetType().Name + "' on a numeric type axis"));
+                Utils.ExceptionHandler(this, new Exception("Cannot use coordinate '" + coordinate.ToString() + "' type '" + coordinate.GetType().Name + "' on a numeric type axis"));
                 return 0;
             }
         }
@@ -135,7 +134,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
         internal override string Format(object val, string formatString)
         {
-            return Utils.Utils.FormatNumeric(val, formatString);
+            return Utils.FormatNumeric(val, formatString);
         }
 
         internal override object AdjustMinimumWithPaddingPercent(object minValue, object maxValue, double paddingPercent)

@@ -20,7 +20,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         internal override void Initialize(IList inputData, string xPath)
         {
             this.values.Clear();
-            Utils.PropertyBinding propertyBinder = new Utils.PropertyBinding(xPath);
+            PropertyBinding propertyBinder = new PropertyBinding(xPath);
             for (int iItem = 0; iItem < inputData.Count; iItem++)
             {
                 propertyBinder.DataContext = inputData[iItem];
@@ -80,7 +80,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                     }
                 }
 
-                Utils.Utils.ExceptionHandler(this, new Exception("Coordinate '" + coordinate.ToString() + "' is not known."));
+                Utils.ExceptionHandler(this, new Exception("Coordinate '" + coordinate.ToString() + "' is not known."));
                 return 0;
             }
             catch
@@ -89,11 +89,11 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                 // itself.
                 try
                 {
-                    Utils.Utils.ExceptionHandler(this, new Exception("Cannot use coordinate '" + coordinate.ToString() + "' type '" + coordinate.GetType().Name + "' on a 'string' type axis"));
+                    Utils.ExceptionHandler(this, new Exception("Cannot use coordinate '" + coordinate.ToString() + "' type '" + coordinate.GetType().Name + "' on a 'string' type axis"));
                 }
                 catch
                 {
-                    Utils.Utils.ExceptionHandler(this, new Exception("Cannot use coordinate on a 'string' type axis"));
+                    Utils.ExceptionHandler(this, new Exception("Cannot use coordinate on a 'string' type axis"));
                 }
                 return 0;
             }

@@ -119,7 +119,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         
         /// <summary>Identifies the Animator dependency property.</summary>
         public static readonly DependencyProperty AnimatorProperty =
-            DependencyProperty.Register("Animator", typeof(Utils.Animator), typeof(DataPoint), new PropertyMetadata(OnAnimatorChanged));
+            DependencyProperty.Register("Animator", typeof(ComponentArt.Silverlight.DataVisualization.Utils.Animator), typeof(DataPoint), new PropertyMetadata(OnAnimatorChanged));
 
         #endregion
 

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Collections.Specialized;
 
-using Utils = ComponentArt.Silverlight.DataVisualization.Common.Utils;
 using System.Windows.Media;
 using System.Collections.ObjectModel;
 using System.Windows.Input;

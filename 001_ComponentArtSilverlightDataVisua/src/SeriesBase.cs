@@ -12,10 +12,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using ComponentArt.Silverlight.DataVisualization.Charting;
-using ComponentArt.Silverlight.DataVisualization.Charting.Primitives;
 using ComponentArt.Silverlight.DataVisualization.Common;
 using ComponentArt.Silverlight.DataVisualization.Data;
-using ComponentArt.Silverlight.DataVisualization.Layout;
 using ComponentArt.Silverlight.DataVisualization.Transitions;
 using ComponentArt.Silverlight.DataVisualization.Utils;
 

@@ -12,5 +12,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
             Full,
             Half,
             CenterLine,
+            StrokeAndFill = Full,
+            FillOnly = Half,
+            StrokeOnly = CenterLine,
+            MarkerOnly = None,
       }
 }

@@ -24,5 +24,6 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
         Second       = 0x100,
         Millisecond = 0x200,
         Microsecond = 0x400,
+        Millennium  = 0x800,
     }
 }

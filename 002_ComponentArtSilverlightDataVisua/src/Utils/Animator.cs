@@ -217,6 +217,11 @@ namespace ComponentArt.Silverlight.DataVisualization.Utils
         {
         }
 
+        public Animator this[int index]
+        {
+            get { return subAnimators[index]; }
+        }
+
         public void Add(Animator animator)
         {
             subAnimators.Add(animator);

@@ -1,0 +1,64 @@
+using System.Windows;
+
+namespace ComponentArt.Silverlight.DataVisualization.Charting
+{
+    /// <summary>
+    /// A pie or donut chart: each point of a series is a slice between StartingAngle and
+    /// EndingAngle.
+    /// </summary>
+    public class PieChart : ChartBase
+    {
+        public static readonly DependencyProperty StartingAngleProperty =
+            DependencyProperty.Register("StartingAngle", typeof(double), typeof(PieChart), new PropertyMetadata(0.0, OnLookChanged));
+
+        public static readonly DependencyProperty EndingAngleProperty =
+            DependencyProperty.Register("EndingAngle", typeof(double), typeof(PieChart), new PropertyMetadata(360.0, OnLookChanged));
+
+        public static readonly DependencyProperty PieThicknessProperty =
+            DependencyProperty.Register("PieThickness", typeof(double), typeof(PieChart), new PropertyMetadata(0.0, OnLookChanged));
+
+        public PieChart()
+        {
+            this.RootSeries.ChartKind = ChartKind.Pie;
+        }
+
+        /// <summary>
+        /// Gets or sets the angle, in degrees, where the first slice starts.
+        /// </summary>
+        public double StartingAngle
+        {
+            get { return (double)GetValue(StartingAngleProperty); }
+            set { SetValue(StartingAngleProperty, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the angle, in degrees, where the last slice ends.
+        /// </summary>
+        public double EndingAngle
+        {
+            get { return (double)GetValue(EndingAngleProperty); }
+            set { SetValue(EndingAngleProperty, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the height of a 3D pie; unset takes 15% of the smaller side of the plot.
+        /// </summary>
+        public double PieThickness
+        {
+            get { return (double)GetValue(PieThicknessProperty); }
+            set { SetValue(PieThicknessProperty, value); }
+        }
+
+        private static void OnLookChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
+        {
+            ((PieChart)o).InvalidateChartVisual(e.Property.Name + " changed");
+        }
+    }
+
+    /// <summary>
+    /// A radar chart: the X values go round the centre and the Y values out from it.
+    /// </summary>
+    public class RadarChart : ChartBase
+    {
+    }
+}
