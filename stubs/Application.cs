@@ -105,3 +105,22 @@ public static class SilverlightDispatcher
         return dispatcher.BeginInvoke((System.Delegate)action);
     }
 }
+
+// Stand-in for Silverlight's WriteableBitmap.Pixels, the bitmap's premultiplied ARGB pixels.
+// Silverlight hands out the bitmap's own buffer; here it is a copy, read when asked for.
+public static class SilverlightWriteableBitmap
+{
+    extension(System.Windows.Media.Imaging.WriteableBitmap bitmap)
+    {
+        public int[] Pixels
+        {
+            get
+            {
+                int[] pixels = new int[bitmap.PixelWidth * bitmap.PixelHeight];
+                System.Windows.Media.Imaging.FormatConvertedBitmap argb = new System.Windows.Media.Imaging.FormatConvertedBitmap(bitmap, System.Windows.Media.PixelFormats.Pbgra32, null, 0);
+                argb.CopyPixels(pixels, bitmap.PixelWidth * 4, 0);
+                return pixels;
+            }
+        }
+    }
+}

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using ComponentArt.Silverlight.DataVisualization.Common;
-using ComponentArt.Silverlight.DataVisualization.Primitives;
 using ComponentArt.Silverlight.DataVisualization.Utils;
 
 namespace ComponentArt.Silverlight.DataVisualization.Gauges
@@ -895,7 +894,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
                 return;
 
             // Falls back to the control itself when the template has no canvas part.
-            FrameworkElement template = templateCanvas ?? this;
+            FrameworkElement template = templateCanvas ?? (FrameworkElement)this;
 
             var scale = new ScaleTransform();
             var margin = new Thickness();

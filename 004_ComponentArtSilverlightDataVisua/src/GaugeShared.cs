@@ -32,7 +32,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges {
         /// <summary>
         /// Calculate the relative position of the ColorStop by using the minimum, maximum, and value of the ColorStop.
         /// </summary>
-        Relative
+        Relative,
+        AbsoluteValues = Absolute,
+        RangeValue = Absolute
     };
 
     /// <summary>
@@ -204,7 +206,11 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges {
         /// </summary>
         None = 0,
         Uniform,
-        Lengthwise
+        Lengthwise,
+        /// <summary>
+        /// Keeps the tick mark template's own width.
+        /// </summary>
+        UniformToSize
     };
 
     /// <summary>

@@ -46,8 +46,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
                 return;
             }
             CreateStripItems();
-            if ((UseGaugeColorStops && (rangeContext.Gauge as LinearGauge).ColorStops.Transition == ColorTransition.Gradual)
-                || (!UseGaugeColorStops && rangeContext.Range.ColorStops.Transition == ColorTransition.Gradual))
+            if ((UseGaugeColorStops && (rangeContext.Gauge as LinearGauge).ColorStops.Transition == ColorStopTransition.Gradient)
+                || (!UseGaugeColorStops && rangeContext.Range.ColorStops.Transition == ColorStopTransition.Gradient))
             {
                 DrawGradientStrip();
             }
@@ -330,7 +330,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
 
             if (range.StripVisibility == Visibility.Visible)
             {
-                if (colorStops.Transition == ColorTransition.Gradual
+                if (colorStops.Transition == ColorStopTransition.Gradient
                       && colorStops.Count > 0)
                 {
                     numChildrenNeeded = 1;

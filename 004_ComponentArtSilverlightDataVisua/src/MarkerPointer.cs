@@ -4,7 +4,6 @@ using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using ComponentArt.Silverlight.DataVisualization.Utils;
-using ComponentArt.Silverlight.DataVisualization.Commands;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Controls.Primitives;
 

@@ -374,7 +374,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
             double outerRadius = rangeSize + range.StripEndSize * (stripRelative ? rangeSize : 1);
             double innerRadius = rangeSize + range.StripStartSize * (stripRelative ? rangeSize : 1);
 
-            WriteableBitmap bitmap = new WriteableBitmap(width, height);
+            WriteableBitmap bitmap = new WriteableBitmap(width, height, 96, 96, PixelFormats.Pbgra32, null);
             int[] pixels = bitmap.Pixels;
             for (int i = 0; i < height; i++)
             {
@@ -420,6 +420,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
                     }
                 }
             }
+            bitmap.WritePixels(new Int32Rect(0, 0, width, height), pixels, width * 4, 0);
             return bitmap;
         }
         #endregion

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
-using ComponentArt.Silverlight.DataVisualization.Gauges.Primitives;
 using ComponentArt.Silverlight.DataVisualization.Utils;
 
 namespace ComponentArt.Silverlight.DataVisualization.Gauges

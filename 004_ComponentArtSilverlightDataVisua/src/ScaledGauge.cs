@@ -8,7 +8,6 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using ComponentArt.Silverlight.DataVisualization.Utils;
-using ComponentArt.Silverlight.DataVisualization.Commands;
 using System.Windows.Data;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Controls.Primitives;
