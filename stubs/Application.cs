@@ -84,6 +84,19 @@ public static class SilverlightApplication
     }
 }
 
+// Stand-in for Silverlight's Key.Ctrl, the one value it has for the control key; WPF tells the
+// left key from the right, and the left one stands for it here.
+public static class SilverlightKey
+{
+    extension(System.Windows.Input.Key)
+    {
+        public static System.Windows.Input.Key Ctrl
+        {
+            get { return System.Windows.Input.Key.LeftCtrl; }
+        }
+    }
+}
+
 // Stand-in for Silverlight's KeyEventArgs.PlatformKeyCode: the key's code on the platform, which
 // is the virtual-key code here.
 public static class SilverlightKeyEventArgs

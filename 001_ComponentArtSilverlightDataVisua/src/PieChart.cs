@@ -17,9 +17,25 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         public static readonly DependencyProperty PieThicknessProperty =
             DependencyProperty.Register("PieThickness", typeof(double), typeof(PieChart), new PropertyMetadata(0.0, OnLookChanged));
 
+        private PieChartKind pieChartKind;
+
         public PieChart()
         {
-            this.RootSeries.ChartKind = ChartKind.Pie;
+            this.ChartKind = PieChartKind.Pie;
+        }
+
+        /// <summary>
+        /// Gets or sets whether the chart draws pies or donuts, in 3D or flat.
+        /// </summary>
+        public new PieChartKind ChartKind
+        {
+            get { return pieChartKind; }
+            set
+            {
+                pieChartKind = value;
+                this.RootSeries.SetChartKind(value);
+                InvalidateChartVisual("ChartKind changed");
+            }
         }
 
         /// <summary>

@@ -31,6 +31,33 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
     }
 
     /// <summary>
+    /// A series of Y values joined by a line.
+    /// </summary>
+    public class LineSeries : Series
+    {
+        public static readonly DependencyProperty YPathProperty =
+            DependencyProperty.Register("YPath", typeof(string), typeof(LineSeries), new PropertyMetadata(OnYPathChanged));
+
+        public LineSeries()
+        {
+            ChartKind = ChartKind.Line;
+        }
+
+        public string YPath
+        {
+            get { return (string)GetValue(YPathProperty); }
+            set { SetValue(YPathProperty, value); }
+        }
+
+        private static void OnYPathChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
+        {
+            LineSeries source = (LineSeries)o;
+            source.YPathInternal = source.YPath;
+            source.UpdateSeriesAndVisual();
+        }
+    }
+
+    /// <summary>
     /// The base of marker and bubble series: bubbles are sized so that the largest Z value
     /// takes MaximumBubbleSize.
     /// </summary>

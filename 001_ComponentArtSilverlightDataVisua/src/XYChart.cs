@@ -29,6 +29,23 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         }
 
         /// <summary>
+        /// Gets or sets how the chart's series draw their points, where a series leaves its own
+        /// kind to the chart.
+        /// </summary>
+        public new XYChartKind ChartKind
+        {
+            get { return xyChartKind; }
+            set
+            {
+                xyChartKind = value;
+                this.RootSeries.SetChartKind(value);
+                InvalidateChartVisual("ChartKind changed");
+            }
+        }
+
+        private XYChartKind xyChartKind = XYChartKind.Auto;
+
+        /// <summary>
         /// Gets the members of the main area: series, coordinate lines, stripes and constant
         /// lines.
         /// </summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Data;
 using System.Collections.ObjectModel;
 using NORVATEC.AIMS.DigitalDashboard.Controls;
 

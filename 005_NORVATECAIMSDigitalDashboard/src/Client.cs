@@ -4,8 +4,6 @@ using System.Linq;
 using System.Windows.Threading;
 
 using Newtonsoft.Json;
-using NORVATEC.AIMS.API.Common;
-using NORVATEC.AIMS.API.Client;
 
 using Ionic.Zlib;
 

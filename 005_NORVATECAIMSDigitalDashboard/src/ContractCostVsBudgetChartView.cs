@@ -8,7 +8,6 @@ using System.Collections.ObjectModel;
 using ComponentArt.Silverlight.DataVisualization.Charting;
 using ComponentArt.Silverlight.DataVisualization.Gauges;
 using System.ComponentModel;
-using NORVATEC.AIMS.DigitalDashboard.CustomTools;
 using NORVATEC.AIMS.DigitalDashboard.PredefinedCharts;
 
 namespace NORVATEC.AIMS.DigitalDashboard

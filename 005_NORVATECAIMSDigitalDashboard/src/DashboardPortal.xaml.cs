@@ -5,7 +5,6 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using ComponentArt.Silverlight.DataVisualization.Charting;
 using NORVATEC.AIMS.DigitalDashboard;
-using ComponentArt.Silverlight.DataVisualization.Charting.Primitives;
 
 namespace NORVATEC.AIMS.DigitalDashboard
 {

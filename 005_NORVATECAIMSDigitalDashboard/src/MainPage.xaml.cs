@@ -1493,7 +1493,9 @@ namespace NORVATEC.AIMS.DigitalDashboard
 		private EditableImage TakeScreenshot()
 		{
 			// Create screenshot optimized for quality
-			WriteableBitmap oBitmap = new WriteableBitmap(LayoutRoot, new TranslateTransform());
+			RenderTargetBitmap oRendered = new RenderTargetBitmap((int)LayoutRoot.ActualWidth, (int)LayoutRoot.ActualHeight, 96, 96, PixelFormats.Pbgra32);
+			oRendered.Render(LayoutRoot);
+			WriteableBitmap oBitmap = new WriteableBitmap(oRendered);
 			EditableImage oImg = new EditableImage(oBitmap.PixelWidth, oBitmap.PixelHeight);
 			for (int y = 0; y < oBitmap.PixelHeight; y++)
 			{

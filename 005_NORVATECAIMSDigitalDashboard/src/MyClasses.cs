@@ -11,13 +11,8 @@ using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
-using System.Windows.Interactivity;
 using ComponentArt.Silverlight.DataVisualization.Charting;
-using ComponentArt.Silverlight.DataVisualization.Charting.Primitives;
-using ComponentArt.Silverlight.DataVisualization.DataGrid;
-using ComponentArt.Silverlight.Primitives;
 using Newtonsoft.Json;
-using silverPDF;
 using Ionic.Zip;
 
 namespace NORVATEC.AIMS.DigitalDashboard

@@ -7,7 +7,6 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using System.Windows.Browser;
 using System.Collections.ObjectModel;
-using NORVATEC.AIMS.DigitalDashboard.CustomTools;
 using NORVATEC.AIMS.DigitalDashboard.PredefinedCharts;
 
 namespace NORVATEC.AIMS.DigitalDashboard

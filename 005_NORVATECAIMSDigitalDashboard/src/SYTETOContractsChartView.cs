@@ -7,7 +7,6 @@ using System.Windows.Browser;
 using ComponentArt.Silverlight.DataVisualization.Charting;
 using ComponentArt.Silverlight.DataVisualization.Gauges;
 using System.ComponentModel;
-using NORVATEC.AIMS.DigitalDashboard.CustomTools;
 using NORVATEC.AIMS.DigitalDashboard.PredefinedCharts;
 
 namespace NORVATEC.AIMS.DigitalDashboard

@@ -5,8 +5,6 @@ using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 
-using NORVATEC.Silverlight.Client;
-using NORVATEC.Framework;
 
 namespace NORVATEC.AIMS.DigitalDashboard
 {

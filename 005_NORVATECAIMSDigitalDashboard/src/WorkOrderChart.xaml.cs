@@ -59,7 +59,7 @@ namespace NORVATEC.AIMS.DigitalDashboard {
             }
 
             if (View.WorkOrderChart.Name != string.Empty) {
-                SelectionChangedEventArgs oEventArgs = new SelectionChangedEventArgs(new List<string>(), new List<string>());
+                SelectionChangedEventArgs oEventArgs = new SelectionChangedEventArgs(ComboBox.SelectionChangedEvent, new List<string>(), new List<string>());
                 this.SelectionChangedDataSource(this, oEventArgs);
             }
         }

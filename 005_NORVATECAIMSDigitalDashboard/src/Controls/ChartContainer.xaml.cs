@@ -770,20 +770,4 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
 
         #endregion Control Event Handlers
     }
-
-    #region Event Arguments
-
-    public class ResizingEventArgs
-    {
-        public MouseEventArgs MouseArgs { get; set; }
-        public Direction Direction { get; set; }
-
-        public ResizingEventArgs(Direction direction, MouseEventArgs args)
-        {
-            Direction = direction;
-            MouseArgs = args;
-        }
-    }
-
-    #endregion Event Arguments
 }

@@ -102,7 +102,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
                 // bubble up the selection change event
                 if (this.SelectionChanged != null)
                 {
-                    this.SelectionChanged(this, new SelectionChangedEventArgs(e.RemovedItems, e.AddedItems));
+                    this.SelectionChanged(this, new SelectionChangedEventArgs(e.RoutedEvent, e.RemovedItems, e.AddedItems));
                 }
             }
         }
