@@ -10,6 +10,10 @@ namespace ComponentArt.Silverlight.DataVisualization
         /// </summary>
         Unlicensed = 0,
         NonEnterprise = 1,
+        /// <summary>
+        /// The professional edition, which PivotTree asks for, is the non-enterprise level.
+        /// </summary>
+        Professional = NonEnterprise,
         Enterprise = 2,
         InTrial = 3,
         ExpiredTrial = 4,

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using ComponentArt.Silverlight.DataVisualization.Common;
+using GridViewDataConditionCompoundOperator = ComponentArt.Silverlight.DataVisualization.DataGrids.GridViewDataConditionLogicalOperator;
 
 namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 {
@@ -383,10 +384,10 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
           curValue = stringValue;
           iDescendantGroupCount++;
 
-          // LoadingGroup fires for each group only once the next one begins, so the last group of
+          // GroupLoaded fires for each group only once the next one begins, so the last group of
           // each level is never announced here.
-          if (curGroup != null && this.LoadingGroup != null)
-            this.LoadingGroup(this, new GridViewGroupEventArgs(curGroup));
+          if (curGroup != null && this.GroupLoaded != null)
+            this.GroupLoaded(this, new GridViewGroupEventArgs(curGroup));
 
           curGroup = new GridViewGroup(this, oParentGroup, groupColumn, stringValue);
           groups.Add(curGroup);
@@ -486,19 +487,19 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
     {
       this.SetColumnDisplayIndex(oMovingColumn, iDestinationDisplayIndex);
       this.Refresh();
-      if (this.ColumnMoved != null)
-        this.ColumnMoved(this, new GridViewColumnEventArgs(oMovingColumn));
+      if (this.ColumnReordered != null)
+        this.ColumnReordered(this, new GridViewColumnEventArgs(oMovingColumn));
     }
 
     internal void OnRowDetailsLoaded(GridViewRowDetailsEventArgs args)
     {
-      if (this.RowDetailsLoaded != null)
-        this.RowDetailsLoaded(this, args);
+      if (this.af != null)
+        this.af(this, args);
     }
     internal void OnRowDetailsVisibilityChanged(GridViewRowDetailsEventArgs args)
     {
-      if (this.RowDetailsVisibilityChanged != null)
-        this.RowDetailsVisibilityChanged(this, args);
+      if (this.ag != null)
+        this.ag(this, args);
     }
 
     internal void RaiseCellClicked(GridViewCell cell)
@@ -509,8 +510,8 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 
     internal void RaiseColumnDroppedOnTarget(GridViewColumnDropEventArgs args)
     {
-      if (this.ColumnDropped != null)
-        this.ColumnDropped(this, args);
+      if (this.ColumnDroppedOnTarget != null)
+        this.ColumnDroppedOnTarget(this, args);
     }
 
     internal void RaiseNeedData(GridViewNeedDataCancelEventArgs args, bool bLoadingEffect)
@@ -538,20 +539,20 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 
     internal void RaiseRowClicked(GridViewRow oRow)
     {
-      if (this.RowClicked != null)
-        this.RowClicked(this, new GridViewRowEventArgs(oRow));
+      if (this.ah != null)
+        this.ah(this, new GridViewRowEventArgs(oRow));
     }
 
     internal void RaiseRowDoubleClicked(GridViewRow oRow)
     {
-      if (this.RowDoubleClicked != null)
-        this.RowDoubleClicked(this, new GridViewRowEventArgs(oRow));
+      if (this.ai != null)
+        this.ai(this, new GridViewRowEventArgs(oRow));
     }
 
     internal void RaiseRowDropped(GridViewRow oRow, GridViewRow oTargetRow, FrameworkElement target)
     {
-      if (this.RowDropped != null)
-        this.RowDropped(this, new GridViewRowDropEventArgs(oRow) { TargetRow = oTargetRow, TargetElement = target });
+      if (this.aj != null)
+        this.aj(this, new GridViewRowDropEventArgs(oRow) { TargetRow = oTargetRow, TargetElement = target });
     }
 
     internal void ReactToFilterChange(bool bProgressive)
@@ -612,10 +613,10 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 
     internal void ReactToGroupingChange()
     {
-      if (GroupingChanging != null)
+      if (BeforeGroupingChanged != null)
       {
         GridViewGroupingChangedCancelEventArgs args = new GridViewGroupingChangedCancelEventArgs(Groupings);
-        GroupingChanging(this, args);
+        BeforeGroupingChanged(this, args);
         if (args.Cancel)
           return;
       }
@@ -708,10 +709,10 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 
     internal void ReactToSortCommand()
     {
-      if (SortingChanging != null)
+      if (BeforeSortingChanged != null)
       {
         GridViewSortingChangedCancelEventArgs args = new GridViewSortingChangedCancelEventArgs(Sortings);
-        SortingChanging(this, args);
+        BeforeSortingChanged(this, args);
         if (args.Cancel)
           return;
       }
@@ -758,8 +759,8 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
       }
       Refresh();
 
-      if (SortingChanged != null)
-        SortingChanged(this, new GridViewSortingChangedEventArgs(Sortings));
+      if (ak != null)
+        ak(this, new GridViewSortingChangedEventArgs(Sortings));
     }
 
     internal void RefreshRows()

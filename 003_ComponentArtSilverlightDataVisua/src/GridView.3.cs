@@ -952,16 +952,16 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 
             if (oGroup.IsExpanded)
             {
-                if (ItemGroupExpanding != null)
+                if (GroupExpanded != null)
                 {
-                    ItemGroupExpanding(this, new GridViewGroupEventArgs(oGroup));
+                    GroupExpanded(this, new GridViewGroupEventArgs(oGroup));
                 }
             }
             else
             {
-                if (ItemGroupCollapsing != null)
+                if (GroupCollapsed != null)
                 {
-                    ItemGroupCollapsing(this, new GridViewGroupEventArgs(oGroup));
+                    GroupCollapsed(this, new GridViewGroupEventArgs(oGroup));
                 }
             }
         } // ToggleGroupExpand

@@ -4,11 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using ComponentArt.Silverlight.DataVisualization.CalcEngine;
-using ComponentArt.Silverlight.DataVisualization.Caching;
 using ComponentArt.Silverlight.DataVisualization.Data;
-using ComponentArt.Silverlight.DataVisualization.Gauges;
-using ComponentArt.Silverlight.DataVisualization.GridView;
-using ComponentArt.Silverlight.DataVisualization.Internal;
 
 
 namespace ComponentArt.Silverlight.DataVisualization.DataGrids

@@ -324,7 +324,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
                 {
                     // The scale applies to both axes. At scale 0.5, a row 400 by 24 renders into a
                     // bitmap about 200 by 12.
-                    result.Add(new WriteableBitmap(row,
+                    result.Add(GridView.RenderSnapshot(row,
                         new ScaleTransform()
                         {
                             ScaleX = scale,
@@ -345,7 +345,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
         {
             // This captures the whole control, including headings, rows and pager, not just the
             // background area.
-            return new WriteableBitmap(this,
+            return GridView.RenderSnapshot(this,
                         new ScaleTransform()
                         {
                             ScaleX = scale,
@@ -370,7 +370,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
             if (_columnHeadings == null)
                 return null;
 
-            return new WriteableBitmap(_columnHeadings,
+            return GridView.RenderSnapshot(_columnHeadings,
                         new ScaleTransform()
                         {
                             ScaleX = scale,
@@ -394,7 +394,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
             if (_rows == null)
                 return null;
 
-            return new WriteableBitmap(_rows,
+            return GridView.RenderSnapshot(_rows,
                         new ScaleTransform()
                         {
                             ScaleX = scale,

@@ -6,13 +6,11 @@ using ComponentArt.Silverlight.DataVisualization;
 using ComponentArt.Silverlight.DataVisualization.Data;
 using ComponentArt.Silverlight.DataVisualization.Utils;
 using ComponentArt.Silverlight.DataVisualization.Common;
-using ComponentArt.Silverlight.DataVisualization.Effects;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.ComponentModel;
 using System.Reflection;
-using ComponentArt.Silverlight.DataVisualization.DataGrids.LINQ;
 using System.Linq;
 using System.Windows.Shapes;
 using System.Runtime;
@@ -673,7 +671,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids {
                     // still fills the viewport. With 100 items and 17 scrollable rows that is 84.
                     // When a row details template is in use, the bar may scroll to any item but
                     // the last.
-                    _verticalScrollBar.Maximum = (RowDetailsVisibilityMode == RowDetailsVisibilityMode.Collapsed) || (RowDetailsTemplate == null) ? iItems - iRows + 1 : iItems - 1;
+                    _verticalScrollBar.Maximum = (RowDetailsVisibilityMode == GridViewRowDetailsVisibilityMode.Collapsed) || (RowDetailsTemplate == null) ? iItems - iRows + 1 : iItems - 1;
                     _verticalScrollBar.LargeChange = iRows;
                     _verticalScrollBar.SmallChange = 1;
                     // The thumb keeps the same share of the track as the visible rows have of all

@@ -168,7 +168,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids {
 					// select click.
 					this._mouseDownPoint = null;
 
-					if(this.OwningColumn.OwningGrid.ColumnResizingMode == ColumnResizingMode.WhileResizing) {					
+					if(this.OwningColumn.OwningGrid.ColumnResizingMode == GridViewColumnResizingMode.Distribute) {					
 						if(this._resizingObject == null) {
 							this._resizingObject = CreateResizePopup(this.OwningColumn, this._headerLocation, this.ActualWidth);
 							this._resizingObject.IsOpen = true;
@@ -184,7 +184,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids {
 			// click.
 			if(this._resizing) {
 				this._resizing = false;
-				if(this.OwningColumn.OwningGrid.ColumnResizingMode == ColumnResizingMode.WhileResizing) {
+				if(this.OwningColumn.OwningGrid.ColumnResizingMode == GridViewColumnResizingMode.Distribute) {
 					CommonPopup pop = this._resizingObject;
 					if(pop != null) {
 						FrameworkElement child = pop.Child as FrameworkElement;
@@ -299,7 +299,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids {
 				// Zero or negative widths are ignored, so dragging past the left edge leaves the
 				// last positive width.
 				if(width > 0) {
-					if(this.OwningColumn.OwningGrid.ColumnResizingMode == ColumnResizingMode.WhileResizing) {
+					if(this.OwningColumn.OwningGrid.ColumnResizingMode == GridViewColumnResizingMode.Distribute) {
 						// Assumes the popup was created on mouse down; both the popup and the read
 						// of the mode depend on ColumnResizingMode.
 						FrameworkElement resizeElement = _resizingObject.Child as FrameworkElement;

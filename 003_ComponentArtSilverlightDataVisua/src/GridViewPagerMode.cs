@@ -6,6 +6,10 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
   public enum GridViewPagerMode
   {
     ButtonsAndSlider,
+    /// <summary>
+    /// Buttons and slider together, the name the grid's pager reads.
+    /// </summary>
+    Dynamic = ButtonsAndSlider,
     ButtonsOnly,
     SliderOnly,
     NextPrevious,

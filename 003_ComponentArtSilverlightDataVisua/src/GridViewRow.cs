@@ -611,7 +611,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
         {
             // Shifts the capture left by the hierarchy indent so the image starts at the row's own
             // content. Depth 2 with Indent 20 shifts it by -40.
-            return new WriteableBitmap(this, new TranslateTransform { X = -(this._hierarchyDepth) * OwningGrid.Indent.Value });
+            return GridView.RenderSnapshot(this, new TranslateTransform { X = -(this._hierarchyDepth) * OwningGrid.Indent.Value });
         }
 
         internal void Render()

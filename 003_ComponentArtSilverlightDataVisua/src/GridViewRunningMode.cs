@@ -6,6 +6,8 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
   public enum GridViewRunningMode
   {
     Callback,
-    Client
+    Client,
+    Server,
+    Min_Server
   }
 }

@@ -13,6 +13,7 @@ using System.Windows.Shapes;
 using System.Windows.Threading;
 using ComponentArt.Silverlight.DataVisualization;
 using ComponentArt.Silverlight.DataVisualization.Data.MD;
+using Cell = ComponentArt.Silverlight.DataVisualization.Data.Olap.Xmla.Cell;
 using ComponentArt.Silverlight.DataVisualization.Utils;
 using ComponentArt.Silverlight.DataVisualization.Common;
 

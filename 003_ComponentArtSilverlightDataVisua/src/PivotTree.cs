@@ -12,7 +12,6 @@ using System.Windows.Threading;
 using ComponentArt.Silverlight.DataVisualization.Data.MD;
 using ComponentArt.Silverlight.DataVisualization.DataGrids;
 using ComponentArt.Silverlight.DataVisualization.Utils;
-using ComponentArt.Silverlight.DataVisualization.Controls;
 
 namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 {

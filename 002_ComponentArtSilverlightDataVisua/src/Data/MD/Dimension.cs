@@ -14,5 +14,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.MD
         }
 
         public List<IUniqueMember> Hierarchies{ get; private set; }
+
+        /// <summary>
+        /// Gets or sets the unique name of the hierarchy that stands for the dimension.
+        /// </summary>
+        public string DefaultHierarchy { get; set; }
     }
 }

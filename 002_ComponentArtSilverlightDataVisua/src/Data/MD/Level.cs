@@ -1,7 +1,14 @@
+using System.Collections.Generic;
+
 namespace ComponentArt.Silverlight.DataVisualization.Data.MD
 {
     public class Level : IUniqueMember
     {
+        public Level()
+        {
+            Members = new List<Member>();
+        }
+
         public string Name { get; set; }
 
         public string Caption { get; set; }
@@ -14,5 +21,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.MD
         public int LevelNumber { get; set; }
 
         public Hierarchy ParentHierarchy { get; set; }
+
+        /// <summary>
+        /// Gets the members of the level that were last listed for it.
+        /// </summary>
+        public List<Member> Members { get; private set; }
     }
 }

@@ -205,8 +205,11 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.MD
         {
             Discover(RequestType.MDSCHEMA_MEMBERS, null, (rows, error) =>
             {
+                List<Member> members = rows.Select(row => ReadMember(row, level)).ToList();
+                level.Members.Clear();
+                level.Members.AddRange(members);
                 if (GetMembersCompleted != null)
-                    GetMembersCompleted(this, new GetMembersCompletedEventArgs(rows.Select(row => ReadMember(row, level)).ToList(), error, null));
+                    GetMembersCompleted(this, new GetMembersCompletedEventArgs(members, error, null));
             }, "CATALOG_NAME", CatalogName, "CUBE_NAME", CubeName, "LEVEL_UNIQUE_NAME", level.UniqueName);
         }
 
@@ -265,6 +268,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.MD
                     dimension.UniqueName = row["DIMENSION_UNIQUE_NAME"];
                     dimension.Caption = row["DIMENSION_CAPTION"] ?? dimension.Name;
                     dimension.Description = row["DESCRIPTION"];
+                    if (dimension is Dimension)
+                        ((Dimension)dimension).DefaultHierarchy = row["DEFAULT_HIERARCHY"];
                     cube.Dimensions.Add(dimension);
                 }
                 Discover(RequestType.MDSCHEMA_HIERARCHIES, null, (hierarchyRows, error2) =>
@@ -328,6 +333,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.MD
                         };
                         if (group != null)
                             group.Measures.Add(measure);
+                        if (measureDimension != null)
+                            measureDimension.Measures.Add(measure);
                     }
                     if (measureDimension != null)
                     {

@@ -10,8 +10,14 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.MD
         public MeasureDimension()
         {
             MeasureGroups = new List<MeasureGroup>();
+            Measures = new List<Measure>();
         }
 
         public List<MeasureGroup> MeasureGroups { get; private set; }
+
+        /// <summary>
+        /// Gets every measure of the cube, with or without a measure group.
+        /// </summary>
+        public List<Measure> Measures { get; private set; }
     }
 }
