@@ -64,7 +64,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
 
             // The host page's init parameters are copied into application resources, where
             // GetParameter reads them. Resources.Add throws if a key is already present, and
-            // App.xaml declares no resources.
+            // App.xaml declares only the styles MainPage names.
             if (e.InitParams != null)
             {
                 foreach (var kvp in e.InitParams)
