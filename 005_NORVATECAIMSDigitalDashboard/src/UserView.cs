@@ -32,8 +32,8 @@ namespace NORVATEC.AIMS.DigitalDashboard
         /// A copy of the settings for an editor to change; the dashboards are the same ones.
         /// </summary>
         public UserView(UserView oView)
-            : this()
         {
+            this.Properties = new PropertiesView(oView.Properties);
             m_oDashboards = new List<DashboardView>(oView.m_oDashboards);
             m_oCurrentDashboardID = oView.m_oCurrentDashboardID;
             m_oDefaultDashboardID = oView.DefaultDashboardID;
@@ -44,10 +44,6 @@ namespace NORVATEC.AIMS.DigitalDashboard
             m_bIsSlideshowDashboards = oView.IsSlideshowDashboards;
             m_bIsShowingVersion = oView.IsShowingVersion;
             m_bIsShowingTitle = oView.IsShowingTitle;
-            foreach (PaletteView oPalette in oView.Properties.Palettes)
-            {
-                this.Properties.AddPalette(oPalette);
-            }
         }
 
         #region Notify Property Changed
