@@ -2673,6 +2673,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
 			m_oUserView.IsShowingTitle        = oUser.IsShowingTitle;
 			
 			App.Palettes.Clear();
+			m_oUserView.Properties.RemoveAllPalettes();
 			foreach (PaletteModel oPaletteModel in oUser.Properties.Palettes)
 			{
 				PaletteView oPaletteView = new PaletteView();
@@ -2690,6 +2691,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
 				oPaletteView.Color11 = oPaletteModel.Color11;
 				oPaletteView.Color12 = oPaletteModel.Color12;
 				App.Palettes.Add(oPaletteView);
+				m_oUserView.Properties.AddPalette(oPaletteView);
 			}
 
 			// Load the dashboards and related pages and charts
