@@ -880,10 +880,11 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
             if (this.m_bIsReadOnly) { return; }
 
             // Clips the canvas to its own bounds so charts dragged near the edge do not draw
-            // outside it.
+            // outside it. The canvas is placed by its Grid, not by Canvas.Left/Top, so its own
+            // origin is 0, 0 (Silverlight read the unset Canvas.Left/Top as 0; WPF reads NaN).
             Canvas oCanvas = sender as Canvas;
-            double dLeft = (double)oCanvas.GetValue(Canvas.LeftProperty);
-            double dTop = (double)oCanvas.GetValue(Canvas.TopProperty);
+            double dLeft = 0;
+            double dTop = 0;
             double dWidth = (double)oCanvas.GetValue(FrameworkElement.ActualWidthProperty);
             double dHeight = (double)oCanvas.GetValue(FrameworkElement.ActualHeightProperty);
 
@@ -927,8 +928,9 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
             double dWidth = (double)oElement.GetValue(FrameworkElement.WidthProperty);
             double dHeight = (double)oElement.GetValue(FrameworkElement.HeightProperty);
 
-            double dCanvasLeft = (double)Canvas.GetValue(Canvas.LeftProperty);
-            double dCanvasTop = (double)Canvas.GetValue(Canvas.TopProperty);
+            // The canvas's own origin (its unset Canvas.Left/Top, 0 in Silverlight, NaN in WPF).
+            double dCanvasLeft = 0;
+            double dCanvasTop = 0;
             double dCanvasWidth = (double)Canvas.GetValue(FrameworkElement.ActualWidthProperty);
             double dCanvasHeight = (double)Canvas.GetValue(FrameworkElement.ActualHeightProperty);
 
