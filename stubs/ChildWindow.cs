@@ -1,6 +1,7 @@
-// Stand-in for Silverlight's ChildWindow: a modal window shown over the page. No page is shown
-// here, so Show only marks it open; setting DialogResult or calling Close raises Closing, which
-// may cancel, then Closed, as Silverlight does.
+// Stand-in for Silverlight's ChildWindow: a modal window shown over the page. Show puts it in a
+// WPF window over the application's main window, with its Title as the window's title; setting
+// DialogResult, calling Close or the user closing that window raises Closing, which may cancel,
+// then Closed, as Silverlight does.
 using System.ComponentModel;
 
 namespace System.Windows.Controls
@@ -12,13 +13,13 @@ namespace System.Windows.Controls
 
         private bool? dialogResult;
 
+        private Window window;
+
         public object Title
         {
             get { return GetValue(TitleProperty); }
             set { SetValue(TitleProperty, value); }
         }
-
-        public bool IsOpen { get; private set; }
 
         public bool? DialogResult
         {
@@ -36,7 +37,23 @@ namespace System.Windows.Controls
 
         public void Show()
         {
-            IsOpen = true;
+            if (window == null)
+            {
+                window = new Window();
+                window.Owner = Application.Current.MainWindow;
+                window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                window.SizeToContent = SizeToContent.WidthAndHeight;
+                window.Title = Convert.ToString(Title);
+                window.Content = this;
+                window.Closing += (sender, e) => OnClosing(e);
+                window.Closed += (sender, e) =>
+                {
+                    window.Content = null;
+                    window = null;
+                    OnClosed(EventArgs.Empty);
+                };
+            }
+            window.Show();
             OnOpened();
         }
 
@@ -46,11 +63,15 @@ namespace System.Windows.Controls
 
         public void Close()
         {
+            if (window != null)
+            {
+                window.Close();
+                return;
+            }
             CancelEventArgs e = new CancelEventArgs();
             OnClosing(e);
             if (e.Cancel)
                 return;
-            IsOpen = false;
             OnClosed(EventArgs.Empty);
         }
 
