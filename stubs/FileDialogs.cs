@@ -1,58 +1,64 @@
-// Stand-in for Silverlight's SaveFileDialog and OpenFileDialog. No one is here to pick a file,
-// so ShowDialog answers false unless a file was given to the dialog beforehand (FileName); an
-// answered dialog opens that file as Silverlight does.
+// Stand-in for Silverlight's SaveFileDialog and OpenFileDialog: each hands on to Microsoft.Win32's
+// dialog of the same name, DefaultFileName being the name it proposes, and answers what the user
+// picked; an answered dialog opens the picked file as Silverlight does.
 using System.IO;
 
 namespace System.Windows.Controls
 {
     public class SaveFileDialog
     {
-        public string Filter { get; set; }
+        private readonly Microsoft.Win32.SaveFileDialog dialog = new Microsoft.Win32.SaveFileDialog();
 
-        public string DefaultExt { get; set; }
+        public string Filter
+        {
+            get { return dialog.Filter; }
+            set { dialog.Filter = value; }
+        }
+
+        public string DefaultExt
+        {
+            get { return dialog.DefaultExt; }
+            set { dialog.DefaultExt = value; }
+        }
 
         public string DefaultFileName { get; set; }
 
-        /// <summary>
-        /// The path of the file the dialog answers with.
-        /// </summary>
-        public string FileName { get; set; }
-
-        public string SafeFileName
-        {
-            get { return Path.GetFileName(FileName); }
-        }
-
         public bool? ShowDialog()
         {
-            return !string.IsNullOrEmpty(FileName);
+            dialog.FileName = DefaultFileName;
+            return dialog.ShowDialog();
         }
 
         public Stream OpenFile()
         {
-            return File.Create(FileName);
+            return dialog.OpenFile();
         }
     }
 
     public class OpenFileDialog
     {
-        public string Filter { get; set; }
+        private readonly Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog();
 
-        public bool Multiselect { get; set; }
+        public string Filter
+        {
+            get { return dialog.Filter; }
+            set { dialog.Filter = value; }
+        }
 
-        /// <summary>
-        /// The path of the file the dialog answers with.
-        /// </summary>
-        public string FileName { get; set; }
+        public bool Multiselect
+        {
+            get { return dialog.Multiselect; }
+            set { dialog.Multiselect = value; }
+        }
 
         public FileInfo File
         {
-            get { return string.IsNullOrEmpty(FileName) ? null : new FileInfo(FileName); }
+            get { return string.IsNullOrEmpty(dialog.FileName) ? null : new FileInfo(dialog.FileName); }
         }
 
         public bool? ShowDialog()
         {
-            return !string.IsNullOrEmpty(FileName);
+            return dialog.ShowDialog();
         }
     }
 }
