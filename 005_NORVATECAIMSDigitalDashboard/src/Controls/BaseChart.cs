@@ -289,8 +289,8 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
         }
 
         /// <summary>
-        /// Setting the view also makes it the data context and subscribes to its changes; Dispose
-        /// only unsubscribes the view held at that time.
+        /// Setting the view also makes it the data context and subscribes to its changes, once
+        /// however often the same view is set; Dispose unsubscribes the view held at that time.
         /// </summary>
         public ChartView View
         {
@@ -300,6 +300,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
             }
             set
             {
+                m_oView.PropertyChanged -= OnPropertyChanged;
                 m_oView = value;
                 DataContext = m_oView;
 

@@ -450,6 +450,8 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
                     m_oChartView.Height = height;
                     m_oChartView.Width = width;
                     UpdateView();
+                    // The chart ignored the changes made while copying: it reloads and redraws.
+                    m_oChartView.Refresh();
                     App.GetMainPage().SaveChartChanges(Chart.View);
                 }
             }

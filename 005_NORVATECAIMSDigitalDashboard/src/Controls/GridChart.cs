@@ -13,7 +13,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
     /// <summary>
     /// The chart of a chart container: it asks the dashboard service for its view's data and
     /// shows it in an XY chart (column, stacked, line or point), a pie chart, a gauge or as a
-    /// number, colored from the view's palette.
+    /// table of numbers, colored from the view's palette, under the view's titles.
     /// </summary>
     public class GridChart : BaseChart
     {
@@ -22,29 +22,63 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
         public event ChartDataUpdatedEventHandler DataUpdated = null;
 
         private XYChart m_oXYChart = new XYChart();
+        private CoordinateLines m_oXGridLines = new CoordinateLines() { AxisId = "XAxis" };
+        private CoordinateLines m_oYGridLines = new CoordinateLines() { AxisId = "YAxis" };
+        private ConstantLine m_oTargetLine = new ConstantLine();
         private PieChart m_oPieChart = new PieChart();
         private RadialGauge m_oGauge = new RadialGauge();
+        private RadialPointerNG m_oGaugeNeedle1 = new RadialPointerNG();
         private RadialPointerNG m_oGaugeNeedle2 = new RadialPointerNG();
+        private RadialRange[] m_aGaugeRanges = new RadialRange[] { new RadialRange(), new RadialRange(), new RadialRange() };
         private TextBlock m_oGaugeOdometer = new TextBlock() { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Bottom };
-        private TextBlock m_oNumeric = new TextBlock() { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, FontSize = 36 };
+        private Grid m_oNumeric = new Grid() { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center };
         private TextBlock m_oMessage = new TextBlock() { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, TextWrapping = TextWrapping.Wrap };
+        private TextBlock m_oTitle = new TextBlock() { HorizontalAlignment = HorizontalAlignment.Center, FontSize = 16, FontWeight = FontWeights.Bold };
+        private TextBlock m_oSubTitle = new TextBlock() { HorizontalAlignment = HorizontalAlignment.Center };
+        private TextBlock m_oXAxisLabel = new TextBlock() { HorizontalAlignment = HorizontalAlignment.Center };
+        private Grid m_oLayout = new Grid();
 
         public GridChart()
         {
+            // The container's 10-pixel frame is left free, so a press there moves or resizes it.
+            this.Margin = new Thickness(10);
+
+            m_oGauge.InnerContent.Add(m_oGaugeNeedle1);
             m_oGauge.InnerContent.Add(m_oGaugeNeedle2);
             m_oGauge.InnerContent.Add(m_oGaugeOdometer);
+            foreach (RadialRange oRange in m_aGaugeRanges)
+            {
+                m_oGauge.MainScale.Ranges.Add(oRange);
+            }
+            m_oXYChart.XYChartMainArea.Add(m_oXGridLines);
+            m_oXYChart.XYChartMainArea.Add(m_oYGridLines);
+            m_oXYChart.XYChartMainArea.Add(m_oTargetLine);
 
-            Grid oLayout = new Grid();
-            oLayout.Children.Add(m_oXYChart);
-            oLayout.Children.Add(m_oPieChart);
-            oLayout.Children.Add(m_oGauge);
-            oLayout.Children.Add(m_oNumeric);
-            oLayout.Children.Add(m_oMessage);
-            this.Content = oLayout;
+            m_oLayout.Children.Add(m_oXYChart);
+            m_oLayout.Children.Add(m_oPieChart);
+            m_oLayout.Children.Add(m_oGauge);
+            m_oLayout.Children.Add(m_oNumeric);
+            m_oLayout.Children.Add(m_oMessage);
+
+            // The titles above the display, the X axis label under it.
+            Grid oFrame = new Grid();
+            oFrame.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
+            oFrame.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
+            oFrame.RowDefinitions.Add(new RowDefinition());
+            oFrame.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
+            Grid.SetRow(m_oSubTitle, 1);
+            Grid.SetRow(m_oLayout, 2);
+            Grid.SetRow(m_oXAxisLabel, 3);
+            oFrame.Children.Add(m_oTitle);
+            oFrame.Children.Add(m_oSubTitle);
+            oFrame.Children.Add(m_oLayout);
+            oFrame.Children.Add(m_oXAxisLabel);
+            this.Content = oFrame;
 
             m_oXYChart.MouseRightButtonDownOnDataPoint += OnMouseRightButtonDownOnDataPoint;
             m_oPieChart.MouseRightButtonDownOnDataPoint += OnMouseRightButtonDownOnDataPoint;
-            this.MouseRightButtonDown += OnMouseRightButtonDown;
+            // The chart marks a right click handled, so the handler asks for handled events too.
+            this.AddHandler(UIElement.MouseRightButtonDownEvent, new MouseButtonEventHandler(OnMouseRightButtonDown), true);
 
             Show(null);
         }
@@ -78,13 +112,24 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
         /// </summary>
         public override void UpdateChartData()
         {
+            ApplyView();
+
             Dictionary<string, object> oData = new Dictionary<string, object>();
             oData.Add("ID", View.ID);
 
-            if (View.ChartType == "Gauge")
+            if (View.SqlType == "Predefined")
+            {
+                oData.Add("Name", View.PredefinedChartName);
+                oData.Add("Model", App.GetWorkOrderChartModel(View));
+                oData.Add("Chart", View.PredefinedChart);
+                App.GetMainPage().Client.Process("ExecutePredefinedChart", oData, null, null);
+            }
+            else if (View.ChartType == "Gauge")
             {
                 oData.Add("Model", App.GetWorkOrderChartModel(View));
                 oData.Add("Sql", View.ChartSql);
+                oData.Add("Sql2", View.ChartSql2);
+                oData.Add("Sql3", View.ChartSql3);
                 oData.Add("MaxValueSql", View.ChartSqlMaxValue);
                 App.GetMainPage().Client.Process("ExecuteGauge", oData, null, null);
             }
@@ -92,13 +137,6 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
             {
                 oData.Add("Model", App.GetNumericChartModel(View));
                 App.GetMainPage().Client.Process("ExecuteNumeric", oData, null, null);
-            }
-            else if (View.SqlType == "Predefined")
-            {
-                oData.Add("Name", View.PredefinedChartName);
-                oData.Add("Model", App.GetWorkOrderChartModel(View));
-                oData.Add("Chart", View.PredefinedChart);
-                App.GetMainPage().Client.Process("ExecutePredefinedChart", oData, null, null);
             }
             else if (View.SqlType == "Macro")
             {
@@ -114,12 +152,12 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
 
         /// <summary>
         /// The records of the view's SQL: two columns give one series of X and Y, three give a
-        /// series for each value of the first column.
+        /// series for each value of the first column. The SQL is also the chart's report.
         /// </summary>
         public override void ExecuteSQLRecords(string sData)
         {
             string[][] aRecords = App.GetSqlRecords(sData);
-            ChartData oChartData = new ChartData();
+            ChartData oChartData = new ChartData() { Drilldown = View.ChartSql };
             Dictionary<string, ChartSeries> oSeries = new Dictionary<string, ChartSeries>();
 
             // The first record holds the column names.
@@ -152,7 +190,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
             if (oChartData.Exception != null)
             {
                 Show(m_oMessage);
-                m_oMessage.Text = oChartData.Exception.ToString();
+                m_oMessage.Text = oChartData.Exception.Message;
                 return;
             }
 
@@ -166,6 +204,13 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
             {
                 UpdateNumericCompleted(oChartData);
                 return;
+            }
+            else if (GetChartType() == ChartType.Gauge)
+            {
+                // A predefined gauge: its points in order are the first needle, the second and
+                // the odometer.
+                double[] aValues = oChartData.Series.SelectMany(row => row.SeriesData).Select(row => row.Y).Concat(new double[3]).ToArray();
+                ShowGauge((int)aValues[0], (int)aValues[1], aValues[2], 0);
             }
             else
             {
@@ -184,19 +229,11 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
         }
 
         /// <summary>
-        /// Shows the gauge: the first needle is the gauge's value, the second its other pointer,
-        /// the odometer the number under them.
+        /// Shows the gauge of the service's answer.
         /// </summary>
         public void UpdateGaugeCompleted(int iNeedle1, int iNeedle2, double dOdometer, int iMaxValue)
         {
-            Show(m_oGauge);
-            m_oGauge.Minimum = 0;
-            m_oGauge.Maximum = Math.Max(1, iMaxValue);
-            m_oGauge.Value = iNeedle1;
-            m_oGaugeNeedle2.Minimum = 0;
-            m_oGaugeNeedle2.Maximum = m_oGauge.Maximum;
-            m_oGaugeNeedle2.Value = iNeedle2;
-            m_oGaugeOdometer.Text = dOdometer.ToString("N0");
+            ShowGauge(iNeedle1, iNeedle2, dOdometer, iMaxValue);
 
             ChartData oChartData = new ChartData();
             ChartSeries oChartSeries = new ChartSeries();
@@ -212,14 +249,36 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
         }
 
         /// <summary>
-        /// Shows the first value of the data as a number, under its label.
+        /// Shows the numbers as a table: a column for each series (the model's columns, headed by
+        /// their labels), a row for each X (the values of its sort), in the order given.
         /// </summary>
         public void UpdateNumericCompleted(ChartData oChartData)
         {
             Show(m_oNumeric);
-            ChartSeriesData oValue = oChartData.Series.SelectMany(row => row.SeriesData).FirstOrDefault();
-            m_oNumeric.Text = oValue == null ? "0" : oValue.Y.ToString("N0");
-            m_oNumeric.Foreground = new SolidColorBrush(ColorConstants.GetColor(View.LabelColor));
+            m_oNumeric.Children.Clear();
+            m_oNumeric.RowDefinitions.Clear();
+            m_oNumeric.ColumnDefinitions.Clear();
+            List<string> aRows = oChartData.Series.SelectMany(row => row.SeriesData).Select(row => row.X).Distinct().ToList();
+            for (int i = 0; i <= aRows.Count; i++)
+            {
+                m_oNumeric.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
+            }
+            for (int i = 0; i <= oChartData.Series.Count; i++)
+            {
+                m_oNumeric.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Auto });
+            }
+            for (int i = 0; i < aRows.Count; i++)
+            {
+                AddNumericCell(aRows[i], i + 1, 0);
+            }
+            for (int i = 0; i < oChartData.Series.Count; i++)
+            {
+                AddNumericCell(oChartData.Series[i].LegendLabel, 0, i + 1);
+                foreach (ChartSeriesData oValue in oChartData.Series[i].SeriesData)
+                {
+                    AddNumericCell(oValue.Y.ToString("N0"), aRows.IndexOf(oValue.X) + 1, i + 1);
+                }
+            }
 
             ProcessAlert(oChartData);
             if (DataUpdated != null)
@@ -250,9 +309,81 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
         public override void UpdateChartUI()
         {
             base.UpdateChartUI();
+            ApplyView();
+        }
+
+        /// <summary>
+        /// Shows what the view sets: its titles (with the extra title the data gives), the X axis
+        /// label, legend, grid lines and target line, the pie's style, and the gauge's theme,
+        /// needle colors and ranges. The bars' width is given to each new series (ShowXY).
+        /// </summary>
+        private void ApplyView()
+        {
             this.Opacity = View.Opacity;
+            Brush oLabelBrush = ColorConstants.GetBrush(View.LabelColor);
+            m_oTitle.Text = (View.Title + " " + View.ExtraTitle).Trim();
+            m_oSubTitle.Text = View.SubTitle;
+            m_oXAxisLabel.Text = View.XAxisLabel;
+            m_oTitle.Foreground = oLabelBrush;
+            m_oSubTitle.Foreground = oLabelBrush;
+            m_oXAxisLabel.Foreground = oLabelBrush;
+
             m_oXYChart.Palette = App.GetPalette(View.Palette);
+            m_oXYChart.LegendVisible = View.IsLegendVisible;
+            // Hidden grid lines stay in the chart, drawn with no width: the chart adds its own
+            // where it finds none.
+            m_oXGridLines.StrokeThickness = View.IsGridVisible ? 1 : 0;
+            m_oYGridLines.StrokeThickness = View.IsGridVisible ? 1 : 0;
+            m_oTargetLine.Visibility = View.IsTargetLineVisible ? Visibility.Visible : Visibility.Collapsed;
+            m_oTargetLine.Stroke = ColorConstants.GetBrush(View.TargetLineColor);
+            m_oTargetLine.StrokeThickness = View.TargetLineWidth;
+            m_oTargetLine.StrokeDashArray = View.IsTargetLineSolid ? null : new DoubleCollection() { 5, 2 };
+            m_oTargetLine.Value = View.TargetLineValue;
+
             m_oPieChart.Palette = App.GetPalette(View.Palette);
+            m_oPieChart.LegendVisible = View.IsLegendVisible;
+            m_oPieChart.ChartKind = View.IsPie3D ? PieChartKind.Pie : PieChartKind.Pie2D;
+
+            m_oGauge.Theme = View.Theme;
+            m_oGaugeNeedle1.Foreground = ColorConstants.GetBrush(View.Needle1);
+            m_oGaugeNeedle2.Foreground = ColorConstants.GetBrush(View.Needle2);
+            SetGaugeRange(m_aGaugeRanges[0], View.Range1Start, View.Range1End, View.Range1Color);
+            SetGaugeRange(m_aGaugeRanges[1], View.Range2Start, View.Range2End, View.Range2Color);
+            SetGaugeRange(m_aGaugeRanges[2], View.Range3Start, View.Range3End, View.Range3Color);
+        }
+
+        private void SetGaugeRange(RadialRange oRange, int iStart, int iEnd, string sColor)
+        {
+            oRange.Minimum = iStart;
+            oRange.Maximum = iEnd;
+            oRange.ColorStops = new ColorStopCollection() { new ColorStop() { Color = ColorConstants.GetColor(sColor) } };
+        }
+
+        /// <summary>
+        /// The first needle, the second and the odometer under them, on a scale up to the
+        /// service's maximum, or the view's where the service gives none.
+        /// </summary>
+        private void ShowGauge(int iNeedle1, int iNeedle2, double dOdometer, int iMaxValue)
+        {
+            Show(m_oGauge);
+            m_oGauge.Minimum = 0;
+            m_oGauge.Maximum = iMaxValue > 0 ? iMaxValue : View.RangeMaximum;
+            m_oGauge.Value = iNeedle1;
+            m_oGaugeNeedle1.Minimum = 0;
+            m_oGaugeNeedle1.Maximum = m_oGauge.Maximum;
+            m_oGaugeNeedle1.Value = iNeedle1;
+            m_oGaugeNeedle2.Minimum = 0;
+            m_oGaugeNeedle2.Maximum = m_oGauge.Maximum;
+            m_oGaugeNeedle2.Value = iNeedle2;
+            m_oGaugeOdometer.Text = dOdometer.ToString("N0");
+        }
+
+        private void AddNumericCell(string sText, int iRow, int iColumn)
+        {
+            TextBlock oCell = new TextBlock() { Text = sText, Margin = new Thickness(4, 0, 4, 0), Foreground = ColorConstants.GetBrush(View.LabelColor) };
+            Grid.SetRow(oCell, iRow);
+            Grid.SetColumn(oCell, iColumn);
+            m_oNumeric.Children.Add(oCell);
         }
 
         /// <summary>
@@ -290,6 +421,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
                     oSeries = new BarSeries() { YPath = "Y" };
                 }
                 oSeries.Label = oChartSeries.LegendLabel;
+                oSeries.RelativePointSpace = 1 - View.BarWidth;
                 oSeries.DataSource = oChartSeries.SeriesData.ToList();
                 oTarget.Add(oSeries);
             }
@@ -322,10 +454,11 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
         /// </summary>
         private void Show(UIElement oElement)
         {
-            foreach (UIElement oChild in ((Grid)this.Content).Children)
+            foreach (UIElement oChild in m_oLayout.Children)
             {
                 oChild.Visibility = oChild == oElement ? Visibility.Visible : Visibility.Collapsed;
             }
+            m_oXAxisLabel.Visibility = oElement == m_oXYChart ? Visibility.Visible : Visibility.Collapsed;
         }
 
         #endregion
@@ -349,10 +482,14 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
             }
         }
 
+        /// <summary>
+        /// A right click that drilled into a data point ends the drill here and opens no menu.
+        /// </summary>
         private void OnMouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
             if (IsDrilling)
             {
+                IsDrilling = false;
                 return;
             }
             e.Handled = true;
@@ -368,7 +505,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
         {
             m_oXYChart.MouseRightButtonDownOnDataPoint -= OnMouseRightButtonDownOnDataPoint;
             m_oPieChart.MouseRightButtonDownOnDataPoint -= OnMouseRightButtonDownOnDataPoint;
-            this.MouseRightButtonDown -= OnMouseRightButtonDown;
+            this.RemoveHandler(UIElement.MouseRightButtonDownEvent, new MouseButtonEventHandler(OnMouseRightButtonDown));
             m_oXYChart.Dispose();
             m_oPieChart.Dispose();
             m_oGauge.Dispose();
