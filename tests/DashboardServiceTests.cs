@@ -87,5 +87,11 @@ namespace DigitalDashboard.Tests
                 Assert.Equal(2, picture.PixelHeight);
             }
         }
+
+        [Fact]
+        public void ANewChartsWorkOrderViewIsTheStandardReportTypeThatReportsAndDrillDownsRequire()
+        {
+            Assert.Equal("Standard", new WorkOrderChartView().ReportType);
+        }
     }
 }

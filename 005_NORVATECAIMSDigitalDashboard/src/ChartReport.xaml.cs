@@ -60,6 +60,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
 
         public void ExportSqlError(Exception e)
         {
+            ToggleUI(true);
             if (e.GetType() == typeof(TimeoutException))
             {
                 Overlay.IsProcessing(false);
@@ -339,6 +340,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
 
         public void ExportSqlCompleted(byte[] oData)
         {
+            ToggleUI(true);
             using (BinaryWriter bw = new BinaryWriter(m_oSaveFileDialog.OpenFile()))
             {
                 bw.Write(oData, 0, oData.Length);

@@ -10,7 +10,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
     {
         private string m_sCategory = string.Empty;
         private string m_sName = string.Empty;
-        private string m_sReportType = string.Empty;
+        private string m_sReportType = "Standard";
         private bool m_bIsCount = false;
         private bool m_bIsSum = false;
         private bool m_bIsAverage = false;
