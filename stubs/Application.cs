@@ -120,19 +120,26 @@ public static class SilverlightDispatcher
 }
 
 // Stand-in for Silverlight's WriteableBitmap.Pixels, the bitmap's premultiplied ARGB pixels.
-// Silverlight hands out the bitmap's own buffer; here it is a copy, read when asked for.
+// Silverlight hands out the bitmap's own buffer; here each bitmap keeps one buffer, read from it
+// when first asked for, so every later read is the same array (what is written to it reaches the
+// bitmap through WritePixels).
 public static class SilverlightWriteableBitmap
 {
+    private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<System.Windows.Media.Imaging.WriteableBitmap, int[]> buffers = new System.Runtime.CompilerServices.ConditionalWeakTable<System.Windows.Media.Imaging.WriteableBitmap, int[]>();
+
     extension(System.Windows.Media.Imaging.WriteableBitmap bitmap)
     {
         public int[] Pixels
         {
             get
             {
-                int[] pixels = new int[bitmap.PixelWidth * bitmap.PixelHeight];
-                System.Windows.Media.Imaging.FormatConvertedBitmap argb = new System.Windows.Media.Imaging.FormatConvertedBitmap(bitmap, System.Windows.Media.PixelFormats.Pbgra32, null, 0);
-                argb.CopyPixels(pixels, bitmap.PixelWidth * 4, 0);
-                return pixels;
+                return buffers.GetValue(bitmap, key =>
+                {
+                    int[] pixels = new int[key.PixelWidth * key.PixelHeight];
+                    System.Windows.Media.Imaging.FormatConvertedBitmap argb = new System.Windows.Media.Imaging.FormatConvertedBitmap(key, System.Windows.Media.PixelFormats.Pbgra32, null, 0);
+                    argb.CopyPixels(pixels, key.PixelWidth * 4, 0);
+                    return pixels;
+                });
             }
         }
     }
