@@ -70,11 +70,4 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             ((PieChart)o).InvalidateChartVisual(e.Property.Name + " changed");
         }
     }
-
-    /// <summary>
-    /// A radar chart: the X values go round the centre and the Y values out from it.
-    /// </summary>
-    public class RadarChart : ChartBase
-    {
-    }
 }

@@ -1,0 +1,49 @@
+using System.Windows;
+using ComponentArt.Silverlight.DataVisualization.Common;
+
+namespace ComponentArt.Silverlight.DataVisualization.Charting
+{
+    /// <summary>
+    /// The popup that shows a data point's values: its template, filled with the point's
+    /// context, points at the top of the point.
+    /// </summary>
+    public class DataPointPopup
+    {
+        #region Fields
+
+        private DataPoint dataPoint;
+
+        #endregion
+
+        #region Properties
+
+        public DataTemplate ValueTemplate { get; set; }
+
+        #endregion
+
+        #region Internal methods
+
+        internal void CreateVisual(DataPoint dataPoint, Point position)
+        {
+            this.dataPoint = dataPoint;
+            UpdateContext();
+            dataPoint.Chart.ShowPopup();
+        }
+
+        internal void UpdateContext()
+        {
+            DashboardPopup popup = dataPoint == null ? null : dataPoint.Chart.ChartPopup;
+            if (popup == null)
+                return;
+            popup.ValueTemplate = ValueTemplate;
+            popup.Value = new DataPointContext(dataPoint);
+        }
+
+        internal Point DataPointPosition()
+        {
+            return dataPoint.Builder.Relative2Device(0.5, 1, dataPoint.Series.Z0);
+        }
+
+        #endregion
+    }
+}
