@@ -77,19 +77,24 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             return dataPoint == DataPoint && GetBuilder(dataPoint).GetType() == GetType();
         }
 
+        /// <summary>
+        /// Computes the point's logical and target coordinates, which the builder reads.
+        /// </summary>
         internal virtual void PrepareForBuilding()
         {
+            DataPoint.PrepareForRendering();
         }
 
         /// <summary>
-        /// Builds the point's visual into the given one, or into a new one: "Main" holds its
-        /// shape and "Annotation" its annotations.
+        /// Builds the point's visual into a new one, which the caller puts in place of the given
+        /// one: "Main" holds its shape and "Annotation" its annotations.
         /// </summary>
         internal virtual ChartVisual BuildVisual(ChartVisual cv)
         {
-            chartVisual = cv ?? new ChartVisual();
-            mainCanvas = chartVisual["Main"] as Canvas;
+            chartVisual = new ChartVisual();
+            mainCanvas = cv == null ? null : cv["Main"] as Canvas;
             PrepareForBuilding();
+            BuildOverlays();
             BuildMainVisual();
             BuildAnnotationVisual();
             return chartVisual;
@@ -153,6 +158,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                 Point position = Relative2Device(annotation.RelativeX, annotation.RelativeY, Series.Z0);
                 element.SetValue(Canvas.LeftProperty, position.X);
                 element.SetValue(Canvas.TopProperty, position.Y);
+                element.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+                Series.NotifyOnAnnotationTargetRange(position.X, position.Y, position.X + element.DesiredSize.Width, position.Y + element.DesiredSize.Height);
                 canvas.Children.Add(element);
             }
             chartVisual["Annotation"] = canvas;
