@@ -40,9 +40,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             Value = value;
             Dimension = dimension;
             FormattingString = formattingString;
-            LogicalValue = double.NaN;
-            LogicalMinValue = double.NaN;
-            LogicalMaxValue = double.NaN;
+            LogicalValue = dimension == null ? double.NaN : dimension.Logical(value);
+            LogicalMinValue = dimension == null ? double.NaN : dimension.LogicalMin(value);
+            LogicalMaxValue = dimension == null ? double.NaN : dimension.LogicalMax(value);
             Scale = 1;
         }
 
@@ -150,7 +150,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             {
                 if (MinValue != null || axis == null || axis.AxisMapping == null)
                     return MinValue;
-                return axis.AxisMapping.MinValue;
+                return axis.AxisMapping.ActualMinValue;
             }
         }
 
@@ -160,7 +160,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             {
                 if (MaxValue != null || axis == null || axis.AxisMapping == null)
                     return MaxValue;
-                return axis.AxisMapping.MaxValue;
+                return axis.AxisMapping.ActualMaxValue;
             }
         }
 
