@@ -1,12 +1,13 @@
 namespace ComponentArt.Silverlight.DataVisualization.Charting
 {
     /// <summary>
-    /// How a series draws its points: the XY kinds, then the pie and donut kinds.
+    /// How a series draws its points: the XY kinds, then the pie and donut kinds. Auto, the
+    /// default, takes the kind of the owning series or chart.
     /// </summary>
     public enum ChartKind
     {
-        None,
         Auto,
+        None,
         Block,
         RoundedBlock,
         Rectangle,
@@ -73,7 +74,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
     {
         Unknown,
         XY,
-        XYChart,
+        XYChart = XY,
         Pie,
         Donut,
         Radar,
@@ -130,7 +131,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
     }
 
     /// <summary>
-    /// The stages a chart goes through while it builds.
+    /// The stages a chart goes through while it builds; the stages after 5 have its visuals
+    /// built, so a changed point redraws itself.
     /// </summary>
     public enum BuildState
     {
@@ -138,8 +140,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         CreatingDataTree,
         DataTreeCreated,
         CreatingVisualTree,
-        LayoutCompleted,
-        CustomDrawing
+        CustomDrawing = 6,
+        LayoutCompleted
     }
 
     public enum SelectionVisualHint
