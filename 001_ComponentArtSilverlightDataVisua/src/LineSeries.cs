@@ -5,7 +5,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
     /// <summary>
     /// A series of Y values joined by a line.
     /// </summary>
-    public class LineSeries : Series
+    public class LineSeries : Series, IXYMainChartAreaMember
     {
         #region Constructor
 
@@ -32,6 +32,15 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             LineSeries source = (LineSeries)o;
             source.YPathInternal = source.YPath;
             source.UpdateSeriesAndVisual();
+        }
+
+        #endregion
+
+        #region Animator
+
+        public override ComponentArt.Silverlight.DataVisualization.Utils.Animator DefaultAnimator()
+        {
+            return new LineSeriesAnimator() { Series = this };
         }
 
         #endregion

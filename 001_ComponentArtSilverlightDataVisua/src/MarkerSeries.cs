@@ -5,7 +5,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
     /// <summary>
     /// A series of markers at the Y values, or of bubbles sized by the Z values.
     /// </summary>
-    public class MarkerSeries : MarkerSeriesBase
+    public class MarkerSeries : MarkerSeriesBase, IXYMainChartAreaMember
     {
         #region YPath
 
@@ -64,6 +64,15 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         private static void OnScalingTypeChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             ((MarkerSeries)o).UpdateSeriesAndVisual();
+        }
+
+        #endregion
+
+        #region Animator
+
+        public override ComponentArt.Silverlight.DataVisualization.Utils.Animator DefaultAnimator()
+        {
+            return new MarkerSeriesAnimator() { Series = this };
         }
 
         #endregion

@@ -3,19 +3,11 @@ using System.Windows;
 namespace ComponentArt.Silverlight.DataVisualization.Charting
 {
     /// <summary>
-    /// A series of pie or donut slices, one for each Y value.
+    /// A series of pie or donut slices, one for each Y value, drawn as its pie chart's ChartKind
+    /// says.
     /// </summary>
     public class PieSeries : Series
     {
-        #region Constructor
-
-        public PieSeries()
-        {
-            ChartKind = ChartKind.Pie;
-        }
-
-        #endregion
-
         #region YPath
 
         public static readonly DependencyProperty YPathProperty =

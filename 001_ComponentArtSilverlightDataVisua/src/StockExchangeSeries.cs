@@ -6,7 +6,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
     /// A series of open, high, low and close values, drawn as candlesticks or as open-high-low-
     /// close bars.
     /// </summary>
-    public class StockExchangeSeries : Series
+    public class StockExchangeSeries : Series, IXYMainChartAreaMember
     {
         #region Constructor
 
@@ -63,6 +63,15 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             source.LowPathInternal = source.LowPath;
             source.ClosePathInternal = source.ClosePath;
             source.UpdateSeriesAndVisual();
+        }
+
+        #endregion
+
+        #region Animator
+
+        public override ComponentArt.Silverlight.DataVisualization.Utils.Animator DefaultAnimator()
+        {
+            return new OHLCSeriesAnimator() { Series = this };
         }
 
         #endregion
