@@ -56,8 +56,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                     DataPoint dataPoint = series.DataPoints[i];
                     if (dataPoint.State == DataPointState.Missing)
                         continue;
-                    values.Add(series.CoordinateSystem.Logical2Device(dataPoint.XLogical, dataPoint.Y1Logical, series.Z0));
-                    baseLine.Insert(0, series.CoordinateSystem.Logical2Device(dataPoint.XLogical, dataPoint.Y0Logical, series.Z0));
+                    values.Add(Logical2Device(dataPoint.XLogical, dataPoint.Y1Logical));
+                    baseLine.Insert(0, Logical2Device(dataPoint.XLogical, dataPoint.Y0Logical));
                     if (dataPoint.ActualMarkerVisible)
                         markerCanvas.Children.Add(new DataPointMarkerVisualBuilder(dataPoint).BuildMarker());
                 }
@@ -75,7 +75,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                     PointCollection outline = new PointCollection(values);
                     foreach (Point point in baseLine)
                         outline.Add(point);
-                    polygonCanvas.Children.Add(new Polygon() { Points = outline, Fill = new SolidColorBrush(series.ActualColor) });
+                    polygonCanvas.Children.Add(new Polygon() { Points = outline, Fill = series.SeriesBrush() });
                     seriesLineCanvas.Children.Add(line);
                     chartVisual["AreaWall"] = new Canvas();
                 }
@@ -86,6 +86,19 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                 chartVisual["Main"] = main;
             }
             return chartVisual;
+        }
+
+        /// <summary>
+        /// The device point of the logical values; on a radar chart it lies round the centre, as
+        /// DataPointMarkerVisualBuilder places the markers.
+        /// </summary>
+        private Point Logical2Device(double logicalX, double logicalY)
+        {
+            ChartCoordinatesMapping mapping = series.CoordinateSystem;
+            if (!mapping.IsRadar)
+                return mapping.Logical2Device(logicalX, logicalY, series.Z0);
+            Point point = mapping.Logical2Radar(logicalX, logicalY);
+            return new Point(point.X, mapping.Height - point.Y);
         }
     }
 }
