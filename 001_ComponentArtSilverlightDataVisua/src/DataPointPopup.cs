@@ -5,13 +5,14 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 {
     /// <summary>
     /// The popup that shows a data point's values: its template, filled with the point's
-    /// context, points at the top of the point.
+    /// context, points where the chart found the point under the mouse.
     /// </summary>
     public class DataPointPopup
     {
         #region Fields
 
         private DataPoint dataPoint;
+        private Point position;
 
         #endregion
 
@@ -26,6 +27,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         internal void CreateVisual(DataPoint dataPoint, Point position)
         {
             this.dataPoint = dataPoint;
+            this.position = position;
             UpdateContext();
             dataPoint.Chart.ShowPopup();
         }
@@ -41,7 +43,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
         internal Point DataPointPosition()
         {
-            return dataPoint.Builder.Relative2Device(0.5, 1, dataPoint.Series.Z0);
+            return position;
         }
 
         #endregion

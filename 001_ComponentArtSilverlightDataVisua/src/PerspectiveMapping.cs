@@ -4,7 +4,8 @@ using System.Windows;
 namespace ComponentArt.Silverlight.DataVisualization.Charting
 {
     /// <summary>
-    /// The perspective of a 3D chart: a point at depth z moves toward the vanishing point.
+    /// The perspective of a 3D chart: a point raised by z moves away from the vanishing point,
+    /// which lies below the base, so a raised edge shows above it.
     /// </summary>
     internal class PerspectiveMapping
     {
@@ -20,7 +21,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
         #region Constructor
 
-        /// <param name="depthRatio">How far toward the vanishing point the full depth goes.</param>
+        /// <param name="depthRatio">How far from the vanishing point the full depth goes.</param>
         /// <param name="vanishX">The vanishing point's X, as a fraction of the width.</param>
         /// <param name="vanishY">The vanishing point's Y, as a fraction of the height.</param>
         internal PerspectiveMapping(double width, double height, double depthRatio, double vanishX, double vanishY)
@@ -45,7 +46,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         {
             double depth = Math.Max(width, height);
             double t = depth > 0 ? depthRatio * z / (depth + z) : 0;
-            return new Point(x + (vanishX * width - x) * t, y + (vanishY * height - y) * t);
+            return new Point(x - (vanishX * width - x) * t, y - (vanishY * height - y) * t);
         }
 
         #endregion
