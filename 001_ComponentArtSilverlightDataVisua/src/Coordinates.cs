@@ -309,7 +309,13 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                 };
                 coordinate.LogicalValue = (coordinate.LogicalMinValue + coordinate.LogicalMaxValue) * 0.5;
                 if (TimeFormattingSchema != null && timeNode != null)
+                {
+                    // A row of a coarser unit labels each node with the period of its unit that
+                    // holds the node; equal labels are merged into one cell.
+                    while (timeNode.TimeUnit > TimeFormattingSchema.TimeUnit && timeNode.GetParentNode() != null)
+                        timeNode = timeNode.GetParentNode();
                     coordinate.Label = TimeNodeFormatter.Formatted(timeNode, TimeFormattingSchema);
+                }
                 collection.Add(coordinate);
             }
         }
