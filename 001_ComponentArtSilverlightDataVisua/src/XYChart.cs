@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Markup;
 
 namespace ComponentArt.Silverlight.DataVisualization.Charting
@@ -57,6 +58,28 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         public AxisCollection Axes
         {
             get { return this.ChartAreasManager.AllAxes; }
+        }
+
+        /// <summary>
+        /// Gets or sets the direction of the chart's bars: Horizontal swaps the axes, so that the
+        /// X axis runs up the left side and the Y axis along the bottom.
+        /// </summary>
+        public Orientation Orientation
+        {
+            get { return this.ChartAreasManager.IsHorizontal ? Orientation.Horizontal : Orientation.Vertical; }
+            set
+            {
+                this.ChartAreasManager.IsHorizontal = value == Orientation.Horizontal;
+                InvalidateChartVisual("Orientation changed");
+            }
+        }
+
+        /// <summary>
+        /// Gets the members drawn beside the X axis, such as its coordinates.
+        /// </summary>
+        public AxisChartAreaMembers XAxisArea
+        {
+            get { return this.ChartAreasManager.X1AxisAreaMembers; }
         }
 
         /// <summary>

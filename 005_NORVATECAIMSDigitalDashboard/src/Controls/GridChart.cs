@@ -25,6 +25,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
         private CoordinateLines m_oXGridLines = new CoordinateLines() { AxisId = "XAxis" };
         private CoordinateLines m_oYGridLines = new CoordinateLines() { AxisId = "YAxis" };
         private ConstantLine m_oTargetLine = new ConstantLine();
+        private AxisCoordinates m_oXLabels = new AxisCoordinates() { AxisId = "XAxis" };
         private PieChart m_oPieChart = new PieChart();
         private RadialGauge m_oGauge = new RadialGauge();
         private RadialPointerNG m_oGaugeNeedle1 = new RadialPointerNG();
@@ -53,6 +54,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
             m_oXYChart.XYChartMainArea.Add(m_oXGridLines);
             m_oXYChart.XYChartMainArea.Add(m_oYGridLines);
             m_oXYChart.XYChartMainArea.Add(m_oTargetLine);
+            m_oXYChart.XAxisArea.Add(m_oXLabels);
 
             m_oLayout.Children.Add(m_oXYChart);
             m_oLayout.Children.Add(m_oPieChart);
@@ -314,7 +316,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
 
         /// <summary>
         /// Shows what the view sets: its titles (with the extra title the data gives), the X axis
-        /// label, legend, grid lines and target line, the pie's style, and the gauge's theme,
+        /// label, its labels' angle and size, the bars' orientation, legend, grid lines and target line, the pie's style, and the gauge's theme,
         /// needle colors and ranges. The bars' width is given to each new series (ShowXY).
         /// </summary>
         private void ApplyView()
@@ -330,6 +332,9 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
 
             m_oXYChart.Palette = App.GetPalette(View.Palette);
             m_oXYChart.LegendVisible = View.IsLegendVisible;
+            m_oXYChart.Orientation = View.IsOrientationHorizontal ? Orientation.Horizontal : Orientation.Vertical;
+            m_oXLabels.Angle = View.LabelAngle;
+            m_oXLabels.FontSize = View.LabelSize;
             // Hidden grid lines stay in the chart, drawn with no width: the chart adds its own
             // where it finds none.
             m_oXGridLines.StrokeThickness = View.IsGridVisible ? 1 : 0;
