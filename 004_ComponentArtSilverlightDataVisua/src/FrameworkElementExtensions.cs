@@ -16,15 +16,5 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges {
                    (!object.Equals(f.GetAnimationBaseValue(p), p.GetMetadata(f.GetType()).DefaultValue)) ||
                    (f.GetBindingExpression(p) != null);
         }
-
-        /// <summary>
-        /// Takes the element out of its panel, so that another can take it.
-        /// </summary>
-        internal static void DetachFromVisualTree(this FrameworkElement f)
-        {
-            System.Windows.Controls.Panel parent = f.Parent as System.Windows.Controls.Panel;
-            if (parent != null)
-                parent.Children.Remove(f);
-        }
     }
 }

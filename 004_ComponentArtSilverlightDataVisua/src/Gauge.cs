@@ -434,7 +434,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
             // where they are still children of the old canvas.
             foreach (FrameworkElement e in this.innerElements)
             {
-                e.DetachFromVisualTree();
+                Visual.DetachFromVisualTree(e);
                 this.canvasInnerContent.Children.Add(e);
             }
 
@@ -443,7 +443,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
             if (this.popup == null)
                 this.popup = new DashboardPopup();
             else
-                this.popup.DetachFromVisualTree();
+                Visual.DetachFromVisualTree(this.popup);
 
             canvasRoot.Children.Add(this.popup);
 

@@ -32,14 +32,34 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
         static void OnRadialGaugeTypeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             RadialGauge gauge = (RadialGauge)d;
-            string styleKey = string.Format("RadialGauge{0}", e.NewValue);
-            if (gauge.Resources.Contains(styleKey))
-            {
-                Style style = gauge.Resources[styleKey] as Style;
-                if (style != null)
-                    gauge.Style = style;
-            }
+            gauge.SetStyle((RadialGaugeType)e.NewValue);
             gauge.Draw();
+        }
+
+        /// <summary>
+        /// Reapplies the type's style once the theme dictionary is merged, as LinearGauge does for
+        /// its orientation.
+        /// </summary>
+        protected override void OnThemeUpdated(bool isExplicit)
+        {
+            base.OnThemeUpdated(isExplicit);
+            SetStyle(this.RadialGaugeType);
+        }
+
+        /// <summary>
+        /// Looks up "RadialGauge" followed by the type's name (as "RadialGaugeCircular") in the
+        /// control's resources, where the theme dictionary is merged; if the key is missing or not
+        /// a Style, the current style stays.
+        /// </summary>
+        void SetStyle(RadialGaugeType type)
+        {
+            string styleKey = string.Format("RadialGauge{0}", type);
+            if (Resources.Contains(styleKey))
+            {
+                Style style = Resources[styleKey] as Style;
+                if (style != null)
+                    Style = style;
+            }
         }
 
         public override void OnApplyTemplate()
@@ -84,7 +104,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
     public class RadialScaleLayout : ScaleLayout
     {
         public static readonly DependencyProperty StartAngleProperty =
-            DependencyProperty.Register("StartAngle", typeof(double), typeof(RadialScaleLayout), new PropertyMetadata(135.0));
+            DependencyProperty.Register("StartAngle", typeof(double), typeof(RadialScaleLayout), new PropertyMetadata(225.0));
 
         public static readonly DependencyProperty RotationAngleProperty =
             DependencyProperty.Register("RotationAngle", typeof(double), typeof(RadialScaleLayout), new PropertyMetadata(270.0));
@@ -93,7 +113,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
             DependencyProperty.Register("SweepDirection", typeof(SweepDirection), typeof(RadialScaleLayout), new PropertyMetadata(SweepDirection.Clockwise));
 
         /// <summary>
-        /// Gets or sets the angle of the scale's minimum, in degrees clockwise from the right.
+        /// Gets or sets the angle of the scale's minimum, in degrees clockwise from the top, as
+        /// RadialGaugeType gives its start angles.
         /// </summary>
         public double StartAngle
         {
@@ -136,19 +157,21 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
         }
 
         /// <summary>
-        /// Gets the angle, in degrees, of the scale's minimum.
+        /// Gets the angle, in radians counter-clockwise from the right with y up, of the scale's
+        /// minimum.
         /// </summary>
         internal double CalculatedStartAngle
         {
-            get { return NormalizeAngle(Layout.StartAngle); }
+            get { return NormalizeAngle(CUtils.Radians(90.0 - Layout.StartAngle)); }
         }
 
         /// <summary>
-        /// Gets the angle, in degrees, between the scale's minimum and maximum.
+        /// Gets the angle, in radians, between the scale's minimum and maximum: negative when the
+        /// scale runs clockwise.
         /// </summary>
         internal double CalculatedRotationAngle
         {
-            get { return Layout.RotationAngle; }
+            get { return CUtils.Radians(Layout.RotationAngle) * (SweepDirection == SweepDirection.Clockwise ? -1 : 1); }
         }
 
         internal SweepDirection SweepDirection
@@ -157,22 +180,22 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
         }
 
         /// <summary>
-        /// Returns the angle in [0, 360).
+        /// Returns the angle in [0, 2π).
         /// </summary>
         internal double NormalizeAngle(double angle)
         {
-            angle %= 360.0;
-            return angle < 0 ? angle + 360.0 : angle;
+            angle %= 2 * Math.PI;
+            return angle < 0 ? angle + 2 * Math.PI : angle;
         }
 
         /// <summary>
-        /// Returns the angle of a value on the scale.
+        /// Returns the angle of a value on the scale, in radians counter-clockwise with y up; it
+        /// runs on from the start angle without wrapping, so the angles of a range keep their order.
         /// </summary>
         internal double CalculateAngle(double value)
         {
             double ratio = CalculateValueRatio(ReverseDirection ? Maximum - value + Minimum : value);
-            double sign = SweepDirection == SweepDirection.Clockwise ? 1 : -1;
-            return NormalizeAngle(CalculatedStartAngle + sign * ratio * CalculatedRotationAngle);
+            return CUtils.CalculateAngle(ratio, CalculatedStartAngle, CalculatedRotationAngle);
         }
 
         internal double[] CalculateAngleRange(double[] values)
@@ -200,11 +223,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
             Ranges.Add(new RadialRange());
         }
 
-        /// <summary>
-        /// A radial scale gets no default pointer: its needles are the gauge's.
-        /// </summary>
         protected override void CreateDefaultPointer()
         {
+            Pointers.Add(new RadialMarkerPointer());
         }
 
         protected override void CalculateLocalGeometry()
@@ -295,7 +316,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
         public double CalculateDefaultStep()
         {
             RadialScale scale = this.ScaleContext.Scale as RadialScale;
-            double arcLength = CalculatedSize * Math.Abs(scale.CalculatedRotationAngle) * Math.PI / 180.0;
+            double arcLength = CalculatedSize * Math.Abs(scale.CalculatedRotationAngle);
             int totalCount = (int)Math.Round(arcLength / 40) + 1;
             return CalculateDefaultStep(totalCount);
         }
