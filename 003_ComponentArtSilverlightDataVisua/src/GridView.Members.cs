@@ -376,18 +376,24 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
     #region Methods
 
     /// <summary>
-    /// Draws the frozen and the scrolling rows again from the current items, then the footer and
-    /// the pager.
+    /// Draws the headings, the frozen and the scrolling rows again from the current columns and
+    /// items, with the cells of reused rows laid out anew, then the footer, the pager and the
+    /// vertical scroll bar, and raises Rendered.
     /// </summary>
     public void Refresh()
     {
       if (!_templateApplied)
         return;
 
+      _normalRowsLayoutDirty = true;
+      RenderColumnHeadings();
       RenderFrozenRows();
       RenderNormalRows();
       UpdateFooterInfo();
       UpdatePager();
+      UpdateVerticalScrollbar();
+      if (ae != null)
+        ae(this, EventArgs.Empty);
     }
 
     /// <summary>
@@ -412,8 +418,8 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
     }
 
     /// <summary>
-    /// Shows only the items that hold the text in one of the shown columns; an empty text shows
-    /// all of them again. The filters set otherwise stay.
+    /// Shows only the items that hold the text in one of the shown columns that is a property of
+    /// the items; an empty text shows all of them again. The filters set otherwise stay.
     /// </summary>
     public void Search(string sText)
     {
@@ -423,8 +429,17 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 
       if (!string.IsNullOrEmpty(sText))
       {
+        object oSample = null;
+        foreach (object item in (_collectionView != null ? _collectionView.SourceCollection : _itemsSourceEnumerable) ?? _itemsList)
+        {
+          oSample = item;
+          break;
+        }
         for (int i = _displayColumns.Count - 1; i >= 0; i--)
         {
+          // A condition is read through the item's property of the column's name.
+          if (oSample == null || oSample.GetType().GetProperty(_displayColumns[i].ColumnName) == null)
+            continue;
           GridViewCompoundDataCondition oCondition = new GridViewCompoundDataCondition(_displayColumns[i].ColumnName, sText, GridViewDataConditionOperand.Contains);
           oCondition.CompoundCondition = _searchCondition;
           oCondition.CompoundOperator = GridViewDataConditionLogicalOperator.Or;
@@ -442,18 +457,34 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
     /// </summary>
     internal GridViewRow GetRow(object dataItem)
     {
-      foreach (Panel panel in new Panel[] { _rows, _frozenRowsContainer })
+      List<GridViewRow> rows = GetRows(dataItem);
+      return rows.Count > 0 ? rows[0] : null;
+    }
+
+    /// <summary>
+    /// The drawn rows that show the item: in the scrolling and the frozen rows, inside their
+    /// groups, and the frozen-columns half of each.
+    /// </summary>
+    internal List<GridViewRow> GetRows(object dataItem)
+    {
+      List<GridViewRow> rows = new List<GridViewRow>();
+      foreach (Panel panel in new Panel[] { _rows, _frozenRowsContainer, _frozenColumnsContainer, _frozenRowsFrozenColumnsContainer })
+        AddRows(panel, dataItem, rows);
+      return rows;
+    }
+
+    private void AddRows(Panel panel, object dataItem, List<GridViewRow> rows)
+    {
+      if (panel == null)
+        return;
+      foreach (UIElement child in panel.Children)
       {
-        if (panel == null)
-          continue;
-        foreach (UIElement child in panel.Children)
-        {
-          GridViewRow oRow = child as GridViewRow;
-          if (oRow != null && oRow.Visibility == Visibility.Visible && Equals(oRow.DataItem, dataItem))
-            return oRow;
-        }
+        GridViewRow oRow = child as GridViewRow;
+        if (oRow != null && oRow.Visibility == Visibility.Visible && Equals(oRow.DataItem, dataItem))
+          rows.Add(oRow);
+        else if (child is GridViewGroup)
+          AddRows(((GridViewGroup)child)._rows, dataItem, rows);
       }
-      return null;
     }
 
     /// <summary>

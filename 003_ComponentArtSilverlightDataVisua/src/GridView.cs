@@ -106,12 +106,11 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids {
                 SelectedItems.Clear();
                 RefreshRows();
             }
-            // An item that is already selected is not added a second time. Only the row that shows
-            // this item is redrawn, and only when it is rendered.
+            // An item that is already selected is not added a second time. Only the rows that show
+            // this item are redrawn, and only when they are rendered.
             if (!SelectedItems.Contains(dataItem)) {
                 SelectedItems.Add(dataItem);
-                GridViewRow row = GetRow(dataItem);
-                if (row != null)
+                foreach (GridViewRow row in GetRows(dataItem))
                     row.Refresh();
             }
         }
@@ -137,8 +136,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids {
         /// <param name="dataItem">The data item to be deselected.</param>
         public void UnSelectRow(Object dataItem) {
             SelectedItems.Remove(dataItem);
-            GridViewRow row = GetRow(dataItem);
-            if (row != null)
+            foreach (GridViewRow row in GetRows(dataItem))
                 row.Refresh();
         }
         
@@ -676,8 +674,8 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids {
                     _verticalScrollBar.SmallChange = 1;
                     // The thumb keeps the same share of the track as the visible rows have of all
                     // items. With a maximum of 84, 17 rows and 100 items, the viewport is 14.28.
-                    // When iItems is zero this division gives NaN or an infinity.
-                    _verticalScrollBar.ViewportSize = _verticalScrollBar.Maximum * iRows / iItems;
+                    // With no items yet (rows not laid out) the viewport is zero.
+                    _verticalScrollBar.ViewportSize = iItems > 0 ? _verticalScrollBar.Maximum * iRows / iItems : 0;
                     // The value is always taken from RecordOffset, so every refresh puts the thumb
                     // back on the current record offset.
                     _verticalScrollBar.Value = RecordOffset;

@@ -17,7 +17,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(object), typeof(GridViewGroup), new PropertyMetadata(null));
         public static readonly DependencyProperty ValueTextProperty = DependencyProperty.Register("ValueText", typeof(object), typeof(GridViewGroup), new PropertyMetadata(""));
 
-        private Panel _rows;
+        internal Panel _rows;
         private Panel _element;
 
         internal object _precedingGroupValue;
