@@ -75,14 +75,17 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.MD
 
     /// <summary>
     /// A cube of an XML for Analysis service and a query on it: the hierarchies and members on
-    /// its axes, the measures and the filters. It reads the cube's structure once CubeName is
-    /// set, and runs the query again whenever the query changes.
+    /// its axes, the measures and the filters. It reads the cube's structure once ServiceUri,
+    /// CatalogName and CubeName are all set, and runs the query again whenever the query changes.
     /// </summary>
     public class MdDataSource
     {
+        private Uri serviceUri;
+        private string catalogName;
         private string cubeName;
         private MdDataSet data;
         private int columnCount;
+        private int queryNumber;
 
         public MdDataSource()
         {
@@ -98,12 +101,29 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.MD
         /// <summary>
         /// Gets or sets the address of the XML for Analysis service.
         /// </summary>
-        public Uri ServiceUri { get; set; }
+        public Uri ServiceUri
+        {
+            get { return serviceUri; }
+            set
+            {
+                serviceUri = value;
+                LoadCube();
+            }
+        }
 
-        public string CatalogName { get; set; }
+        public string CatalogName
+        {
+            get { return catalogName; }
+            set
+            {
+                catalogName = value;
+                LoadCube();
+            }
+        }
 
         /// <summary>
-        /// Gets or sets the cube queried; setting it reads the cube's structure from the service.
+        /// Gets or sets the cube queried; once the service and the catalog are known too, setting
+        /// any of the three reads the cube's structure from the service.
         /// </summary>
         public string CubeName
         {
@@ -227,32 +247,38 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.MD
         }
 
         /// <summary>
-        /// Runs the query and publishes its result on the axes.
+        /// Runs the query and publishes its result on the axes; the answer to an earlier run that
+        /// comes after a later one was started is dropped.
         /// </summary>
         public void Refresh()
         {
             if (CubeState != ReadyState.Initialized)
                 return;
+            int number = ++queryNumber;
             SetDataState(ReadyState.Initializing);
             Request(XmlaMethod.Execute(XmlaQueryBuilder.ConstructQuery(this), CatalogName), null, (result, error) =>
             {
-                if (error == null)
+                if (number != queryNumber)
+                    return;
+                if (error != null)
                 {
-                    data = new XmlaExecuteResponse(result).ReturnValue;
-                    for (int i = 0; i < Axes.Count && i < data.Axes.Count; i++)
-                    {
-                        Axes[i].Members = data.Axes[i].Members;
-                        Watch(Axes[i].Members);
-                    }
-                    columnCount = data.Axes.Count > 0 ? CountTuples(data.Axes[0].Members) : 0;
+                    SetDataState(ReadyState.Uninitialized);
+                    return;
                 }
+                data = new XmlaExecuteResponse(result).ReturnValue;
+                for (int i = 0; i < Axes.Count && i < data.Axes.Count; i++)
+                {
+                    Axes[i].Members = data.Axes[i].Members;
+                    Watch(Axes[i].Members);
+                }
+                columnCount = data.Axes.Count > 0 ? CountTuples(data.Axes[0].Members) : 0;
                 SetDataState(ReadyState.Initialized);
             });
         }
 
         private void LoadCube()
         {
-            if (ServiceUri == null || string.IsNullOrEmpty(CatalogName) || string.IsNullOrEmpty(cubeName))
+            if (serviceUri == null || string.IsNullOrEmpty(catalogName) || string.IsNullOrEmpty(cubeName))
                 return;
             SetCubeState(ReadyState.Initializing);
             Cube cube = new Cube() { Name = cubeName, Caption = cubeName };
@@ -260,6 +286,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.MD
             string[] restrictions = { "CATALOG_NAME", CatalogName, "CUBE_NAME", cubeName };
             Discover(RequestType.MDSCHEMA_DIMENSIONS, null, (dimensionRows, error1) =>
             {
+                if (CubeFailed(error1))
+                    return;
                 foreach (IRowset row in dimensionRows)
                 {
                     // Dimension type 2 is the measure dimension.
@@ -274,6 +302,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.MD
                 }
                 Discover(RequestType.MDSCHEMA_HIERARCHIES, null, (hierarchyRows, error2) =>
                 {
+                    if (CubeFailed(error2))
+                        return;
                     foreach (IRowset row in hierarchyRows)
                     {
                         Dimension dimension = cube.Dimensions.OfType<Dimension>().FirstOrDefault(d => d.UniqueName == row["DIMENSION_UNIQUE_NAME"]);
@@ -295,6 +325,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.MD
                     }
                     Discover(RequestType.MDSCHEMA_LEVELS, null, (levelRows, error3) =>
                     {
+                        if (CubeFailed(error3))
+                            return;
                         foreach (IRowset row in levelRows)
                         {
                             Hierarchy hierarchy;
@@ -312,9 +344,13 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.MD
             MeasureDimension measureDimension = cube.Dimensions.OfType<MeasureDimension>().FirstOrDefault();
             Discover(RequestType.MDSCHEMA_MEASUREGROUPS, null, (groupRows, error1) =>
             {
+                if (CubeFailed(error1))
+                    return;
                 List<MeasureGroup> groups = groupRows.Select(row => ReadMeasureGroup(row)).ToList();
                 Discover(RequestType.MDSCHEMA_MEASURES, null, (measureRows, error2) =>
                 {
+                    if (CubeFailed(error2))
+                        return;
                     foreach (IRowset row in measureRows)
                     {
                         MeasureGroup group = groups.FirstOrDefault(g => g.Name == row["MEASUREGROUP_NAME"]);
@@ -395,6 +431,14 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.MD
             Refresh();
         }
 
+        // A request of the cube's structure that failed leaves the cube unread.
+        private bool CubeFailed(Exception error)
+        {
+            if (error != null)
+                SetCubeState(ReadyState.Uninitialized);
+            return error != null;
+        }
+
         private void SetCubeState(ReadyState state)
         {
             CubeState = state;
@@ -422,7 +466,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.MD
         {
             new XmlaClient(ServiceUri).BeginRequest(method, (sender, e) =>
             {
-                Error = e.Error;
+                if (e.Error != null)
+                    Error = e.Error;
                 completed(e.Result as XElement, e.Error);
             }, userState);
         }
