@@ -7,7 +7,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.Soap
 {
     /// <summary>
     /// A SOAP 1.1 envelope: it posts its body through a SoapClient and reads the answer back into
-    /// an envelope, turning a Fault in the answer into a SoapFaultException.
+    /// an envelope, turning a Fault in the answer into a SoapFaultException. An envelope made for
+    /// a method carries it in its body, and the answer's method is read by its ParseResponse.
     /// </summary>
     public class SoapEnvelope : ISoapMessage
     {
@@ -17,6 +18,14 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.Soap
         {
             Header = new List<XElement>();
             Body = new List<XElement>();
+        }
+
+        public SoapEnvelope(SoapMethod method)
+            : this()
+        {
+            Method = method;
+            SoapAction = method.SoapAction;
+            Body.Add(XElement.Parse(method.ToString()));
         }
 
         public SoapEnvelope(XElement envelopeElement)
@@ -37,6 +46,12 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.Soap
 
         public List<XElement> Body { get; private set; }
 
+        /// <summary>
+        /// Gets the method the body carries: the one called, or in an answer what the called
+        /// method's ParseResponse read from the answer's body.
+        /// </summary>
+        public object Method { get; private set; }
+
         public event EventHandler<SoapRequestCompletedEventArgs> RequestCompleted;
 
         public void BeginRequest(SoapClient client, object userState)
@@ -52,6 +67,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.Soap
             {
                 SoapEnvelope response = new SoapEnvelope(result);
                 XElement fault = response.Body.FirstOrDefault(element => element.Name.LocalName == "Fault");
+                if (fault == null && Method is SoapMethod && response.Body.Count > 0)
+                    response.Method = ((SoapMethod)Method).ParseResponse(response.Body[0]);
                 args = fault != null
                     ? new SoapRequestCompletedEventArgs(new SoapFaultException(new SoapFault(fault)), false, e.UserState, null)
                     : new SoapRequestCompletedEventArgs(null, false, e.UserState, response);

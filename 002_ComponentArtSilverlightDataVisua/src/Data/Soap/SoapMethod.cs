@@ -5,9 +5,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.Soap
 {
     /// <summary>
     /// A SOAP method call or response: an element named after the method with one child element
-    /// for each parameter.
+    /// for each parameter. It is posted in the body of a SoapEnvelope, which reads the answer back
+    /// through ParseResponse.
     /// </summary>
-    public class SoapMethod : ISoapMessage
+    public class SoapMethod
     {
         public SoapMethod()
         {

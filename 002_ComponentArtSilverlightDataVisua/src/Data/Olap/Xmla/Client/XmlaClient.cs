@@ -53,9 +53,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.Olap.Xmla.Client
 
             // The method's string form must be well-formed XML, or XElement.Parse throws here
             // before any request is sent.
-            SoapEnvelope cxmla = new SoapEnvelope();
-            cxmla.SoapAction = method.SoapAction;
-            cxmla.Body.Add(XElement.Parse(method.ToString()));
+            SoapEnvelope cxmla = new SoapEnvelope(method);
 
             // create the web request.
             SoapClient client = new SoapClient(this.ServiceUri, this.Encoding);
