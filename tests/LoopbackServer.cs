@@ -9,11 +9,13 @@ namespace DigitalDashboard.Tests
 {
     /// <summary>
     /// An HTTP server on the loopback address that answers each posted body with what the test's
-    /// responder returns; it stops when disposed.
+    /// responder returns, each request on a thread of its own so that one answer may wait for a
+    /// later one; it stops when disposed.
     /// </summary>
     sealed class LoopbackServer : IDisposable
     {
         readonly HttpListener listener = new HttpListener();
+        int requests;
 
         public LoopbackServer(Func<string, string> responder)
         {
@@ -31,12 +33,7 @@ namespace DigitalDashboard.Tests
                     while (listener.IsListening)
                     {
                         HttpListenerContext context = listener.GetContext();
-                        string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                        Requests++;
-                        byte[] answer = Encoding.UTF8.GetBytes(responder(body));
-                        context.Response.ContentType = "text/xml; charset=utf-8";
-                        context.Response.OutputStream.Write(answer, 0, answer.Length);
-                        context.Response.Close();
+                        ThreadPool.QueueUserWorkItem(state => Answer(context, responder));
                     }
                 }
                 catch (HttpListenerException) { }
@@ -46,7 +43,25 @@ namespace DigitalDashboard.Tests
 
         public Uri Uri { get; private set; }
 
-        public int Requests { get; private set; }
+        public int Requests
+        {
+            get { return requests; }
+        }
+
+        void Answer(HttpListenerContext context, Func<string, string> responder)
+        {
+            try
+            {
+                string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                Interlocked.Increment(ref requests);
+                byte[] answer = Encoding.UTF8.GetBytes(responder(body));
+                context.Response.ContentType = "text/xml; charset=utf-8";
+                context.Response.OutputStream.Write(answer, 0, answer.Length);
+                context.Response.Close();
+            }
+            catch (HttpListenerException) { }
+            catch (ObjectDisposedException) { }
+        }
 
         public void Dispose()
         {

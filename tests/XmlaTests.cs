@@ -76,6 +76,8 @@ namespace DigitalDashboard.Tests
                 XmlaQueryBuilder.ConstructQuery(source));
         }
 
+        const string Fault = "<soap:Fault><faultcode>XMLAnalysisError.0xc10a0004</faultcode><faultstring>The cube was not found.</faultstring></soap:Fault>";
+
         [Fact]
         public void DataSourceReadsTheCubeAndItsCellsFromTheService()
         {
@@ -83,9 +85,9 @@ namespace DigitalDashboard.Tests
             using (LoopbackServer server = new LoopbackServer(OrdersCube))
             using (ManualResetEvent loaded = new ManualResetEvent(false))
             {
-                MdDataSource source = new MdDataSource() { ServiceUri = server.Uri, CatalogName = "Sales" };
+                MdDataSource source = new MdDataSource() { CubeName = "Orders", CatalogName = "Sales" };
                 source.DataStateChanged += (sender, e) => { if (e.State == ReadyState.Initialized) loaded.Set(); };
-                source.CubeName = "Orders";
+                source.ServiceUri = server.Uri;
 
                 Assert.True(loaded.WaitOne(10000), "the cube was not read");
                 Assert.Null(source.Error);
@@ -100,8 +102,110 @@ namespace DigitalDashboard.Tests
                 Assert.True(bikes.IsExpanded);
                 Assert.Equal(new[] { "Mountain", "Road" }, bikes.Children.Select(node => node.Member.Caption));
                 MemberNode year2024 = source.Axes[0].Members[1];
-                Assert.Equal("$40", source.GetCellData(bikes.Children[1].Ordinal, year2024.Ordinal).FormattedValue);
+                Assert.Equal("$20", source.GetCellData(bikes.Children[0].Ordinal, year2024.Ordinal).FormattedValue);
                 Assert.Equal(6, server.Requests);
+            }
+        }
+
+        [Fact]
+        public void AnEarlierQuerysAnswerThatComesLastIsDropped()
+        {
+            SynchronizationContext.SetSynchronizationContext(null);
+            int executes = 0;
+            using (ManualResetEvent firstAsked = new ManualResetEvent(false))
+            using (ManualResetEvent releaseFirst = new ManualResetEvent(false))
+            using (ManualResetEvent firstAnswered = new ManualResetEvent(false))
+            using (ManualResetEvent loaded = new ManualResetEvent(false))
+            using (ManualResetEvent loadedAgain = new ManualResetEvent(false))
+            using (LoopbackServer server = new LoopbackServer(request =>
+            {
+                if (!request.Contains("<Execute") || Interlocked.Increment(ref executes) > 1)
+                    return OrdersCube(request);
+                firstAsked.Set();
+                releaseFirst.WaitOne(10000);
+                firstAnswered.Set();
+                return OrdersCube(request).Replace("Mountain", "Stale");
+            }))
+            {
+                MdDataSource source = new MdDataSource() { ServiceUri = server.Uri, CatalogName = "Sales", CubeName = "Orders" };
+                Assert.True(firstAsked.WaitOne(10000), "the first query was not sent");
+                int answers = 0;
+                source.DataStateChanged += (sender, e) => { if (e.State == ReadyState.Initialized) (Interlocked.Increment(ref answers) == 1 ? loaded : loadedAgain).Set(); };
+                source.Refresh();
+                Assert.True(loaded.WaitOne(10000), "the second query was not answered");
+
+                releaseFirst.Set();
+                Assert.True(firstAnswered.WaitOne(10000));
+                Assert.False(loadedAgain.WaitOne(2000), "the first query's answer was taken");
+                Assert.Equal("Mountain", source.Axes[1].Members.Single().Children[0].Member.Caption);
+            }
+        }
+
+        [Fact]
+        public void AFaultedQueryLeavesItsErrorAndTheDataNotInitialized()
+        {
+            SynchronizationContext.SetSynchronizationContext(null);
+            using (LoopbackServer server = new LoopbackServer(request => request.Contains("<Execute") ? string.Format(Envelope, Fault) : OrdersCube(request)))
+            using (ManualResetEvent failed = new ManualResetEvent(false))
+            using (ManualResetEvent catalogs = new ManualResetEvent(false))
+            {
+                MdDataSource source = new MdDataSource() { ServiceUri = server.Uri, CatalogName = "Sales" };
+                source.DataStateChanged += (sender, e) => { if (e.State == ReadyState.Uninitialized) failed.Set(); };
+                source.GetCatalogsCompleted += (sender, e) => catalogs.Set();
+                source.CubeName = "Orders";
+
+                Assert.True(failed.WaitOne(10000), "the query did not fail");
+                source.GetCatalogsAsync();
+                Assert.True(catalogs.WaitOne(10000), "the catalogs were not read");
+                Assert.Equal("The cube was not found.", Assert.IsType<SoapFaultException>(source.Error).Message);
+                Assert.Equal(ReadyState.Initialized, source.CubeState);
+                Assert.Equal(ReadyState.Uninitialized, source.DataState);
+                Assert.False(source.IsInitialized);
+            }
+        }
+
+        [Fact]
+        public void AFaultWhileReadingTheCubeLeavesItUnread()
+        {
+            SynchronizationContext.SetSynchronizationContext(null);
+            using (LoopbackServer server = new LoopbackServer(request => request.Contains("MDSCHEMA_LEVELS") ? string.Format(Envelope, Fault) : OrdersCube(request)))
+            using (ManualResetEvent failed = new ManualResetEvent(false))
+            {
+                MdDataSource source = new MdDataSource() { ServiceUri = server.Uri, CatalogName = "Sales" };
+                source.CubeStateChanged += (sender, e) => { if (e.State == ReadyState.Uninitialized) failed.Set(); };
+                source.CubeName = "Orders";
+
+                Assert.True(failed.WaitOne(10000), "reading the cube did not fail");
+                Assert.IsType<SoapFaultException>(source.Error);
+                Assert.Null(source.Cube);
+                Assert.Equal(3, server.Requests);
+            }
+        }
+
+        [Fact]
+        public void AnEnvelopeCarriesItsMethodAndReadsTheAnswerThroughParseResponse()
+        {
+            SynchronizationContext.SetSynchronizationContext(null);
+            string body = null;
+            using (LoopbackServer server = new LoopbackServer(request =>
+            {
+                body = request;
+                return string.Format(Envelope, "<GetSalesResponse xmlns=\"urn:sales\"><GetSalesResult>42</GetSalesResult></GetSalesResponse>");
+            }))
+            using (ManualResetEvent answered = new ManualResetEvent(false))
+            {
+                SoapMethod method = new SoapMethod() { MethodName = "GetSales", MethodNamespace = "urn:sales" };
+                method.MethodParameters.Add(new SoapMethodParameter() { Name = "Region", Value = "West" });
+                SoapEnvelope envelope = new SoapEnvelope(method);
+                SoapRequestCompletedEventArgs answer = null;
+                envelope.RequestCompleted += (sender, e) => { answer = e; answered.Set(); };
+                envelope.BeginRequest(new SoapClient(server.Uri), null);
+
+                Assert.True(answered.WaitOne(10000), "no answer");
+                Assert.Contains("<soap:Body><GetSales xmlns=\"urn:sales\"><Region>West</Region></GetSales></soap:Body>", body);
+                SoapMethod response = Assert.IsType<SoapMethod>(((SoapEnvelope)answer.Result).Method);
+                Assert.Equal("GetSalesResponse", response.MethodName);
+                Assert.Equal("42", response.MethodParameters.Single(parameter => parameter.Name == "GetSalesResult").Value);
             }
         }
 
@@ -109,7 +213,7 @@ namespace DigitalDashboard.Tests
         public void AFaultInTheAnswerBecomesASoapFaultException()
         {
             SynchronizationContext.SetSynchronizationContext(null);
-            string fault = string.Format(Envelope, "<soap:Fault><faultcode>XMLAnalysisError.0xc10a0004</faultcode><faultstring>The cube was not found.</faultstring></soap:Fault>");
+            string fault = string.Format(Envelope, Fault);
             using (LoopbackServer server = new LoopbackServer(request => fault))
             using (ManualResetEvent answered = new ManualResetEvent(false))
             {
