@@ -28,10 +28,11 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
         private AxisCoordinates m_oXLabels = new AxisCoordinates() { AxisId = "XAxis" };
         private PieChart m_oPieChart = new PieChart();
         private RadialGauge m_oGauge = new RadialGauge();
-        private RadialPointerNG m_oGaugeNeedle1 = new RadialPointerNG();
-        private RadialPointerNG m_oGaugeNeedle2 = new RadialPointerNG();
+        private RadialMarkerPointer m_oGaugeNeedle1 = new RadialMarkerPointer();
+        private RadialMarkerPointer m_oGaugeNeedle2 = new RadialMarkerPointer();
         private RadialRange[] m_aGaugeRanges = new RadialRange[] { new RadialRange(), new RadialRange(), new RadialRange() };
         private TextBlock m_oGaugeOdometer = new TextBlock() { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Bottom };
+        private Grid m_oGaugePanel = new Grid();
         private Grid m_oNumeric = new Grid() { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center };
         private TextBlock m_oMessage = new TextBlock() { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, TextWrapping = TextWrapping.Wrap };
         private TextBlock m_oTitle = new TextBlock() { HorizontalAlignment = HorizontalAlignment.Center, FontSize = 16, FontWeight = FontWeights.Bold };
@@ -44,9 +45,12 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
             // The container's 10-pixel frame is left free, so a press there moves or resizes it.
             this.Margin = new Thickness(10);
 
-            m_oGauge.InnerContent.Add(m_oGaugeNeedle1);
-            m_oGauge.InnerContent.Add(m_oGaugeNeedle2);
-            m_oGauge.InnerContent.Add(m_oGaugeOdometer);
+            // The first needle follows the gauge's value, the second is set on its own; the
+            // odometer sits under the dial.
+            m_oGauge.MainScale.Pointers.Add(m_oGaugeNeedle1);
+            m_oGauge.MainScale.Pointers.Add(m_oGaugeNeedle2);
+            m_oGaugePanel.Children.Add(m_oGauge);
+            m_oGaugePanel.Children.Add(m_oGaugeOdometer);
             foreach (RadialRange oRange in m_aGaugeRanges)
             {
                 m_oGauge.MainScale.Ranges.Add(oRange);
@@ -58,7 +62,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
 
             m_oLayout.Children.Add(m_oXYChart);
             m_oLayout.Children.Add(m_oPieChart);
-            m_oLayout.Children.Add(m_oGauge);
+            m_oLayout.Children.Add(m_oGaugePanel);
             m_oLayout.Children.Add(m_oNumeric);
             m_oLayout.Children.Add(m_oMessage);
 
@@ -370,15 +374,10 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
         /// </summary>
         private void ShowGauge(int iNeedle1, int iNeedle2, double dOdometer, int iMaxValue)
         {
-            Show(m_oGauge);
+            Show(m_oGaugePanel);
             m_oGauge.Minimum = 0;
             m_oGauge.Maximum = iMaxValue > 0 ? iMaxValue : View.RangeMaximum;
             m_oGauge.Value = iNeedle1;
-            m_oGaugeNeedle1.Minimum = 0;
-            m_oGaugeNeedle1.Maximum = m_oGauge.Maximum;
-            m_oGaugeNeedle1.Value = iNeedle1;
-            m_oGaugeNeedle2.Minimum = 0;
-            m_oGaugeNeedle2.Maximum = m_oGauge.Maximum;
             m_oGaugeNeedle2.Value = iNeedle2;
             m_oGaugeOdometer.Text = dOdometer.ToString("N0");
         }
