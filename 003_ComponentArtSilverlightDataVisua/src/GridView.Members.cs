@@ -389,6 +389,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
       RenderColumnHeadings();
       RenderFrozenRows();
       RenderNormalRows();
+      UpdateHeaderInfo();
       UpdateFooterInfo();
       UpdatePager();
       UpdateVerticalScrollbar();
