@@ -1,4 +1,3 @@
-using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Markup;
 
@@ -11,6 +10,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
     [ContentProperty("XYChartMainArea")]
     public class XYChart : ChartBase
     {
+        #region Dependency properties
+
         public static readonly DependencyProperty XRangeStartProperty =
             DependencyProperty.Register("XRangeStart", typeof(object), typeof(XYChart), new PropertyMetadata(OnXRangeStartChanged));
 
@@ -23,10 +24,18 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         public static readonly DependencyProperty UseDifferentBarColorsProperty =
             DependencyProperty.Register("UseDifferentBarColors", typeof(bool), typeof(XYChart), new PropertyMetadata(false, OnLookChanged));
 
+        #endregion
+
+        #region Constructor
+
         public XYChart()
         {
             this.XYChartMainArea = new XYMainChartAreaMemberCollection(this);
         }
+
+        #endregion
+
+        #region ChartKind
 
         /// <summary>
         /// Gets or sets how the chart's series draw their points, where a series leaves its own
@@ -44,6 +53,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         }
 
         private XYChartKind xyChartKind = XYChartKind.Auto;
+
+        #endregion
+
+        #region Main area and axes
 
         /// <summary>
         /// Gets the members of the main area: series, coordinate lines, stripes and constant
@@ -74,6 +87,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         {
             get { return this.ChartAreasManager.Y2AxisAreaMembers; }
         }
+
+        #endregion
+
+        #region Properties
 
         /// <summary>
         /// Gets or sets the first X value shown; null shows from the data's first.
@@ -112,6 +129,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             set { SetValue(UseDifferentBarColorsProperty, value); }
         }
 
+        #endregion
+
+        #region X range
+
         /// <summary>
         /// The X range set on the chart, converted to the X axis' values; null where unset.
         /// </summary>
@@ -144,6 +165,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             this.ChartAreasManager.XRangeEnd = XRangeEndShadow;
         }
 
+        #endregion
+
+        #region Private methods
+
         private static void OnXRangeStartChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             XYChart chart = (XYChart)o;
@@ -169,46 +194,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                 return value;
             return XAxis.AxisMapping.Dimension.ConvertValue(value);
         }
-    }
 
-    /// <summary>
-    /// The members of an XY chart's main area. Series go to the chart's series, the other
-    /// members to its main area; while the chart itself adds or removes series
-    /// (InInternalContentsUpdate), only the collection changes.
-    /// </summary>
-    public class XYMainChartAreaMemberCollection : ObservableCollection<IXYMainChartAreaMember>
-    {
-        private readonly XYChart chart;
-
-        internal XYMainChartAreaMemberCollection(XYChart chart)
-        {
-            this.chart = chart;
-        }
-
-        internal bool InInternalContentsUpdate { get; set; }
-
-        internal static void Remove(XYMainChartAreaMemberCollection collection, IXYMainChartAreaMember member)
-        {
-            collection.Remove(member);
-        }
-
-        protected override void InsertItem(int index, IXYMainChartAreaMember item)
-        {
-            base.InsertItem(index, item);
-            if (InInternalContentsUpdate)
-                return;
-            if (item is SeriesBase)
-                chart.RootSeries.SubSeries.Add(item as SeriesBase);
-            else if (item is MainChartAreaMember)
-                chart.ChartAreasManager.MainChartArea.MembersAdd(item as MainChartAreaMember);
-        }
-
-        protected override void RemoveItem(int index)
-        {
-            IXYMainChartAreaMember item = this[index];
-            base.RemoveItem(index);
-            if (!InInternalContentsUpdate)
-                chart.ChartAreasManager.MainChartArea.Remove(item);
-        }
+        #endregion
     }
 }

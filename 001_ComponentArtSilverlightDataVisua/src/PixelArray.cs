@@ -6,95 +6,35 @@ using System.Windows.Media.Imaging;
 namespace ComponentArt.Silverlight.DataVisualization.Charting
 {
     /// <summary>
-    /// A point in single precision.
-    /// </summary>
-    internal struct PointF
-    {
-        internal PointF(float x, float y)
-        {
-            X = x;
-            Y = y;
-        }
-
-        internal PointF(double x, double y)
-            : this((float)x, (float)y)
-        {
-        }
-
-        public float X;
-        public float Y;
-
-        internal float Distance(PointF other)
-        {
-            return (float)Math.Sqrt((X - other.X) * (X - other.X) + (Y - other.Y) * (Y - other.Y));
-        }
-
-        public static explicit operator PointF(Point point)
-        {
-            return new PointF(point.X, point.Y);
-        }
-    }
-
-    /// <summary>
-    /// A size, or a vector such as a surface normal, in single precision.
-    /// </summary>
-    internal struct SizeF
-    {
-        internal SizeF(float width, float height)
-        {
-            Width = width;
-            Height = height;
-        }
-
-        internal SizeF(double width, double height)
-            : this((float)width, (float)height)
-        {
-        }
-
-        public float Width;
-        public float Height;
-    }
-
-    /// <summary>
-    /// A pixel being rasterized: its color and opacity, from 0 to 1, and the mask of its eight
-    /// sub-pixel samples that shapes cover.
-    /// </summary>
-    internal struct Pixel
-    {
-        /// <summary>
-        /// The positions of the eight samples in the pixel, from -0.5 to 0.5 of its side.
-        /// </summary>
-        internal static readonly float[] subPxlX = { -0.375f, 0.125f, -0.125f, 0.375f, -0.375f, 0.125f, -0.125f, 0.375f };
-        internal static readonly float[] subPxlY = { -0.4375f, -0.3125f, -0.1875f, -0.0625f, 0.0625f, 0.1875f, 0.3125f, 0.4375f };
-
-        /// <summary>
-        /// The bit of each sample in the coverage mask.
-        /// </summary>
-        internal static readonly byte[] covMask = { 1, 2, 4, 8, 16, 32, 64, 128 };
-
-        public float A;
-        public float R;
-        public float G;
-        public float B;
-        public byte C;
-    }
-
-    /// <summary>
     /// The pixels of a rasterized image.
     /// </summary>
     internal class PixelArray
     {
+        #region Fields
+
         private readonly Pixel[,] pixels;
+
+        #endregion
+
+        #region Constructor
 
         internal PixelArray(int nx, int ny)
         {
             pixels = new Pixel[nx, ny];
         }
 
+        #endregion
+
+        #region Properties
+
         internal Pixel this[int x, int y]
         {
             get { return pixels[x, y]; }
         }
+
+        #endregion
+
+        #region Internal methods
 
         internal void Clear()
         {
@@ -166,6 +106,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             return bitmap;
         }
 
+        #endregion
+
+        #region Private methods
+
         private bool Inside(int x, int y)
         {
             return x >= 0 && y >= 0 && x < pixels.GetLength(0) && y < pixels.GetLength(1);
@@ -183,36 +127,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         {
             return (int)(Math.Max(0f, Math.Min(1f, value)) * 255 + 0.5f);
         }
-    }
 
-    /// <summary>
-    /// The light a surface reflects, by the direction of its normal: a template whose centre
-    /// faces the viewer, brightest toward the upper left, where the light comes from.
-    /// </summary>
-    internal class LightModel
-    {
-        private const int Size = 65;
-
-        internal LightModel()
-        {
-            LightMatrix = new float[Size, Size];
-            float center = (Size - 1) / 2f;
-            for (int x = 0; x < Size; x++)
-            {
-                for (int y = 0; y < Size; y++)
-                {
-                    // The normal's X and Y, from -1 to 1; the light comes from (-0.4, -0.4).
-                    float nx = (x - center) / center;
-                    float ny = (y - center) / center;
-                    float distance = (float)Math.Sqrt((nx + 0.4f) * (nx + 0.4f) + (ny + 0.4f) * (ny + 0.4f));
-                    LightMatrix[x, y] = Math.Max(-0.3f, 0.4f - distance * 0.5f);
-                }
-            }
-        }
-
-        /// <summary>
-        /// The extra brightness, from -0.3 to 0.4, of a surface by its normal.
-        /// </summary>
-        internal float[,] LightMatrix { get; private set; }
+        #endregion
     }
 }

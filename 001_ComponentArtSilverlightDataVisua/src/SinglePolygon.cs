@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using System.Windows.Media;
-using System.Windows.Shapes;
 
 namespace ComponentArt.Silverlight.DataVisualization.Charting
 {
@@ -11,6 +9,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
     /// </summary>
     internal class SinglePolygon : List<Point>
     {
+        #region Static factory
+
         /// <summary>
         /// An ellipse of the given size around the given centre, as a polygon of
         /// as many corners as Utils.NumberOfApproximationPoints gives for it.
@@ -27,6 +27,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             return polygon;
         }
 
+        #endregion
+
+        #region Internal methods
+
         /// <summary>
         /// Whether the point lies inside, by the even-odd rule.
         /// </summary>
@@ -41,45 +45,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             }
             return inside;
         }
-    }
 
-    /// <summary>
-    /// A shape made of polygons: the area a data point takes on the device.
-    /// </summary>
-    internal class MultiPolygon : List<SinglePolygon>
-    {
-        internal MultiPolygon()
-        {
-        }
-
-        internal MultiPolygon(SinglePolygon polygon)
-        {
-            Add(polygon);
-        }
-
-        internal bool Contains(Point point)
-        {
-            return Exists(polygon => polygon.Contains(point));
-        }
-
-        internal PathGeometry GetGeometry()
-        {
-            PathGeometry geometry = new PathGeometry() { FillRule = FillRule.EvenOdd };
-            foreach (SinglePolygon polygon in this)
-            {
-                if (polygon.Count == 0)
-                    continue;
-                PathFigure figure = new PathFigure() { StartPoint = polygon[0], IsClosed = true };
-                for (int i = 1; i < polygon.Count; i++)
-                    figure.Segments.Add(new LineSegment() { Point = polygon[i] });
-                geometry.Figures.Add(figure);
-            }
-            return geometry;
-        }
-
-        internal Path ToPath()
-        {
-            return new Path() { Data = GetGeometry() };
-        }
+        #endregion
     }
 }

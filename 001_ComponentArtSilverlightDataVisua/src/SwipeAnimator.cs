@@ -6,31 +6,20 @@ using ComponentArt.Silverlight.DataVisualization.Utils;
 namespace ComponentArt.Silverlight.DataVisualization.Charting
 {
     /// <summary>
-    /// Morphs its target's polygons up out of their base line.
-    /// </summary>
-    public class PolygonMorphingAnimator : StretchAnimator
-    {
-        public PolygonMorphingAnimator()
-        {
-            StretchKind = Kind.BottomUp;
-        }
-    }
-
-    public enum SwipeDirection
-    {
-        Horizontal,
-        Vertical
-    }
-
-    /// <summary>
     /// Reveals its target by sweeping a soft edge across it, left to right or bottom to top.
     /// </summary>
     public class SwipeAnimator : Animator
     {
+        #region Constructor
+
         public SwipeAnimator()
         {
             Smoothness = 0.05;
         }
+
+        #endregion
+
+        #region Properties
 
         /// <summary>
         /// Gets or sets the width of the soft edge, as a fraction of the target.
@@ -39,8 +28,16 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
         public SwipeDirection Direction { get; set; }
 
+        #endregion
+
+        #region Fields
+
         GradientStop edge;
         GradientStop fade;
+
+        #endregion
+
+        #region Animator overrides
 
         public override void SetStatus(AnimationStatus status)
         {
@@ -56,6 +53,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                 CreateAnimation(edge, "Offset", -Smoothness, 1),
                 CreateAnimation(fade, "Offset", 0, 1 + Smoothness));
         }
+
+        #endregion
+
+        #region Private methods
 
         bool ApplyMask(double offset)
         {
@@ -77,5 +78,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             fade.Offset = offset + Smoothness;
             return true;
         }
+
+        #endregion
     }
 }

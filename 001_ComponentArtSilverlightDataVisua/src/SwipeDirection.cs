@@ -1,0 +1,8 @@
+namespace ComponentArt.Silverlight.DataVisualization.Charting
+{
+    public enum SwipeDirection
+    {
+        Horizontal,
+        Vertical
+    }
+}
