@@ -82,6 +82,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             get { return this.ChartAreasManager.IsHorizontal ? Orientation.Horizontal : Orientation.Vertical; }
             set
             {
+                if (this.Orientation == value)
+                    return;
                 this.ChartAreasManager.IsHorizontal = value == Orientation.Horizontal;
                 InvalidateChartVisual("Orientation changed");
             }
