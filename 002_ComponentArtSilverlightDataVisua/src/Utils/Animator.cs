@@ -1,19 +1,9 @@
 using System;
-using System.Collections.Generic;
-using System.Reflection;
 using System.Windows;
 using System.Windows.Media.Animation;
 
 namespace ComponentArt.Silverlight.DataVisualization.Utils
 {
-    /// <summary>
-    /// Implemented by objects that are animated through an animator of their own.
-    /// </summary>
-    public interface IAnimationProvider
-    {
-        Animator ActualAnimator { get; }
-    }
-
     /// <summary>
     /// Base of the animators: builds a storyboard for its target and plays it.
     /// </summary>
@@ -152,125 +142,6 @@ namespace ComponentArt.Silverlight.DataVisualization.Utils
             Storyboard.SetTarget(animation, target);
             Storyboard.SetTargetProperty(animation, new PropertyPath(property));
             return animation;
-        }
-    }
-
-    /// <summary>
-    /// Animates one property of its target from From (or its current value) to To, or by By.
-    /// </summary>
-    public abstract class PropertyAnimator : Animator
-    {
-        public object From { get; set; }
-
-        public object To { get; set; }
-
-        public object By { get; set; }
-
-        /// <summary>
-        /// Gets or sets the name of the animated property of TargetObject.
-        /// </summary>
-        public string TargetProperty { get; set; }
-
-        /// <summary>
-        /// The animated property of TargetObject.
-        /// </summary>
-        protected PropertyInfo Property
-        {
-            get { return TargetObject.GetType().GetProperty(TargetProperty); }
-        }
-
-        /// <summary>
-        /// Set by a timeline that targets an object of its own, so that no target is given to it.
-        /// </summary>
-        protected bool TargetIsSet { get; set; }
-
-        /// <summary>
-        /// Returns the animation's timeline.
-        /// </summary>
-        public abstract Timeline GetTimeline();
-
-        public override Storyboard GetStoryboard(double allowedTimeMs)
-        {
-            if (TargetObject == null)
-                return null;
-            TargetIsSet = false;
-            Timeline timeline = GetTimeline();
-            if (!TargetIsSet)
-            {
-                Storyboard.SetTarget(timeline, TargetObject);
-                Storyboard.SetTargetProperty(timeline, new PropertyPath(TargetProperty));
-            }
-            return CreateStoryboard(allowedTimeMs, timeline);
-        }
-    }
-
-    /// <summary>
-    /// Plays a set of animators together, each at its own begin time.
-    /// </summary>
-    public class CompositeAnimator : Animator
-    {
-        protected List<Animator> subAnimators = new List<Animator>();
-
-        private double membersOverlap = double.NaN;
-
-        public CompositeAnimator()
-        {
-        }
-
-        public Animator this[int index]
-        {
-            get { return subAnimators[index]; }
-        }
-
-        public void Add(Animator animator)
-        {
-            subAnimators.Add(animator);
-        }
-
-        /// <summary>
-        /// Adds an animator that begins the given delay, in milliseconds, after the last one
-        /// added begins.
-        /// </summary>
-        public void AppendWithDelay(Animator animator, double delayMs)
-        {
-            double previousBegin = subAnimators.Count > 0 ? subAnimators[subAnimators.Count - 1].BeginTime : 0;
-            animator.BeginTime = previousBegin + delayMs;
-            subAnimators.Add(animator);
-        }
-
-        /// <summary>
-        /// Plays the members one after another over the whole duration, each overlapping the next
-        /// by the given fraction (0: one after another, 1: all together).
-        /// </summary>
-        public void SetMembersOverlap(double overlap)
-        {
-            membersOverlap = Math.Min(1, Math.Max(0, overlap));
-        }
-
-        public override void SetStatus(AnimationStatus status)
-        {
-            foreach (Animator animator in subAnimators)
-            {
-                animator.SetStatus(status);
-            }
-        }
-
-        public override Storyboard GetStoryboard(double allowedTimeMs)
-        {
-            double duration = ActualDuration(allowedTimeMs);
-            Storyboard storyboard = new Storyboard() { BeginTime = TimeSpan.FromMilliseconds(BeginTime * TimeScale(allowedTimeMs)) };
-            int count = subAnimators.Count;
-            double memberDuration = double.IsNaN(membersOverlap) ? duration : duration / (count - (count - 1) * membersOverlap);
-            for (int i = 0; i < count; i++)
-            {
-                Storyboard member = subAnimators[i].GetStoryboard(memberDuration);
-                if (member == null)
-                    continue;
-                if (!double.IsNaN(membersOverlap))
-                    member.BeginTime = TimeSpan.FromMilliseconds(i * (1 - membersOverlap) * memberDuration);
-                storyboard.Children.Add(member);
-            }
-            return storyboard.Children.Count > 0 ? storyboard : null;
         }
     }
 }

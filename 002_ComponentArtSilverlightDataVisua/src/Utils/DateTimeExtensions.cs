@@ -1,16 +1,7 @@
 using System;
-using System.Globalization;
 
 namespace ComponentArt.Silverlight.DataVisualization.Utils
 {
-    public partial class DateTimeTypeConverter
-    {
-        static bool TryParse(string s, CultureInfo culture, out DateTime date)
-        {
-            return DateTime.TryParse(s, culture ?? CultureInfo.CurrentCulture, DateTimeStyles.None, out date);
-        }
-    }
-
     /// <summary>
     /// The period anchors that date expressions name: a period starts at its first instant and
     /// ends at its last tick.

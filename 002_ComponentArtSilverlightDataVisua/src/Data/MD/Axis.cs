@@ -96,27 +96,4 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.MD
             return null;
         }
     }
-
-    public class AxisCollection : ObservableCollection<Axis>
-    {
-        public AxisCollection()
-        {
-        }
-
-        /// <summary>
-        /// Reads the Axes section of an execute response, leaving out the slicer axis.
-        /// </summary>
-        public AxisCollection(XElement axesElement)
-        {
-            foreach (XElement axis in axesElement.Elements())
-            {
-                if (axis.Name.LocalName == "Axis" && (string)axis.Attribute("name") != "SlicerAxis")
-                    Add(new Axis(axis));
-            }
-        }
-    }
-
-    public class MeasureCollection : ObservableCollection<Measure>
-    {
-    }
 }

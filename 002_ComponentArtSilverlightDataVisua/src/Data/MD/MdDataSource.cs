@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.ComponentModel;
 using System.Linq;
 using System.Xml.Linq;
 using ComponentArt.Silverlight.DataVisualization.Data.Olap.Xmla;
@@ -9,69 +8,6 @@ using ComponentArt.Silverlight.DataVisualization.Data.Olap.Xmla.Client;
 
 namespace ComponentArt.Silverlight.DataVisualization.Data.MD
 {
-    public enum ReadyState
-    {
-        Uninitialized,
-        Initializing,
-        Initialized
-    }
-
-    public class ReadyStateChangedEventArgs : EventArgs
-    {
-        public ReadyStateChangedEventArgs(ReadyState state)
-        {
-            State = state;
-        }
-
-        public ReadyState State { get; private set; }
-    }
-
-    public class Catalog
-    {
-        public string Name { get; set; }
-
-        public string Description { get; set; }
-    }
-
-    public class GetCatalogsCompletedEventArgs : AsyncCompletedEventArgs
-    {
-        public GetCatalogsCompletedEventArgs(List<Catalog> catalogs, Exception error, object userState) : base(error, false, userState) { Catalogs = catalogs; }
-
-        public List<Catalog> Catalogs { get; private set; }
-    }
-
-    public class GetCubesCompletedEventArgs : AsyncCompletedEventArgs
-    {
-        public GetCubesCompletedEventArgs(List<Cube> cubes, Exception error, object userState) : base(error, false, userState) { Cubes = cubes; }
-
-        public List<Cube> Cubes { get; private set; }
-    }
-
-    public class GetMeasureGroupsCompletedEventArgs : AsyncCompletedEventArgs
-    {
-        public GetMeasureGroupsCompletedEventArgs(List<MeasureGroup> measureGroups, Exception error, object userState) : base(error, false, userState) { MeasureGroups = measureGroups; }
-
-        public List<MeasureGroup> MeasureGroups { get; private set; }
-    }
-
-    public class GetMeasureGroupDimensionsCompletedEventArgs : AsyncCompletedEventArgs
-    {
-        public GetMeasureGroupDimensionsCompletedEventArgs(List<Dimension> dimensions, Exception error, object userState) : base(error, false, userState) { Dimensions = dimensions; }
-
-        public List<Dimension> Dimensions { get; private set; }
-    }
-
-    public class GetMembersCompletedEventArgs : AsyncCompletedEventArgs
-    {
-        public GetMembersCompletedEventArgs(List<Member> members, Exception error, object userState) : base(error, false, userState) { Members = members; }
-
-        public List<Member> Members { get; private set; }
-    }
-
-    public class GetChildMembersCompletedEventArgs : GetMembersCompletedEventArgs
-    {
-        public GetChildMembersCompletedEventArgs(List<Member> members, Exception error, object userState) : base(members, error, userState) { }
-    }
 
     /// <summary>
     /// A cube of an XML for Analysis service and a query on it: the hierarchies and members on

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
 
 namespace ComponentArt.Silverlight.DataVisualization.Data.MD
 {
@@ -66,35 +64,5 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.MD
         /// carries out.
         /// </summary>
         public bool IsTrigger { get; set; }
-    }
-
-    public class MemberNodeCollection : ObservableCollection<MemberNode>
-    {
-        private readonly MemberNode parentNode;
-
-        public MemberNodeCollection()
-        {
-        }
-
-        public MemberNodeCollection(MemberNode parentNode)
-        {
-            this.parentNode = parentNode;
-        }
-
-        public MemberNodeCollection(IEnumerable<MemberNode> collection)
-            : base(collection)
-        {
-        }
-
-        public MemberNodeCollection(List<MemberNode> list)
-            : base(list)
-        {
-        }
-
-        protected override void InsertItem(int index, MemberNode item)
-        {
-            item.Parent = parentNode;
-            base.InsertItem(index, item);
-        }
     }
 }

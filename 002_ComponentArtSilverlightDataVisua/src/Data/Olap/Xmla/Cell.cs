@@ -1,4 +1,3 @@
-using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Xml.Linq;
 
@@ -35,35 +34,5 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.Olap.Xmla
         public object Value { get; private set; }
 
         public string FormattedValue { get; private set; }
-    }
-
-    public class CellCollection : Collection<Cell>
-    {
-        public CellCollection()
-        {
-        }
-
-        public CellCollection(XElement cellDataElement)
-        {
-            foreach (XElement cell in cellDataElement.Elements())
-            {
-                if (cell.Name.LocalName == "Cell")
-                    Add(new Cell(cell));
-            }
-        }
-
-        /// <summary>
-        /// Returns the cell of the given ordinal, or null for an empty cell, which the response
-        /// leaves out.
-        /// </summary>
-        public Cell GetCell(int ordinal)
-        {
-            foreach (Cell cell in this)
-            {
-                if (cell.Ordinal == ordinal)
-                    return cell;
-            }
-            return null;
-        }
     }
 }

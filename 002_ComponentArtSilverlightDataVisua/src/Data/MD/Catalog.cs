@@ -1,0 +1,13 @@
+namespace ComponentArt.Silverlight.DataVisualization.Data.MD
+{
+    public class Catalog
+    {
+        #region Properties
+
+        public string Name { get; set; }
+
+        public string Description { get; set; }
+
+        #endregion
+    }
+}

@@ -1,0 +1,8 @@
+using System.Collections.ObjectModel;
+
+namespace ComponentArt.Silverlight.DataVisualization.Data.MD
+{
+    public class MeasureCollection : ObservableCollection<Measure>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ComponentArt.Silverlight.DataVisualization.Data.MD
+{
+    public enum ReadyState
+    {
+        Uninitialized,
+        Initializing,
+        Initialized
+    }
+}
