@@ -1,5 +1,4 @@
 using System;
-using System.Collections.ObjectModel;
 
 namespace ComponentArt.Silverlight.DataVisualization.Gauges
 {
@@ -14,9 +13,5 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
         }
 
         public Pointer Pointer { get; set; }
-    }
-
-    public class PointerCollection : ObservableCollection<Pointer>
-    {
     }
 }

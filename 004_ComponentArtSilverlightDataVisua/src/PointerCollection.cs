@@ -1,0 +1,8 @@
+using System.Collections.ObjectModel;
+
+namespace ComponentArt.Silverlight.DataVisualization.Gauges
+{
+    public class PointerCollection : ObservableCollection<Pointer>
+    {
+    }
+}
