@@ -1,5 +1,7 @@
 // Stand-in for Silverlight's VisualTreeHelper.FindElementsInHostCoordinates, which WPF lacks:
-// the elements of a subtree under a point or inside a rectangle, topmost first, by WPF's hit testing.
+// the elements of a subtree under a point or inside a rectangle given in host coordinates (those of
+// the subtree's topmost ancestor), topmost first, by WPF's hit testing, which reads them in the
+// subtree's own coordinates.
 using System.Collections.Generic;
 
 namespace System.Windows.Media
@@ -10,13 +12,21 @@ namespace System.Windows.Media
         {
             public static IEnumerable<UIElement> FindElementsInHostCoordinates(Point intersectingPoint, UIElement subtree)
             {
-                return HitElements(subtree, new PointHitTestParameters(intersectingPoint));
+                return HitElements(subtree, new PointHitTestParameters(FromHost(subtree).Transform(intersectingPoint)));
             }
 
             public static IEnumerable<UIElement> FindElementsInHostCoordinates(Rect intersectingRect, UIElement subtree)
             {
-                return HitElements(subtree, new GeometryHitTestParameters(new RectangleGeometry(intersectingRect)));
+                return HitElements(subtree, new GeometryHitTestParameters(new RectangleGeometry(FromHost(subtree).TransformBounds(intersectingRect))));
             }
+        }
+
+        private static GeneralTransform FromHost(UIElement subtree)
+        {
+            DependencyObject host = subtree;
+            while (VisualTreeHelper.GetParent(host) != null)
+                host = VisualTreeHelper.GetParent(host);
+            return ((System.Windows.Media.Visual)host).TransformToVisual(subtree);
         }
 
         private static IEnumerable<UIElement> HitElements(UIElement subtree, HitTestParameters parameters)
