@@ -1,7 +1,7 @@
 // Stand-in for Silverlight's ChildWindow: a modal window shown over the page. Show puts it in a
 // WPF window over the application's main window, with its Title as the window's title; setting
-// DialogResult, calling Close or the user closing that window raises Closing, which may cancel,
-// then Closed, as Silverlight does.
+// DialogResult, calling Close or the user closing that window (which answers false, as the close
+// button does) raises Closing, which may cancel, then Closed, as Silverlight does.
 using System.ComponentModel;
 
 namespace System.Windows.Controls
@@ -14,6 +14,8 @@ namespace System.Windows.Controls
         private bool? dialogResult;
 
         private Window window;
+
+        private bool closing;
 
         public object Title
         {
@@ -45,7 +47,13 @@ namespace System.Windows.Controls
                 window.SizeToContent = SizeToContent.WidthAndHeight;
                 window.Title = Convert.ToString(Title);
                 window.Content = this;
-                window.Closing += (sender, e) => OnClosing(e);
+                window.Closing += (sender, e) =>
+                {
+                    // The user's close, like Silverlight's close button, answers false.
+                    if (!closing)
+                        dialogResult = false;
+                    OnClosing(e);
+                };
                 window.Closed += (sender, e) =>
                 {
                     window.Content = null;
@@ -65,7 +73,9 @@ namespace System.Windows.Controls
         {
             if (window != null)
             {
+                closing = true;
                 window.Close();
+                closing = false;
                 return;
             }
             CancelEventArgs e = new CancelEventArgs();
