@@ -123,7 +123,12 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
             Dictionary<string, object> oData = new Dictionary<string, object>();
             oData.Add("ID", View.ID);
 
-            if (View.SqlType == "Predefined")
+            if (View.ChartType == "Numeric" || View.SqlType == "Numeric")
+            {
+                oData.Add("Model", App.GetNumericChartModel(View));
+                App.GetMainPage().Client.Process("ExecuteNumeric", oData, null, null);
+            }
+            else if (View.SqlType == "Predefined")
             {
                 oData.Add("Name", View.PredefinedChartName);
                 oData.Add("Model", App.GetWorkOrderChartModel(View));
@@ -138,11 +143,6 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
                 oData.Add("Sql3", View.ChartSql3);
                 oData.Add("MaxValueSql", View.ChartSqlMaxValue);
                 App.GetMainPage().Client.Process("ExecuteGauge", oData, null, null);
-            }
-            else if (View.ChartType == "Numeric" || View.SqlType == "Numeric")
-            {
-                oData.Add("Model", App.GetNumericChartModel(View));
-                App.GetMainPage().Client.Process("ExecuteNumeric", oData, null, null);
             }
             else if (View.SqlType == "Macro")
             {
