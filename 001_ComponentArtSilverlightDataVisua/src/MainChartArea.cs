@@ -189,6 +189,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             if (RootSeries.HasDataPoints())
             {
                 RootSeries.OwningChart.TraceEnter("Creating MainChartArea Visual");
+                // The root series group is a member while it has series (Remove drops it with the
+                // last one); it goes in first, so the defaults inserted next lie beneath it.
+                if (!Members.Contains(RootSeries))
+                    MembersInsert(0, RootSeries);
                 CreateDefaultContents();
 
                 foreach (var areaMember in Members)
