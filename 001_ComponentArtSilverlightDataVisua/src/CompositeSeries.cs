@@ -1519,6 +1519,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             if (OwningChart != null)
             {
                 OwningChart.UpdateDefaultPalette();
+                // Series added, removed or cleared by the chart's user are preprocessed anew; the
+                // background worker's own changes (dynamic series) schedule nothing.
+                if (OwningChart.Dispatcher.CheckAccess())
+                    OwningChart.InvalidateSeriesAndChartVisual("SubSeries changed");
             }
         }
 
