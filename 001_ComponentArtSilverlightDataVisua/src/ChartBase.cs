@@ -397,6 +397,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             axisAnnotationList = GetAxisAnnotationList();
             this.ChartPalette = new ChartPalette();
             this.ChartPalette.PropertyChanged += ChartPalette_PropertyChanged;
+            this.Appearance = new ChartAppearance();
 
             this.RootSeries.Owner = this;
             this.RootSeries.InternalySetChart = this;

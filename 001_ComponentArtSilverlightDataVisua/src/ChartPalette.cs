@@ -6,12 +6,12 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 {
     /// <summary>
     /// The colors a chart gives its series and points, taken from its data points palette for
-    /// the number of colors it needs, and the brushes of its appearance.
+    /// the number of colors it needs, and the brushes of the chart's Appearance.
     /// </summary>
     public class ChartPalette : INotifyPropertyChanged, IDisposable
     {
         private Palette dataPointsPalette;
-        private ChartAppearance appearance = new ChartAppearance();
+        private ChartAppearance appearance;
         private int numberOfColors = 1;
         private Color[] colors;
 
@@ -33,7 +33,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             get { return appearance; }
             set
             {
-                appearance = value ?? new ChartAppearance();
+                appearance = value;
                 OnPropertyChanged("Appearance");
             }
         }
