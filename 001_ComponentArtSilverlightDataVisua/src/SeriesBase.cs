@@ -396,6 +396,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
         object ProcessPlatformSpecificDataSources(object newDataSource)
         {
+            // A data provider (002's object and WCF providers) is read through its Data.
+            if (newDataSource is DataSourceProvider)
+                return (newDataSource as DataSourceProvider).Data;
             return (newDataSource);
         }
 
