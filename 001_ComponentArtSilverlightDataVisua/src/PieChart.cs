@@ -33,6 +33,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             set
             {
                 pieChartKind = value;
+                this.InternalIs3D = value == PieChartKind.Pie || value == PieChartKind.Donut;
                 this.RootSeries.SetChartKind(value);
                 InvalidateChartVisual("ChartKind changed");
             }
@@ -67,7 +68,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
         private static void OnLookChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            ((PieChart)o).InvalidateChartVisual(e.Property.Name + " changed");
+            PieChart chart = (PieChart)o;
+            // The 3D builder reads the thickness from the mapping; unset leaves it to the default.
+            chart.CoordinatesMapping.PieThickness = Utils.IsSet(PieThicknessProperty, chart) ? chart.PieThickness : (double?)null;
+            chart.InvalidateChartVisual(e.Property.Name + " changed");
         }
     }
 }
