@@ -74,7 +74,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
             Point value = s.CalculatePoint(this.BoundedValue);
 
             // update height, width, and position based off change
-            if ((this.ScaleContext.Gauge as LinearGauge).Orientation == System.Windows.Controls.Orientation.Horizontal)
+            if ((this.ScaleContext.Gauge as LinearGauge).Orientation == System.Windows.Controls.Orientation.Vertical)
             {
                 // Math.Abs and Math.Min keep the width and height positive and the top-left corner
                 // correct whichever way the scale runs.
