@@ -556,12 +556,13 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
                                 GridViewRow row = (panel.Children[i] as GridViewRow);
 
                                 // i < itemsCount keeps surplus controls from an earlier larger
-                                // page hidden.
+                                // page hidden. Paged without virtual scrolling, every item has a
+                                // row and only those of the current page show.
                                 if (_itemsList.Count > i + startIndex && i < itemsCount)
                                 {
                                     (row as FrameworkElement).DataContext = _itemsList[i + startIndex];
                                     row.Render();
-                                    (row as FrameworkElement).Visibility = Visibility.Visible;
+                                    (row as FrameworkElement).Visibility = !AllowPaging || UseVirtualizedScrolling || IsRowVisible(row) ? Visibility.Visible : Visibility.Collapsed;
                                 }
                                 else
                                 {
