@@ -23,9 +23,9 @@ namespace NORVATEC.AIMS.DigitalDashboard
         /// </summary>
         private bool m_bIsHandlingExpanded = true;
         /// <summary>
-        /// Builds the whole chart tree in code. Each item's Name matches its Header because
-        /// FindName lookups elsewhere use the header text, the stored PredefinedChartName or
-        /// SqlType. So a Name must stay equal to the text those values hold.
+        /// Builds the whole chart tree in code. Each item's Tag matches its Header because
+        /// FindItem lookups elsewhere use the header text, the stored PredefinedChartName or
+        /// SqlType. So a Tag must stay equal to the text those values hold.
         /// </summary>
         public BuildPredefinedChart()
         {
@@ -33,39 +33,39 @@ namespace NORVATEC.AIMS.DigitalDashboard
 
             // Create the predefined charts
             TreeViewItem oItem = new TreeViewItem();
-            oItem.Name = "Dashboard Charts";
+            oItem.Tag = "Dashboard Charts";
             oItem.Header = "Dashboard Charts";
             oItem.Selected += new RoutedEventHandler(OnItemSelected);
 
             TreeViewItem oEquipment = new TreeViewItem();
-            oEquipment.Name = "Equipment";
+            oEquipment.Tag = "Equipment";
             oEquipment.Header = "Equipment";
             oEquipment.Selected += new RoutedEventHandler(OnItemSelected);
             oEquipment.Expanded += new RoutedEventHandler(OnItemExpanded);
             oItem.Items.Add(oEquipment);
 
             TreeViewItem oWorkOrders = new TreeViewItem();
-            oWorkOrders.Name = "Work Orders";
+            oWorkOrders.Tag = "Work Orders";
             oWorkOrders.Header = "Work Orders";
             oWorkOrders.Selected += new RoutedEventHandler(OnItemSelected);
             oWorkOrders.Expanded += new RoutedEventHandler(OnItemExpanded);
             oItem.Items.Add(oWorkOrders);
             TreeViewItem oLabor = new TreeViewItem();
-            oLabor.Name = "Labor";
+            oLabor.Tag = "Labor";
             oLabor.Header = "Labor";
             oLabor.Selected += new RoutedEventHandler(OnItemSelected);
             oLabor.Expanded += new RoutedEventHandler(OnItemExpanded);
             oItem.Items.Add(oLabor);
 
             TreeViewItem oAccounting = new TreeViewItem();
-            oAccounting.Name = "Accounting";
+            oAccounting.Tag = "Accounting";
             oAccounting.Header = "Accounting";
             oAccounting.Selected += new RoutedEventHandler(OnItemSelected);
             oAccounting.Expanded += new RoutedEventHandler(OnItemExpanded);
             oItem.Items.Add(oAccounting);
 
             TreeViewItem oDispatch = new TreeViewItem();
-            oDispatch.Name = "Dispatch";
+            oDispatch.Tag = "Dispatch";
             oDispatch.Header = "Dispatch";
             oDispatch.Selected += new RoutedEventHandler(OnItemSelected);
             oDispatch.Expanded += new RoutedEventHandler(OnItemExpanded);
@@ -77,7 +77,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
             }
 
             TreeViewItem oContracts = new TreeViewItem();
-            oContracts.Name = "Contracts";
+            oContracts.Tag = "Contracts";
             oContracts.Header = "Contracts";
             oContracts.Selected += new RoutedEventHandler(OnItemSelected);
             oContracts.Expanded += new RoutedEventHandler(OnItemExpanded);
@@ -88,60 +88,60 @@ namespace NORVATEC.AIMS.DigitalDashboard
                 oItem.Items.Add(oContracts);
             }
             
-            // Macro and Sql have no Expanded handler because they have no children. Their Names
+            // Macro and Sql have no Expanded handler because they have no children. Their Tags
             // "Macro" and "Sql" are also the SqlType values stored by the closing handlers, which
             // lets a saved custom chart find its node.
             TreeViewItem oItemMacro = new TreeViewItem();
-            oItemMacro.Name = "Macro";
+            oItemMacro.Tag = "Macro";
             oItemMacro.Header = "Macro";
             oItemMacro.Selected += new RoutedEventHandler(OnItemSelected);
             oItem.Items.Add(oItemMacro);
 
 
             TreeViewItem oItemSql = new TreeViewItem();
-            oItemSql.Name = "Sql";
+            oItemSql.Tag = "Sql";
             oItemSql.Header = "Sql";
             oItemSql.Selected += new RoutedEventHandler(OnItemSelected);
             oItem.Items.Add(oItemSql);
 
             TreeViewItem oEquipmentInventory = new TreeViewItem();
-            oEquipmentInventory.Name = "Equipment Inventory";
+            oEquipmentInventory.Tag = "Equipment Inventory";
             oEquipmentInventory.Header = "Equipment Inventory";
             oEquipmentInventory.Selected += new RoutedEventHandler(OnItemSelected);
             oEquipment.Items.Add(oEquipmentInventory);
            
             TreeViewItem oEquipmentUptime = new TreeViewItem();
-            oEquipmentUptime.Name = "Equipment Uptime";
+            oEquipmentUptime.Tag = "Equipment Uptime";
             oEquipmentUptime.Header = "Equipment Uptime";
             oEquipmentUptime.Selected += new RoutedEventHandler(OnItemSelected);
             oEquipment.Items.Add(oEquipmentUptime);
             
             TreeViewItem oOpenVsCompleted = new TreeViewItem();
-            oOpenVsCompleted.Name = "Open Vs Completed";
+            oOpenVsCompleted.Tag = "Open Vs Completed";
             oOpenVsCompleted.Header = "Open Vs Completed";
             oOpenVsCompleted.Selected += new RoutedEventHandler(OnItemSelected);
             oWorkOrders.Items.Add(oOpenVsCompleted);
            
             TreeViewItem oCompletedWorkOrders = new TreeViewItem();
-            oCompletedWorkOrders.Name = "Completed Work Order";
+            oCompletedWorkOrders.Tag = "Completed Work Order";
             oCompletedWorkOrders.Header = "Completed Work Order";
             oCompletedWorkOrders.Selected += new RoutedEventHandler(OnItemSelected);
             oWorkOrders.Items.Add(oCompletedWorkOrders);
           
             TreeViewItem oPMCompletion = new TreeViewItem();
-            oPMCompletion.Name = "PM Completion";
+            oPMCompletion.Tag = "PM Completion";
             oPMCompletion.Header = "PM Completion";
             oPMCompletion.Selected += new RoutedEventHandler(OnItemSelected);
             oWorkOrders.Items.Add(oPMCompletion);
            
             TreeViewItem oPMCarryover = new TreeViewItem();
-            oPMCarryover.Name = "PM Carryover";
+            oPMCarryover.Tag = "PM Carryover";
             oPMCarryover.Header = "PM Carryover";
             oPMCarryover.Selected += new RoutedEventHandler(OnItemSelected);
             oWorkOrders.Items.Add(oPMCarryover);
             
             TreeViewItem oAging = new TreeViewItem();
-            oAging.Name = "Work Order Aging";
+            oAging.Tag = "Work Order Aging";
             oAging.Header = "Work Order Aging";
             oAging.Selected += new RoutedEventHandler(OnItemSelected);
             oWorkOrders.Items.Add(oAging);
@@ -149,25 +149,25 @@ namespace NORVATEC.AIMS.DigitalDashboard
             if (App.HasLaborAvailability)
             {
                 TreeViewItem oLaborAvailable = new TreeViewItem();
-                oLaborAvailable.Name = "Labor Available Vs Predicted";
+                oLaborAvailable.Tag = "Labor Available Vs Predicted";
                 oLaborAvailable.Header = "Labor Available Vs Predicted";
                 oLaborAvailable.Selected += new RoutedEventHandler(OnItemSelected);
                 oLabor.Items.Add(oLaborAvailable);
 
                 TreeViewItem oPMActual = new TreeViewItem();
-                oPMActual.Name = "PM/CM Actual Vs Predicted";
+                oPMActual.Tag = "PM/CM Actual Vs Predicted";
                 oPMActual.Header = "PM/CM Actual Vs Predicted";
                 oPMActual.Selected += new RoutedEventHandler(OnItemSelected);
                 oLabor.Items.Add(oPMActual);
                
                 TreeViewItem oRunningTotal = new TreeViewItem();
-                oRunningTotal.Name = "Daily Running Total PM Percent";
+                oRunningTotal.Tag = "Daily Running Total PM Percent";
                 oRunningTotal.Header = "Daily Running Total PM Percent";
                 oRunningTotal.Selected += new RoutedEventHandler(OnItemSelected);
                 oLabor.Items.Add(oRunningTotal);
 
                 TreeViewItem oEmployeeProductivity = new TreeViewItem();
-                oEmployeeProductivity.Name = "Productivity By Employee";
+                oEmployeeProductivity.Tag = "Productivity By Employee";
                 oEmployeeProductivity.Header = "Productivity By Employee";
                 oEmployeeProductivity.Selected += new RoutedEventHandler(OnItemSelected);
                 oLabor.Items.Add(oEmployeeProductivity);
@@ -178,26 +178,26 @@ namespace NORVATEC.AIMS.DigitalDashboard
             if (!App.IsSYTETO)
             {
                 TreeViewItem oStandardEmployeeProductivity = new TreeViewItem();
-                oStandardEmployeeProductivity.Name = "Standard Productivity By Employee";
+                oStandardEmployeeProductivity.Tag = "Standard Productivity By Employee";
                 oStandardEmployeeProductivity.Header = "Standard Productivity By Employee";
                 oStandardEmployeeProductivity.Selected += new RoutedEventHandler(OnItemSelected);
                 oLabor.Items.Add(oStandardEmployeeProductivity);
             }
             
             TreeViewItem oSPA = new TreeViewItem();
-            oSPA.Name = "Service Performance Analysis";
+            oSPA.Tag = "Service Performance Analysis";
             oSPA.Header = "Service Performance Analysis";
             oSPA.Selected += new RoutedEventHandler(OnItemSelected);
             oLabor.Items.Add(oSPA);
            
             TreeViewItem oHour = new TreeViewItem();
-            oHour.Name = "PM Hour Loading";
+            oHour.Tag = "PM Hour Loading";
             oHour.Header = "PM Hour Loading";
             oHour.Selected += new RoutedEventHandler(OnItemSelected);
             oLabor.Items.Add(oHour);
            
             TreeViewItem oItemBudget = new TreeViewItem();
-            oItemBudget.Name = "Budget";
+            oItemBudget.Tag = "Budget";
             oItemBudget.Header = "Budget";
             oItemBudget.Selected += new RoutedEventHandler(OnItemSelected);
             oAccounting.Items.Add(oItemBudget);
@@ -205,13 +205,13 @@ namespace NORVATEC.AIMS.DigitalDashboard
             if (App.IsSYTETO)
             {
                 TreeViewItem oItemIncomeStatement = new TreeViewItem();
-                oItemIncomeStatement.Name = "Income Statement";
+                oItemIncomeStatement.Tag = "Income Statement";
                 oItemIncomeStatement.Header = "Income Statement";
                 oItemIncomeStatement.Selected += new RoutedEventHandler(OnItemSelected);
                 oAccounting.Items.Add(oItemIncomeStatement);
 
                 TreeViewItem oItemPO = new TreeViewItem();
-                oItemPO.Name = "PO Actual Vs Budget";
+                oItemPO.Tag = "PO Actual Vs Budget";
                 oItemPO.Header = "PO Actual Vs Budget";
                 oItemPO.Selected += new RoutedEventHandler(OnItemSelected);
                 oAccounting.Items.Add(oItemPO);
@@ -220,19 +220,19 @@ namespace NORVATEC.AIMS.DigitalDashboard
             if( App.HasDispatchCenter )
             {
                 TreeViewItem oNeedsAcceptance = new TreeViewItem();
-                oNeedsAcceptance.Name = "Unacknowledged Work Orders";
+                oNeedsAcceptance.Tag = "Unacknowledged Work Orders";
                 oNeedsAcceptance.Header = "Unacknowledged Work Orders";
                 oNeedsAcceptance.Selected += new RoutedEventHandler(OnItemSelected);
                 oDispatch.Items.Add(oNeedsAcceptance);
 
                 TreeViewItem oReassignmentQueue = new TreeViewItem();
-                oReassignmentQueue.Name = "Reassignment Queue";
+                oReassignmentQueue.Tag = "Reassignment Queue";
                 oReassignmentQueue.Header = "Reassignment Queue";
                 oReassignmentQueue.Selected += new RoutedEventHandler(OnItemSelected);
                 oDispatch.Items.Add(oReassignmentQueue);
 
                 TreeViewItem oStatusChart = new TreeViewItem();
-                oStatusChart.Name = "Dispatch Status";
+                oStatusChart.Tag = "Dispatch Status";
                 oStatusChart.Header = "Dispatch Status";
                 oStatusChart.Selected += new RoutedEventHandler(OnItemSelected);
                 oDispatch.Items.Add(oStatusChart);
@@ -241,13 +241,13 @@ namespace NORVATEC.AIMS.DigitalDashboard
             if (App.HasContracts)
             {
                 TreeViewItem oContractMain = new TreeViewItem();
-                oContractMain.Name = "Contract Main";
+                oContractMain.Tag = "Contract Main";
                 oContractMain.Header = "Contract Main";
                 oContractMain.Selected += new RoutedEventHandler(OnItemSelected);
                 oContracts.Items.Add(oContractMain);
 
                 TreeViewItem oContractCostVsBudget = new TreeViewItem();
-                oContractCostVsBudget.Name = "Contract Cost Vs Budget";
+                oContractCostVsBudget.Tag = "Contract Cost Vs Budget";
                 oContractCostVsBudget.Header = "Contract Cost Vs Budget";
                 oContractCostVsBudget.Selected += new RoutedEventHandler(OnItemSelected);
                 oContracts.Items.Add(oContractCostVsBudget);
@@ -256,7 +256,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
                 if (App.IsSYTETO)
                 {
                     TreeViewItem oContractSYTETO = new TreeViewItem();
-                    oContractSYTETO.Name = "SYTETO Contracts";
+                    oContractSYTETO.Tag = "SYTETO Contracts";
                     oContractSYTETO.Header = "SYTETO Contracts";
                     oContractSYTETO.Selected += new RoutedEventHandler(OnItemSelected);
                     oContracts.Items.Add(oContractSYTETO);
@@ -272,13 +272,13 @@ namespace NORVATEC.AIMS.DigitalDashboard
         /// </summary>
         void OnLoaded(Object sender, RoutedEventArgs e)
         {
-            TreeViewItem oEquipment = Charts.FindName("Equipment") as TreeViewItem;
-            TreeViewItem oWorkOrders = Charts.FindName("Work Orders") as TreeViewItem;
-            TreeViewItem oLabor = Charts.FindName("Labor") as TreeViewItem;
-            TreeViewItem oAccounting = Charts.FindName("Accounting") as TreeViewItem;
-            TreeViewItem oDispatch = Charts.FindName("Dispatch") as TreeViewItem;
-            TreeViewItem oContracts = Charts.FindName("Contracts") as TreeViewItem;
-            TreeViewItem oSql = Charts.FindName("Sql") as TreeViewItem;
+            TreeViewItem oEquipment = FindItem(Charts, "Equipment");
+            TreeViewItem oWorkOrders = FindItem(Charts, "Work Orders");
+            TreeViewItem oLabor = FindItem(Charts, "Labor");
+            TreeViewItem oAccounting = FindItem(Charts, "Accounting");
+            TreeViewItem oDispatch = FindItem(Charts, "Dispatch");
+            TreeViewItem oContracts = FindItem(Charts, "Contracts");
+            TreeViewItem oSql = FindItem(Charts, "Sql");
             // Every category is enabled first so the numeric check below starts from a known
             // state. EnableNode and DisableNode ignore null, which happens for Dispatch and
             // Contracts when they were not added to the tree.
@@ -302,7 +302,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
                 DisableNode(oContracts);
                 DisableNode(oSql);
             }
-            TreeViewItem oEquipmentUptime = Charts.FindName("Equipment Uptime") as TreeViewItem;
+            TreeViewItem oEquipmentUptime = FindItem(Charts, "Equipment Uptime");
             // Equipment Uptime is shown only as a radial gauge, so it is disabled for every other
             // chart type.
             if (m_oChartView.ChartType != "Gauge")
@@ -310,7 +310,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
                 DisableNode(oEquipmentUptime);
             }
             
-            TreeViewItem oDashboardCharts = Charts.FindName("Dashboard Charts") as TreeViewItem;
+            TreeViewItem oDashboardCharts = FindItem(Charts, "Dashboard Charts");
             oDashboardCharts.IsExpanded=true;
             // Opening the editor straight away means the dialog goes directly to the settings of
             // the chart already held in the view, or of the selected tree item. When neither can
@@ -319,11 +319,16 @@ namespace NORVATEC.AIMS.DigitalDashboard
         }
         /// <summary>
         /// Shows a description for the selected item, keyed on its header text. A header with no
-        /// branch here shows the placeholder text.
+        /// branch here shows the placeholder text. Selected bubbles up through the parents, which
+        /// leave the description to the item that was selected.
         /// </summary>
         void OnItemSelected(object sender, RoutedEventArgs e)
         {
             TreeViewItem oItem = sender as TreeViewItem;
+            if (e.OriginalSource != oItem)
+            {
+                return;
+            }
             string sHeader = oItem.Header as string;
             if (sHeader == "Dashboard Charts")
             {
@@ -488,7 +493,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
             string sItem = string.Empty;
             // With nothing selected in the tree, the chart is looked up from the view instead. The
             // stored chart name is tried first, then SqlType. The lookup works because each item's
-            // Name equals its Header.
+            // Tag equals its Header.
             if (Charts.SelectedItem == null)
             {
                 TreeViewItem oItem = null;
@@ -496,21 +501,21 @@ namespace NORVATEC.AIMS.DigitalDashboard
                 if (!string.IsNullOrEmpty(m_oChartView.PredefinedChartName))
                 {
                     // Named chart.
-                    oItem = Charts.FindName(m_oChartView.PredefinedChartName) as TreeViewItem;
+                    oItem = FindItem(Charts, m_oChartView.PredefinedChartName);
                     if( oItem == null )
                     {
                         // If the chart name is stored but its item is not in the tree, SqlType is
                         // used instead. This covers items left out because App.HasDispatchCenter,
                         // App.HasContracts, App.HasLaborAvailability or App.IsSYTETO turned them
                         // off.
-                        oItem = Charts.FindName(m_oChartView.SqlType) as TreeViewItem;
+                        oItem = FindItem(Charts, m_oChartView.SqlType);
                     }
                 }
                 if (oItem == null)
                 {
                     if (!string.IsNullOrEmpty(m_oChartView.SqlType))
                     {
-                        oItem = Charts.FindName(m_oChartView.SqlType) as TreeViewItem;
+                        oItem = FindItem(Charts, m_oChartView.SqlType);
                     }
                 }
                 if (oItem != null)
@@ -872,7 +877,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
         /// <summary>
         /// Shared close handler for every predefined chart editor. The chart's name comes from the
         /// window title, which OnOk set to the tree header. So renaming a header changes the stored
-        /// PredefinedChartName, and later lookups by FindName must still match it.
+        /// PredefinedChartName, and later lookups by FindItem must still match it.
         /// </summary>
         private void OnClosingChart(object sender, System.ComponentModel.CancelEventArgs e)
         {
@@ -1004,17 +1009,17 @@ namespace NORVATEC.AIMS.DigitalDashboard
                     if (!string.IsNullOrEmpty(m_oChartView.PredefinedChartName))
                     {
                         // Named chart.
-                        oItem = Charts.FindName(m_oChartView.PredefinedChartName) as TreeViewItem;
+                        oItem = FindItem(Charts, m_oChartView.PredefinedChartName);
                         if( oItem == null )
                         {
-                            oItem = Charts.FindName(m_oChartView.SqlType) as TreeViewItem;
+                            oItem = FindItem(Charts, m_oChartView.SqlType);
                         }
                     }
                     if (oItem == null)
                     {
                         if (!string.IsNullOrEmpty(m_oChartView.SqlType))
                         {
-                            oItem = Charts.FindName(m_oChartView.SqlType) as TreeViewItem;
+                            oItem = FindItem(Charts, m_oChartView.SqlType);
                         }
                     }
                     if (oItem != null)
@@ -1035,7 +1040,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
                 }
                 else
                 {
-                    TreeViewItem oItem = Charts.FindName("Dashboard Charts") as TreeViewItem;
+                    TreeViewItem oItem = FindItem(Charts, "Dashboard Charts");
                     if (oItem != null)
                     {
                         oItem.IsSelected = true;
@@ -1068,7 +1073,23 @@ namespace NORVATEC.AIMS.DigitalDashboard
             }
         }
         /// <summary>
-        /// Null is ignored, so callers may pass items that FindName did not return.
+        /// The item in the tree whose Tag is the given name, at any depth, or null. Items left out
+        /// of the tree are not found.
+        /// </summary>
+        private TreeViewItem FindItem(ItemsControl oParent, string sName)
+        {
+            foreach (TreeViewItem oItem in oParent.Items)
+            {
+                TreeViewItem oFound = sName == (string)oItem.Tag ? oItem : FindItem(oItem, sName);
+                if (oFound != null)
+                {
+                    return oFound;
+                }
+            }
+            return null;
+        }
+        /// <summary>
+        /// Null is ignored, so callers may pass items that FindItem did not return.
         /// </summary>
         private void EnableNode(TreeViewItem oParent)
         {
