@@ -1043,8 +1043,9 @@ namespace NORVATEC.AIMS.DigitalDashboard
 		{
 			if (Tabs != null)
 			{
-				// Don't execute graphs if the tab was just removed during initialization
-				if (m_bIsLoadingEnvironment == false)
+				// Don't execute graphs if the tab was just removed during initialization, or while
+				// a tab being moved or closed leaves none selected
+				if (m_bIsLoadingEnvironment == false && Tabs.SelectedItem != null)
 				{
 					// Display content from charts on the screen
 					NORVATEC.AIMS.DigitalDashboard.Controls.CloseableTabItem oTab      = Tabs.SelectedItem as NORVATEC.AIMS.DigitalDashboard.Controls.CloseableTabItem;
