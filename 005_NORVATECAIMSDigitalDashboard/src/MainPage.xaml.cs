@@ -1540,7 +1540,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
 					SaveScreenshotToPDF( oScreenshot, oPage );
 				}
 
-				m_oPdfDocument.Save( m_oSaveFilePdfDialog.OpenFile() );
+				m_oPdfDocument.Save( m_oSaveFilePdfDialog.OpenFile(), true );
 			}
 		}
 		private void SaveScreenshotToPDF(EditableImage oEditableImage, PdfPage oPdfPage)
@@ -2430,7 +2430,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
 										m_oPdfDocument           = new PdfDocument();
 										PdfPage       oPage         = m_oPdfDocument.AddPage();
 										SaveScreenshotToPDF(oTemp, oPage);
-										m_oPdfDocument.Save(m_oSaveFilePdfDialog.OpenFile());
+										m_oPdfDocument.Save(m_oSaveFilePdfDialog.OpenFile(), true);
 									}
 								}
 							}
@@ -2465,7 +2465,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
 											m_oPdfDocument           = new PdfDocument();
 											PdfPage       oPage         = m_oPdfDocument.AddPage();
 											SaveScreenshotToPDF(oTemp, oPage);
-											m_oPdfDocument.Save(m_oSaveFilePdfDialog.OpenFile());
+											m_oPdfDocument.Save(m_oSaveFilePdfDialog.OpenFile(), true);
 										}
 									}
 								}
