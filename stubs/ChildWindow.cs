@@ -1,7 +1,9 @@
 // Stand-in for Silverlight's ChildWindow: a modal window shown over the page. Show puts it in a
-// WPF window over the application's main window, with its Title as the window's title; setting
-// DialogResult, calling Close or the user closing that window (which answers false, as the close
-// button does) raises Closing, which may cancel, then Closed, as Silverlight does.
+// WPF window over the application's main window, with its Title as the window's title and its
+// DialogResult null, and the main window takes no input while any child window is open; setting
+// DialogResult to true or false, calling Close or the user closing that window (which answers
+// false, as the close button does) raises Closing, which may cancel, then Closed, as Silverlight
+// does.
 using System.ComponentModel;
 
 namespace System.Windows.Controls
@@ -17,6 +19,8 @@ namespace System.Windows.Controls
 
         private bool closing;
 
+        private static int openWindows;
+
         public object Title
         {
             get { return GetValue(TitleProperty); }
@@ -29,7 +33,8 @@ namespace System.Windows.Controls
             set
             {
                 dialogResult = value;
-                Close();
+                if (value != null)
+                    Close();
             }
         }
 
@@ -39,6 +44,7 @@ namespace System.Windows.Controls
 
         public void Show()
         {
+            dialogResult = null;
             if (window == null)
             {
                 window = new Window();
@@ -58,8 +64,11 @@ namespace System.Windows.Controls
                 {
                     window.Content = null;
                     window = null;
+                    Application.Current.MainWindow.IsEnabled = --openWindows == 0;
                     OnClosed(EventArgs.Empty);
                 };
+                openWindows++;
+                Application.Current.MainWindow.IsEnabled = false;
             }
             window.Show();
             OnOpened();
