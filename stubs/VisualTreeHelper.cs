@@ -1,7 +1,7 @@
 // Stand-in for Silverlight's VisualTreeHelper.FindElementsInHostCoordinates, which WPF lacks:
 // the elements of a subtree under a point or inside a rectangle given in host coordinates (those of
-// the subtree's topmost ancestor), topmost first, by WPF's hit testing, which reads them in the
-// subtree's own coordinates.
+// the application's main page, wherever the subtree is shown), topmost first, by WPF's hit testing,
+// which reads them in the subtree's own coordinates.
 using System.Collections.Generic;
 
 namespace System.Windows.Media
@@ -12,21 +12,18 @@ namespace System.Windows.Media
         {
             public static IEnumerable<UIElement> FindElementsInHostCoordinates(Point intersectingPoint, UIElement subtree)
             {
-                return HitElements(subtree, new PointHitTestParameters(FromHost(subtree).Transform(intersectingPoint)));
+                return HitElements(subtree, new PointHitTestParameters(FromHost(subtree, intersectingPoint)));
             }
 
             public static IEnumerable<UIElement> FindElementsInHostCoordinates(Rect intersectingRect, UIElement subtree)
             {
-                return HitElements(subtree, new GeometryHitTestParameters(new RectangleGeometry(FromHost(subtree).TransformBounds(intersectingRect))));
+                return HitElements(subtree, new GeometryHitTestParameters(new RectangleGeometry(new Rect(FromHost(subtree, intersectingRect.TopLeft), FromHost(subtree, intersectingRect.BottomRight)))));
             }
         }
 
-        private static GeneralTransform FromHost(UIElement subtree)
+        private static Point FromHost(UIElement subtree, Point point)
         {
-            DependencyObject host = subtree;
-            while (VisualTreeHelper.GetParent(host) != null)
-                host = VisualTreeHelper.GetParent(host);
-            return ((System.Windows.Media.Visual)host).TransformToVisual(subtree);
+            return subtree.PointFromScreen(Application.Current.RootVisual.PointToScreen(point));
         }
 
         private static IEnumerable<UIElement> HitElements(UIElement subtree, HitTestParameters parameters)
