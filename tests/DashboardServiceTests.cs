@@ -93,5 +93,23 @@ namespace DigitalDashboard.Tests
         {
             Assert.Equal("Standard", new WorkOrderChartView().ReportType);
         }
+
+        [Fact]
+        public void ACommandToAServiceWhereNothingListensAnswersAnError()
+        {
+            Uri address;
+            using (LoopbackServer server = new LoopbackServer(request => ""))
+                address = server.Uri;
+            using (ManualResetEvent answered = new ManualResetEvent(false))
+            {
+                RequestPayload payload = null;
+                new AimsAPI(new ApiConfiguration(Guid.NewGuid(), address.ToString().TrimEnd('/'))).Command("DigitalDashboard", "Process", new Dictionary<string, string>(),
+                    result => { payload = result; answered.Set(); }, "state");
+
+                Assert.True(answered.WaitOne(10000), "no answer");
+                Assert.False(payload.Response.IsSuccessful);
+                Assert.NotEmpty(payload.Response.Errors);
+            }
+        }
     }
 }

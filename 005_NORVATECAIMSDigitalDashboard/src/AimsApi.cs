@@ -165,13 +165,28 @@ namespace NORVATEC.AIMS.DigitalDashboard
 			// stream must be closed before BeginGetResponse is called.
 			PostData<RequestPayload> oPost = oResult.AsyncState as PostData<RequestPayload>;
 
-			//Get the parameter buffer
-			Stream oPostBuffer = oPost.Request.EndGetRequestStream( oResult );
-			oPostBuffer.Write( oPost.Data, 0, oPost.Data.Length );
-			oPostBuffer.Flush();
-			oPostBuffer.Close();
+			try
+			{
+				//Get the parameter buffer
+				Stream oPostBuffer = oPost.Request.EndGetRequestStream( oResult );
+				oPostBuffer.Write( oPost.Data, 0, oPost.Data.Length );
+				oPostBuffer.Flush();
+				oPostBuffer.Close();
 
-			oPost.Request.BeginGetResponse( new AsyncCallback( OnFinalCallback ), oPost );
+				oPost.Request.BeginGetResponse( new AsyncCallback( OnFinalCallback ), oPost );
+			}
+			catch ( Exception oPostException )
+			{
+				// A service that cannot be reached fails here rather than at EndGetResponse, and
+				// reaches the caller as an error in the same way.
+				oPost.Timer.Dispose();
+
+				RequestPayload oRequestPayload = new RequestPayload();
+				oRequestPayload.UserState = oPost.UserState;
+				oRequestPayload.Response = new ApiResponse();
+				oRequestPayload.Response.Errors.Add( oPostException.Message );
+				oPost.ResponseCallback( oRequestPayload );
+			}
 
 		}
 
