@@ -1043,8 +1043,9 @@ namespace NORVATEC.AIMS.DigitalDashboard
 		{
 			if (Tabs != null)
 			{
-				// Don't execute graphs if the tab was just removed during initialization
-				if (m_bIsLoadingEnvironment == false)
+				// Don't execute graphs if the tab was just removed during initialization, or while
+				// a tab being moved or closed leaves none selected
+				if (m_bIsLoadingEnvironment == false && Tabs.SelectedItem != null)
 				{
 					// Display content from charts on the screen
 					NORVATEC.AIMS.DigitalDashboard.Controls.CloseableTabItem oTab      = Tabs.SelectedItem as NORVATEC.AIMS.DigitalDashboard.Controls.CloseableTabItem;
@@ -1539,7 +1540,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
 					SaveScreenshotToPDF( oScreenshot, oPage );
 				}
 
-				m_oPdfDocument.Save( m_oSaveFilePdfDialog.OpenFile() );
+				m_oPdfDocument.Save( m_oSaveFilePdfDialog.OpenFile(), true );
 			}
 		}
 		private void SaveScreenshotToPDF(EditableImage oEditableImage, PdfPage oPdfPage)
@@ -2429,7 +2430,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
 										m_oPdfDocument           = new PdfDocument();
 										PdfPage       oPage         = m_oPdfDocument.AddPage();
 										SaveScreenshotToPDF(oTemp, oPage);
-										m_oPdfDocument.Save(m_oSaveFilePdfDialog.OpenFile());
+										m_oPdfDocument.Save(m_oSaveFilePdfDialog.OpenFile(), true);
 									}
 								}
 							}
@@ -2464,7 +2465,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
 											m_oPdfDocument           = new PdfDocument();
 											PdfPage       oPage         = m_oPdfDocument.AddPage();
 											SaveScreenshotToPDF(oTemp, oPage);
-											m_oPdfDocument.Save(m_oSaveFilePdfDialog.OpenFile());
+											m_oPdfDocument.Save(m_oSaveFilePdfDialog.OpenFile(), true);
 										}
 									}
 								}
