@@ -11,7 +11,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
         private string m_sCategory = string.Empty;
         private string m_sName = string.Empty;
         private string m_sReportType = "Standard";
-        private bool m_bIsCount = false;
+        private bool m_bIsCount = true;
         private bool m_bIsSum = false;
         private bool m_bIsAverage = false;
         private string m_sSelect = string.Empty;
@@ -19,15 +19,15 @@ namespace NORVATEC.AIMS.DigitalDashboard
         private string m_sGroupSub = string.Empty;
         private string m_sOrder = string.Empty;
         private string m_sOrderDirection = string.Empty;
-        private bool m_bIsNeedle1Count = false;
+        private bool m_bIsNeedle1Count = true;
         private bool m_bIsNeedle1Sum = false;
         private bool m_bIsNeedle1Average = false;
         private string m_sNeedle1 = string.Empty;
-        private bool m_bIsNeedle2Count = false;
+        private bool m_bIsNeedle2Count = true;
         private bool m_bIsNeedle2Sum = false;
         private bool m_bIsNeedle2Average = false;
         private string m_sNeedle2 = string.Empty;
-        private bool m_bIsOdometerCount = false;
+        private bool m_bIsOdometerCount = true;
         private bool m_bIsOdometerSum = false;
         private bool m_bIsOdometerAverage = false;
         private string m_sOdometer = string.Empty;
