@@ -319,13 +319,14 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
         }
 
         /// <summary>
-        /// Shows what the view sets: its titles (with the extra title the data gives), the X axis
+        /// Shows what the view sets: its background, titles (with the extra title the data gives), the X axis
         /// label, its labels' angle and size, the bars' orientation, legend, grid lines and target line, the pie's style, and the gauge's theme,
-        /// needle colors and ranges. The bars' width is given to each new series (ShowXY).
+        /// needle colors and ranges. The bars' width and the pie's percentages are given to each new series (ShowXY, ShowPie).
         /// </summary>
         private void ApplyView()
         {
             this.Opacity = View.Opacity;
+            this.Background = new LinearGradientBrush(new GradientStopCollection() { new GradientStop() { Color = ColorConstants.GetColor(View.Background1), Offset = 0 }, new GradientStop() { Color = ColorConstants.GetColor(View.Background2), Offset = 1 } }, 90);
             Brush oLabelBrush = ColorConstants.GetBrush(View.LabelColor);
             m_oTitle.Text = (View.Title + " " + View.ExtraTitle).Trim();
             m_oSubTitle.Text = View.SubTitle;
@@ -356,15 +357,33 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
             m_oGauge.Theme = View.Theme;
             m_oGaugeNeedle1.Foreground = ColorConstants.GetBrush(View.Needle1);
             m_oGaugeNeedle2.Foreground = ColorConstants.GetBrush(View.Needle2);
+            ApplyGaugeRanges();
+        }
+
+        /// <summary>
+        /// The gauge's bands. Normal: green up to RangeGreen, yellow on to RangeYellow and red on to
+        /// RangeRed, on the scale, or as shares of RangeMaximum of the scale's top when
+        /// RangeIsPercentage. Difference: the view's three ranges as they are given.
+        /// </summary>
+        private void ApplyGaugeRanges()
+        {
+            if (View.IsRangeNormal)
+            {
+                double dScale = View.RangeIsPercentage ? m_oGauge.Maximum / View.RangeMaximum : 1;
+                SetGaugeRange(m_aGaugeRanges[0], 0, View.RangeGreen * dScale, ColorConstants.Green.ToString());
+                SetGaugeRange(m_aGaugeRanges[1], View.RangeGreen * dScale, View.RangeYellow * dScale, ColorConstants.Yellow.ToString());
+                SetGaugeRange(m_aGaugeRanges[2], View.RangeYellow * dScale, View.RangeRed * dScale, ColorConstants.Red.ToString());
+                return;
+            }
             SetGaugeRange(m_aGaugeRanges[0], View.Range1Start, View.Range1End, View.Range1Color);
             SetGaugeRange(m_aGaugeRanges[1], View.Range2Start, View.Range2End, View.Range2Color);
             SetGaugeRange(m_aGaugeRanges[2], View.Range3Start, View.Range3End, View.Range3Color);
         }
 
-        private void SetGaugeRange(RadialRange oRange, int iStart, int iEnd, string sColor)
+        private void SetGaugeRange(RadialRange oRange, double dStart, double dEnd, string sColor)
         {
-            oRange.Minimum = iStart;
-            oRange.Maximum = iEnd;
+            oRange.Minimum = dStart;
+            oRange.Maximum = dEnd;
             oRange.ColorStops = new ColorStopCollection() { new ColorStop() { Color = ColorConstants.GetColor(sColor) } };
         }
 
@@ -377,6 +396,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
             Show(m_oGaugePanel);
             m_oGauge.Minimum = 0;
             m_oGauge.Maximum = iMaxValue > 0 ? iMaxValue : View.RangeMaximum;
+            ApplyGaugeRanges();
             m_oGauge.Value = iNeedle1;
             m_oGaugeNeedle2.Value = iNeedle2;
             m_oGaugeOdometer.Text = dOdometer.ToString("N0");
@@ -441,8 +461,10 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
             ChartSeries oChartSeries = oChartData.Series.FirstOrDefault();
             if (oChartSeries != null)
             {
-                PieSeries oSeries = new PieSeries() { YPath = "Y", Label = oChartSeries.LegendLabel };
-                oSeries.DataSource = oChartSeries.SeriesData.ToList();
+                // As percentages, each slice is its share of the whole, shown on the slice.
+                double dTotal = View.IsPiePercentage ? oChartSeries.SeriesData.Sum(row => row.Y) / 100 : 0;
+                PieSeries oSeries = new PieSeries() { YPath = "Y", Label = oChartSeries.LegendLabel, ShowPointAnnotations = View.IsPiePercentage };
+                oSeries.DataSource = dTotal == 0 ? oChartSeries.SeriesData.ToList() : oChartSeries.SeriesData.Select(row => new ChartSeriesData() { Group = row.Group, X = row.X, Y = Math.Round(row.Y / dTotal, 1), Drilldown = row.Drilldown }).ToList();
                 m_oPieChart.DataSeries.Add(oSeries);
             }
         }
