@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using ComponentArt.Silverlight.DataVisualization;
 
 namespace NORVATEC.AIMS.DigitalDashboard
 {
@@ -35,6 +36,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
             {
                 ChartCategory.Items.Add("Numeric");
             }
+            Theme.ItemsSource = Theming.GetThemeNames();
 
             if (App.IsDesignMode == false)
             {
@@ -203,8 +205,8 @@ namespace NORVATEC.AIMS.DigitalDashboard
         #region Chart Event Handlers
 
         /// <summary>
-        /// ChartType is bound two-way to this combo box, so m_oChartView.ChartType already reflects
-        /// the new selection when this runs. RequireRestart stays visible only for Column, Line and
+        /// ChartCategory is bound two-way to this combo box and sets ChartType, so
+        /// m_oChartView.ChartType already reflects the new selection when this runs. RequireRestart stays visible only for Column, Line and
         /// Point.
         /// </summary>
         private void OnSelectionChangedChartCategory(object sender, SelectionChangedEventArgs e)
@@ -276,8 +278,8 @@ namespace NORVATEC.AIMS.DigitalDashboard
                 }
 
                 ColumnConfiguration.Visibility = Visibility.Collapsed;
-                // "Stacked" and "Stacked 100" are not in the combo list. They can only come from a
-                // ChartType set elsewhere, for example a predefined chart.
+                // "Stacked" and "Stacked 100" are not in the combo list. They come from the column
+                // choice below or from a ChartType set elsewhere, for example a predefined chart.
                 if (m_oChartView.ChartType == "Column" ||
                     m_oChartView.ChartType == "Stacked" ||
                     m_oChartView.ChartType == "Stacked 100")
@@ -336,8 +338,8 @@ namespace NORVATEC.AIMS.DigitalDashboard
                         m_oChartView.SqlType = "Predefined";
 
                         // For a predefined chart the builder also chooses the chart type. Because
-                        // ChartType is bound to the combo box, this can change the selection and
-                        // re-run the panel logic.
+                        // ChartType sets the ChartCategory bound to the combo box, this can change
+                        // the selection and re-run the panel logic.
                         m_oChartView.ChartType = m_oBuildPredefinedChart.ChartView.ChartType;
                         m_oChartView.PredefinedChartName = m_oBuildPredefinedChart.ChartView.PredefinedChartName;
                         m_oChartView.PredefinedChart = m_oBuildPredefinedChart.ChartView.PredefinedChart;
