@@ -287,7 +287,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 			// Icon
 			if (_iconElement != null)
 			{
-				string relPath = "/" + this.GetType().Namespace + ";component/Assets/";
+				string relPath = "pack://application:,,,/" + this.GetType().Namespace + ";component/Assets/";
 				if (DataContext is Dimension ||
 				    DataContext is Hierarchy ||
 				    DataContext is Level)

@@ -35,7 +35,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
             if (Source == null)
             {
                 var converter = new ImageSourceConverter();
-                Source = converter.ConvertFromString("/ComponentArt.Silverlight.DataVisualization.Common;component/Assets/images/spinner.png") as ImageSource;
+                Source = converter.ConvertFromString("pack://application:,,,/ComponentArt.Silverlight.DataVisualization.Common;component/Assets/images/spinner.png") as ImageSource;
             }
 
             _rotation = GetTemplateChild("Rotation") as Storyboard;
