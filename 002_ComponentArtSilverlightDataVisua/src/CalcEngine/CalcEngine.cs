@@ -445,7 +445,7 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
 
             Grid inputContainer;
 
-            inputContainer = GetTemplateChild("CalcEngine_DesignTemplate_LayoutRoot") as Grid;
+            inputContainer = GetTemplateChild("InputsContainer") as Grid;
             MessageTextBlock = GetTemplateChild("MessageTextBlock") as System.Windows.Controls.TextBlock;
 
             RegisterError();
