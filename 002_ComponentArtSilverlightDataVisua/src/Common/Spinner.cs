@@ -46,6 +46,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
                     // Only the first child animation gets the loop duration here.
                     _rotation.Children[0].Duration = new Duration(TimeSpan.FromMilliseconds(RotationLoopDuration));
                 }
+                // The template's storyboard names no target; it turns SpinnerImage, and Begin makes
+                // the clock that Start, Pause and Stop drive.
+                Storyboard.SetTarget(_rotation, GetTemplateChild("SpinnerImage"));
+                _rotation.Begin();
                 if (!_running)
                 {
                     _rotation.Pause();
