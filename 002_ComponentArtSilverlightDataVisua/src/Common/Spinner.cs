@@ -35,7 +35,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
             if (Source == null)
             {
                 var converter = new ImageSourceConverter();
-                Source = converter.ConvertFromString("/ComponentArt.Silverlight.DataVisualization.Common;component/Assets/images/spinner.png") as ImageSource;
+                Source = converter.ConvertFromString("pack://application:,,,/ComponentArt.Silverlight.DataVisualization.Common;component/Assets/images/spinner.png") as ImageSource;
             }
 
             _rotation = GetTemplateChild("Rotation") as Storyboard;
@@ -46,6 +46,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
                     // Only the first child animation gets the loop duration here.
                     _rotation.Children[0].Duration = new Duration(TimeSpan.FromMilliseconds(RotationLoopDuration));
                 }
+                // The template's storyboard names no target; it turns SpinnerImage, and Begin makes
+                // the clock that Start, Pause and Stop drive.
+                Storyboard.SetTarget(_rotation, GetTemplateChild("SpinnerImage"));
+                _rotation.Begin();
                 if (!_running)
                 {
                     _rotation.Pause();
