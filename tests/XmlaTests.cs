@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -76,6 +75,41 @@ namespace DigitalDashboard.Tests
                 XmlaQueryBuilder.ConstructQuery(source));
         }
 
+        [Fact]
+        public void ExpandingOrCollapsingAMemberDrillsTheNextQueryDownOrBackUp()
+        {
+            SynchronizationContext.SetSynchronizationContext(null);
+            string statement = null;
+            using (AutoResetEvent answered = new AutoResetEvent(false))
+            using (LoopbackServer server = new LoopbackServer(request =>
+            {
+                if (!request.Contains("<Execute"))
+                    return OrdersCube(request);
+                statement = XDocument.Parse(request).Descendants().Single(element => element.Name.LocalName == "Statement").Value;
+                // The service answers Bikes' children only when asked to drill down.
+                string answer = OrdersCube(request);
+                foreach (string child in new[] { "Mountain", "Road" })
+                    if (!statement.Contains("DRILLDOWNMEMBER"))
+                        answer = answer.Replace(Tuple("[Product].[Category]", child, 0, "[Product].[Category].&amp;[Bikes]"), "");
+                return answer;
+            }))
+            {
+                MdDataSource source = new MdDataSource() { CatalogName = "Sales", CubeName = "Orders" };
+                source.Axes[1].AxisHierarchies.Add(new Hierarchy() { UniqueName = "[Product].[Category]" });
+                source.DataStateChanged += (sender, e) => { if (e.State == ReadyState.Initialized) answered.Set(); };
+                source.ServiceUri = server.Uri;
+                Assert.True(answered.WaitOne(10000), "the first query was not answered");
+
+                source.Axes[1].Members.Single().IsExpanded = true;
+                Assert.True(answered.WaitOne(10000), "the drill-down was not answered");
+                Assert.Contains("{ HIERARCHIZE( DRILLDOWNMEMBER( { [Product].[Category].&[Bikes] }, { [Product].[Category].&[Bikes] }, RECURSIVE ), POST ) } DIMENSION PROPERTIES CHILDREN_CARDINALITY, PARENT_UNIQUE_NAME ON 1", statement);
+
+                source.Axes[1].Members.Single().IsExpanded = false;
+                Assert.True(answered.WaitOne(10000), "the drill-up was not answered");
+                Assert.Contains("{ HIERARCHIZE( { [Product].[Category].&[Bikes] }, POST ) } DIMENSION PROPERTIES CHILDREN_CARDINALITY, PARENT_UNIQUE_NAME ON 1", statement);
+            }
+        }
+
         const string Fault = "<soap:Fault><faultcode>XMLAnalysisError.0xc10a0004</faultcode><faultstring>The cube was not found.</faultstring></soap:Fault>";
 
         [Fact]
@@ -142,43 +176,34 @@ namespace DigitalDashboard.Tests
         }
 
         [Fact]
-        public void AFaultedQueryLeavesItsErrorAndTheDataNotInitialized()
+        public void AFaultAnswerIsKeptAsTheErrorAndLeavesTheCubeOrItsDataUnread()
         {
             SynchronizationContext.SetSynchronizationContext(null);
-            using (LoopbackServer server = new LoopbackServer(request => request.Contains("<Execute") ? string.Format(Envelope, Fault) : OrdersCube(request)))
-            using (ManualResetEvent failed = new ManualResetEvent(false))
+            string faulted = "MDSCHEMA_LEVELS";
+            using (LoopbackServer server = new LoopbackServer(request => request.Contains(faulted) ? string.Format(Envelope, Fault) : OrdersCube(request)))
+            using (AutoResetEvent failed = new AutoResetEvent(false))
             using (ManualResetEvent catalogs = new ManualResetEvent(false))
             {
                 MdDataSource source = new MdDataSource() { ServiceUri = server.Uri, CatalogName = "Sales" };
+                source.CubeStateChanged += (sender, e) => { if (e.State == ReadyState.Uninitialized) failed.Set(); };
                 source.DataStateChanged += (sender, e) => { if (e.State == ReadyState.Uninitialized) failed.Set(); };
                 source.GetCatalogsCompleted += (sender, e) => catalogs.Set();
                 source.CubeName = "Orders";
 
+                Assert.True(failed.WaitOne(10000), "reading the cube did not fail");
+                Assert.Null(source.Cube);
+
+                faulted = "<Execute";
+                source.CubeName = "Orders";
                 Assert.True(failed.WaitOne(10000), "the query did not fail");
+                Assert.Equal(ReadyState.Initialized, source.CubeState);
                 source.GetCatalogsAsync();
                 Assert.True(catalogs.WaitOne(10000), "the catalogs were not read");
-                Assert.Equal("The cube was not found.", Assert.IsType<SoapFaultException>(source.Error).Message);
-                Assert.Equal(ReadyState.Initialized, source.CubeState);
-                Assert.Equal(ReadyState.Uninitialized, source.DataState);
-                Assert.False(source.IsInitialized);
-            }
-        }
-
-        [Fact]
-        public void AFaultWhileReadingTheCubeLeavesItUnread()
-        {
-            SynchronizationContext.SetSynchronizationContext(null);
-            using (LoopbackServer server = new LoopbackServer(request => request.Contains("MDSCHEMA_LEVELS") ? string.Format(Envelope, Fault) : OrdersCube(request)))
-            using (ManualResetEvent failed = new ManualResetEvent(false))
-            {
-                MdDataSource source = new MdDataSource() { ServiceUri = server.Uri, CatalogName = "Sales" };
-                source.CubeStateChanged += (sender, e) => { if (e.State == ReadyState.Uninitialized) failed.Set(); };
-                source.CubeName = "Orders";
-
-                Assert.True(failed.WaitOne(10000), "reading the cube did not fail");
-                Assert.IsType<SoapFaultException>(source.Error);
-                Assert.Null(source.Cube);
-                Assert.Equal(3, server.Requests);
+                SoapFaultException error = Assert.IsType<SoapFaultException>(source.Error);
+                Assert.Equal("The cube was not found.", error.Message);
+                Assert.Equal("XMLAnalysisError.0xc10a0004", error.SoapFault.FaultCode);
+                // Three requests up to the failed read of the cube, six to read it and query, one for the catalogs.
+                Assert.Equal(10, server.Requests);
             }
         }
 
@@ -206,24 +231,6 @@ namespace DigitalDashboard.Tests
                 SoapMethod response = Assert.IsType<SoapMethod>(((SoapEnvelope)answer.Result).Method);
                 Assert.Equal("GetSalesResponse", response.MethodName);
                 Assert.Equal("42", response.MethodParameters.Single(parameter => parameter.Name == "GetSalesResult").Value);
-            }
-        }
-
-        [Fact]
-        public void AFaultInTheAnswerBecomesASoapFaultException()
-        {
-            SynchronizationContext.SetSynchronizationContext(null);
-            string fault = string.Format(Envelope, Fault);
-            using (LoopbackServer server = new LoopbackServer(request => fault))
-            using (ManualResetEvent answered = new ManualResetEvent(false))
-            {
-                Exception error = null;
-                new XmlaClient(server.Uri).BeginRequest(XmlaMethod.Execute("SELECT FROM [Nothing]", "Sales"), (sender, e) => { error = e.Error; answered.Set(); });
-
-                Assert.True(answered.WaitOne(10000), "no answer");
-                SoapFaultException soapFault = Assert.IsType<SoapFaultException>(error);
-                Assert.Equal("The cube was not found.", soapFault.Message);
-                Assert.Equal("XMLAnalysisError.0xc10a0004", soapFault.SoapFault.FaultCode);
             }
         }
     }
