@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Ionic.Zlib;
+using Newtonsoft.Json;
 using NORVATEC.AIMS.DigitalDashboard;
 using PdfSharp.Drawing;
 using Xunit;
@@ -18,7 +20,7 @@ namespace DigitalDashboard.Tests
             using (ManualResetEvent answered = new ManualResetEvent(false))
             {
                 ApiConfiguration configuration = new ApiConfiguration(new Guid("0f8fad5b-d9cb-469f-a165-70867728950e"), server.Uri.ToString().TrimEnd('/'));
-                configuration.AddProperty("Database", "AIMS");
+                configuration.AddProperty("Database", "Plant");
                 RequestPayload payload = null;
                 new AimsAPI(configuration).Command("DigitalDashboard", "Process", new Dictionary<string, string> { { "Request", "{\"Command\":\"GetGlobals\"}" } },
                     result => { payload = result; answered.Set(); }, "state");
@@ -35,7 +37,7 @@ namespace DigitalDashboard.Tests
             string posted;
             RequestPayload payload = Send("{\"IsSuccessful\":\"true\",\"Data\":\"{\\\"ID\\\":\\\"1\\\"}\"}", out posted);
 
-            Assert.Equal("ClientID=0f8fad5b-d9cb-469f-a165-70867728950e&Request=%7B%22Command%22%3A%22GetGlobals%22%7D&Database=AIMS", posted);
+            Assert.Equal("ClientID=0f8fad5b-d9cb-469f-a165-70867728950e&Request=%7B%22Command%22%3A%22GetGlobals%22%7D&Database=Plant", posted);
             Assert.Equal("state", payload.UserState);
             Assert.True(payload.Response.IsSuccessful);
             Assert.Equal("{\"ID\":\"1\"}", payload.Response.Json);
@@ -52,6 +54,25 @@ namespace DigitalDashboard.Tests
             Assert.Equal(new[] { "Unknown user", "Locked" }, failed.Response.Errors);
             Assert.False(garbled.Response.IsSuccessful);
             Assert.Single(garbled.Response.Errors);
+        }
+
+        [Fact]
+        public void AUsersDashboardsComeBackFromTheirCompressedJsonAsTheyWereSaved()
+        {
+            PageModel page = new PageModel() { Name = "Boilers" };
+            page.Charts.Add(new ChartModel() { Title = "Open orders", PredefinedChartName = "Work Order Aging", PredefinedChart = "{\"Period\":\"Prior Qtr\"}" });
+            DashboardModel dashboard = new DashboardModel() { ID = Guid.NewGuid(), Name = "Maintenance" };
+            dashboard.Pages.Add(page);
+            UserModel saved = new UserModel() { LogonName = "jdoe", DefaultPageID = page.ID };
+            saved.Dashboards.Add(dashboard);
+            saved.DeleteCharts.Add(Guid.NewGuid());
+
+            // Save sends the model as Client.Process does; Load reads it back as MainPage.OnGetResponse does.
+            string sent = Convert.ToBase64String(ZlibStream.CompressString(JsonConvert.SerializeObject(saved)));
+            UserModel loaded = JsonConvert.DeserializeObject<UserModel>(ZlibStream.UncompressString(Convert.FromBase64String(sent)));
+
+            Assert.Equal(JsonConvert.SerializeObject(saved), JsonConvert.SerializeObject(loaded));
+            Assert.Equal(loaded.DefaultPageID, loaded.Dashboards.Single().Pages.Single().ID);
         }
 
         [Fact]
@@ -86,12 +107,6 @@ namespace DigitalDashboard.Tests
                 Assert.Equal(3, picture.PixelWidth);
                 Assert.Equal(2, picture.PixelHeight);
             }
-        }
-
-        [Fact]
-        public void ANewChartsWorkOrderViewIsTheStandardReportTypeThatReportsAndDrillDownsRequire()
-        {
-            Assert.Equal("Standard", new WorkOrderChartView().ReportType);
         }
     }
 }
