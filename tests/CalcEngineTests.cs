@@ -6,7 +6,7 @@ namespace DigitalDashboard.Tests
     public class CalcEngineTests
     {
         [Fact]
-        public void EvaluatesAnExpressionOverNamedValues()
+        public void EvaluatesAParenthesizedArithmeticExpression()
         {
             object result = new ExpressionEvaluator().Evaluate("(150 - 120) * 2 / 3", null);
 

@@ -33,9 +33,17 @@ namespace DigitalDashboard.Tests
         [Fact]
         public void PeriodFilterSpansTheFiscalYear()
         {
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
             System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
-
-            string filter = new DateTimeSubs().CreateDateTimeFilter("Prior Year", new DateTime(2024, 6, 30));
+            string filter;
+            try
+            {
+                filter = new DateTimeSubs().CreateDateTimeFilter("Prior Year", new DateTime(2024, 6, 30));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
 
             Assert.Equal("between '07/01/2022 00:00:00' and '06/30/2023 23:59:59'", filter);
             Assert.Equal(3, new DateTimeSubs().GetMonthsCovered("Prior Qtr"));

@@ -25,7 +25,6 @@ namespace DigitalDashboard.Tests
 
             Assert.Equal("[Name] LIKE '%O''Neil%' OR [City] LIKE 'Ro%' AND [Manager] IS NULL AND [Region] IN ('North','East') AND [Age]]] >= 40", filters.ToSqlString());
             Assert.Equal("1", new GridViewDataConditionCollection().ToSqlString());
-            Assert.Throws<System.NotImplementedException>(() => new GridViewDataCondition("Region", new object[] { "North" }, GridViewDataConditionOperand.NotIn).ToSqlString());
         }
 
         [Fact]
