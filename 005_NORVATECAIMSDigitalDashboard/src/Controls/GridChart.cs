@@ -380,10 +380,15 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
             SetGaugeRange(m_aGaugeRanges[2], View.Range3Start, View.Range3End, View.Range3Color);
         }
 
+        /// <summary>
+        /// A band that would end before it starts ends where it starts, and its start is cleared
+        /// first: each change redraws the range, whose tick marks cannot count backwards.
+        /// </summary>
         private void SetGaugeRange(RadialRange oRange, double dStart, double dEnd, string sColor)
         {
+            oRange.Minimum = double.NaN;
+            oRange.Maximum = Math.Max(dStart, dEnd);
             oRange.Minimum = dStart;
-            oRange.Maximum = dEnd;
             oRange.ColorStops = new ColorStopCollection() { new ColorStop() { Color = ColorConstants.GetColor(sColor) } };
         }
 
