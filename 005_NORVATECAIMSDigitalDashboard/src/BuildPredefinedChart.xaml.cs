@@ -1024,7 +1024,6 @@ namespace NORVATEC.AIMS.DigitalDashboard
                     }
                     if (oItem != null)
                     {
-                        oItem.IsSelected = true;
                         TreeViewItem oParent = oItem.Parent as TreeViewItem;
                         // Walks up to the root so that a leaf such as "PM Carryover" is shown with
                         // both "Work Orders" and "Dashboard Charts" open.
@@ -1036,6 +1035,9 @@ namespace NORVATEC.AIMS.DigitalDashboard
                             oParent.IsExpanded = true;
                             oParent = oParent.Parent as TreeViewItem;
                         }
+                        // Selected once its branch is open, as collapsing a node moves the
+                        // selection under it to that node.
+                        oItem.IsSelected = true;
                     }
                 }
                 else
