@@ -1118,7 +1118,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
 			m_bIsReordering = true;
 			CloseableTabItem oItem = sender as CloseableTabItem;
 			int         iIndex = Tabs.Items.IndexOf(oItem);
-			if (iIndex + 1 < Tabs.Items.Count - 1)
+			if (iIndex + 1 < Tabs.Items.Count)
 			{
 				iIndex++;
 				Tabs.Items.Remove(oItem);
