@@ -188,7 +188,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
 
         Grid _containerGrid;
 
-        Size _contentSize = new Size();
+        Size _contentSize = Size.Empty;
         AlignmentX _alignmentX = AlignmentX.Center;
         AlignmentY _alignmentY;
         int _hideDelay = 500;
