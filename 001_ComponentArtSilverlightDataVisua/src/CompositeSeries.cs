@@ -1520,8 +1520,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             {
                 OwningChart.UpdateDefaultPalette();
                 // Series added, removed or cleared by the chart's user are preprocessed anew; the
-                // background worker's own changes (dynamic series) schedule nothing.
-                if (OwningChart.Dispatcher.CheckAccess())
+                // background worker's own changes schedule nothing, nor does a dynamic series,
+                // which the worker has the UI thread add while it runs.
+                Series added = e.NewItems == null ? null : e.NewItems[0] as Series;
+                if (OwningChart.Dispatcher.CheckAccess() && (added == null || added.DynamicParent == null))
                     OwningChart.InvalidateSeriesAndChartVisual("SubSeries changed");
             }
         }
