@@ -136,8 +136,8 @@ namespace NORVATEC.AIMS.DigitalDashboard
 
 		/// <summary>
 		/// Runs on a thread-pool thread. It aborts the request and reports "Request Timeout" to the
-		/// caller. The aborted request can also finish through OnFinalCallback with an error, so
-		/// the caller may be called twice for one command.
+		/// caller. The aborted request can also finish through CreatePostCallback or OnFinalCallback
+		/// with an error, so the caller may be called twice for one command.
 		/// </summary>
 		private void OnTimeout( object oState )
 		{
