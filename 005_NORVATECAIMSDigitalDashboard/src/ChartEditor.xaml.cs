@@ -206,8 +206,8 @@ namespace NORVATEC.AIMS.DigitalDashboard
 
         /// <summary>
         /// ChartCategory is bound two-way to this combo box and sets ChartType, so
-        /// m_oChartView.ChartType already reflects the new selection when this runs. RequireRestart stays visible only for Column, Line and
-        /// Point.
+        /// m_oChartView.ChartType already reflects the new selection when this runs. RequireRestart
+        /// stays visible only for Column, Line and Point.
         /// </summary>
         private void OnSelectionChangedChartCategory(object sender, SelectionChangedEventArgs e)
         {
