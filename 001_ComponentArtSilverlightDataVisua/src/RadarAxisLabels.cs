@@ -65,13 +65,14 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         }
 
         /// <summary>
-        /// The coordinates of the axis' labels.
+        /// The coordinates of the axis' labels; an axis without an annotation takes its default one.
         /// </summary>
         internal Collection<Coordinate> ActualCoordinates
         {
             get
             {
-                Coordinates coordinates = Axis == null || Axis.ActualAnnotation == null ? null : Axis.ActualAnnotation.ActualLabelCoordinates;
+                AxisAnnotation annotation = Axis == null ? null : Axis.ActualAnnotation ?? Axis.GetDefaultAxisAnnotation();
+                Coordinates coordinates = annotation == null ? null : annotation.ActualLabelCoordinates;
                 return coordinates == null ? new Collection<Coordinate>() : coordinates.GetCoordinateValues();
             }
         }
