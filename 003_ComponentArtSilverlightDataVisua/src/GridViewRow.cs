@@ -378,7 +378,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 
                 if (bNewSelection)
                 {
-                    this.OwningGrid.Select(this);
+                    this.OwningGrid.Select(this, false);
                 }
             }
         }
@@ -472,7 +472,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
                     if (!this.IsSelected)
                     {
                         // A plain press on an already selected row keeps the selection unchanged.
-                        this.OwningGrid.Select(this);
+                        this.OwningGrid.Select(this, false);
                     }
                 }
             }

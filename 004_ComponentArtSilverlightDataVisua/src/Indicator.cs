@@ -120,9 +120,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
             if (newValue != null)
             {
                 newValue.Palette = EffectivePalette;
+                // Nothing is drawn for a null collection, such as Indicator_Loaded leaves for a moment.
+                Draw();
             }
-
-            Draw();
         }
 
 

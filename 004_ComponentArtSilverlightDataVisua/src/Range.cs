@@ -1041,9 +1041,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
                 // range before the first draw.
                 newValue.Palette = this.EffectivePalette;
                 newValue.CollectionChanged += new NotifyCollectionChangedEventHandler(ColorStops_CollectionChanged);
+                // Nothing is drawn for a null collection, such as Range_Loaded leaves for a moment.
+                this.Draw();
             }
-
-            this.Draw();
         }
 
         /// <summary>
