@@ -1,9 +1,9 @@
-// Stand-in for Silverlight's ChildWindow: a modal window shown over the page. Show puts it in a
-// WPF window over the application's main window, with its Title as the window's title and its
-// DialogResult null, and the main window takes no input while any child window is open; setting
-// DialogResult to true or false, calling Close or the user closing that window (which answers
-// false, as the close button does) raises Closing, which may cancel, then Closed, as Silverlight
-// does.
+// Stand-in for Silverlight's ChildWindow: a modal window shown over the page. Show puts it in a WPF
+// window over the application's main window, no larger than it, as Silverlight's was bounded by the
+// plug-in's area, with its Title as the window's title and its DialogResult null, and the main
+// window takes no input while any child window is open; setting DialogResult to true or false,
+// calling Close or the user closing that window (which answers false, as the close button does)
+// raises Closing, which may cancel, then Closed, as Silverlight does.
 using System.ComponentModel;
 
 namespace System.Windows.Controls
@@ -51,6 +51,8 @@ namespace System.Windows.Controls
                 window.Owner = Application.Current.MainWindow;
                 window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 window.SizeToContent = SizeToContent.WidthAndHeight;
+                window.MaxWidth = window.Owner.ActualWidth;
+                window.MaxHeight = window.Owner.ActualHeight;
                 window.Title = Convert.ToString(Title);
                 window.Content = this;
                 window.Closing += (sender, e) =>

@@ -2706,7 +2706,6 @@ namespace NORVATEC.AIMS.DigitalDashboard
 				oDashboard.CanEdit    = oDV.UserDashboard.CanEdit;				
 				oDashboard.Owner      = oDV.UserDashboard.Owner;
 				oDashboard.SetOrder(oDV.UserDashboard.Order);
-				oDashboard.PropertyChanged += new PropertyChangedEventHandler(this.OnPropertyChangedDashboard);
 
 				// Load pages designated for that dashboard
 				foreach (PageModel oPageModel in oDV.Pages)
@@ -2727,6 +2726,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
 					// Add the page to the dashboard
 					oDashboard.AddPage(oPageView);
 				}
+				oDashboard.PropertyChanged += new PropertyChangedEventHandler(this.OnPropertyChangedDashboard);
 
 				// Insert it into the collection in the right order
 				m_oUserView.AddDashboard(oDashboard);
