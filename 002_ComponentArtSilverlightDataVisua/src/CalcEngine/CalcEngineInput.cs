@@ -283,7 +283,7 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
 			{
 				if (listener.Input.ValueChanged != null)
 				{
-					listener.Input.ValueChanged(listener.Input.Parent, new DependencyPropertyChangedEventArgs());
+					listener.Input.ValueChanged(listener.Input.ParentCalcEngine, new DependencyPropertyChangedEventArgs());
 				}
 			}
 		}
