@@ -895,7 +895,9 @@ namespace NORVATEC.AIMS.DigitalDashboard
                 m_oChartView.ChartType = ((ChartView)oChart.View).ChartType;
 
                 m_oChartView.PredefinedChartName = (string)oChart.Title;
-                m_oChartView.PredefinedChart = ((ChartView)oChart.View).PredefinedChart;
+                // A copy, so the closed editor's bindings, which WPF's radio button groups can
+                // still move, reach nothing that the chart keeps.
+                m_oChartView.PredefinedChart = new ChartView((ChartView)oChart.View).PredefinedChart;
                 DialogResult = true;
             }
             else

@@ -218,6 +218,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
             else if (oView.PredefinedChart.GetType() == typeof(WorkOrderAgingChartView)) { this.PredefinedChart = new WorkOrderAgingChartView(oView.PredefinedChart as WorkOrderAgingChartView); }
             else if (oView.PredefinedChart.GetType() == typeof(PMHourLoadingChartView)) { this.PredefinedChart = new PMHourLoadingChartView(oView.PredefinedChart as PMHourLoadingChartView); }
             else if (oView.PredefinedChart.GetType() == typeof(EquipmentInventoryChartView)) { this.PredefinedChart = new EquipmentInventoryChartView(oView.PredefinedChart as EquipmentInventoryChartView); }
+            else if (oView.PredefinedChart.GetType() == typeof(EquipmentUptimeChartView)) { this.PredefinedChart = new EquipmentUptimeChartView(oView.PredefinedChart as EquipmentUptimeChartView); }
             else { this.PredefinedChart = oView.PredefinedChart; }
 
             //
