@@ -72,8 +72,9 @@ namespace System.Windows.Controls
                 openWindows++;
                 Application.Current.MainWindow.IsEnabled = false;
             }
-            window.Show();
+            // Opened comes first, so the window is centred at the size that OnOpened may set.
             OnOpened();
+            window.Show();
         }
 
         protected virtual void OnOpened()

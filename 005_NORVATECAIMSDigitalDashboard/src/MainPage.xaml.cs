@@ -2747,7 +2747,12 @@ namespace NORVATEC.AIMS.DigitalDashboard
 			Dashboards.ItemsSource = m_oUserView.CreateDashboardList();
 			LoadDashboard( m_oUserView.DefaultDashboardID );
 
-			// Setup the slideshow stuff
+			// Setup the slideshow stuff; a reload stops the timers of the load before
+			if (m_oSlideshowTimer != null)
+			{
+				m_oSlideshowTimer.Stop();
+				m_oScreenshotsTimer.Stop();
+			}
 			m_oSlideshowTimer = new System.Windows.Threading.DispatcherTimer();
 			m_oSlideshowTimer.Tick += new EventHandler(this.OnSlideshowTimerTick);
 			m_oSlideshowTimer.Interval = new TimeSpan(0,0,m_oUserView.SlideshowFrequency);
