@@ -303,8 +303,9 @@ namespace NORVATEC.AIMS.DigitalDashboard
                 DisableNode(oSql);
             }
             TreeViewItem oEquipmentUptime = FindItem(Charts, "Equipment Uptime");
-            // Equipment Uptime is shown only as a radial gauge, so it is disabled for every other
-            // chart type.
+            // Equipment Uptime is shown only as a radial gauge, so it is enabled again, then
+            // disabled for every other chart type.
+            EnableNode(oEquipmentUptime);
             if (m_oChartView.ChartType != "Gauge")
             {
                 DisableNode(oEquipmentUptime);

@@ -241,6 +241,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.PredefinedCharts
                 case "Response":
                     sSql = "select distinct code, name from cod where type = 'r' order by name";
                     break;
+                case "Classification":
                 case "Service Department":
                     sSql = "select distinct code, name from cod where type ='v' order by name";
                     break;
@@ -269,6 +270,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.PredefinedCharts
                 case "Facility/Cost Center Code":
                     sSql = "select distinct fac_info as code, fac_info as name from syteto_budget order by name";
                     break;
+                case "Account":
                 case "Account Code/Description":
                     sSql = "select distinct act_code as code, act_desc as name from syteto_budget order by name";
                     break;
@@ -724,7 +726,8 @@ namespace NORVATEC.AIMS.DigitalDashboard.PredefinedCharts
             ComboBox oBox = sender as ComboBox;
             string sValue = oBox.SelectedValue as string;
 
-            if (HasTargetCode())
+            // As for the filters, the target codes wait for the facility
+            if (HasTargetCode() && m_sFacilityFilter != string.Empty)
             {
                 LoadTargetCodes((string)GetTargetField().SelectedValue);
             }
@@ -1533,12 +1536,8 @@ namespace NORVATEC.AIMS.DigitalDashboard.PredefinedCharts
             LoadFilterList(GetFilterList(3).Name, (string)GetFilter(3).SelectedValue, oCodes3);
             LoadFilterList(GetFilterList(4).Name, (string)GetFilter(4).SelectedValue, oCodes4);
 
-            // Setup default target code
-            if (m_oView.PredefinedChart.GetType() == typeof(LaborChartView))
-            {
-                LoadTargetCodes((string)GetTargetField().SelectedValue);
-            }
-            else if (m_oView.PredefinedChart.GetType() == typeof(EmployeeProductivityChartView))
+            // Setup default target code, now that the facility is known
+            if (HasTargetCode())
             {
                 LoadTargetCodes((string)GetTargetField().SelectedValue);
             }
