@@ -98,6 +98,8 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 
       this.PageSize = 20;
       this.PagerMode = GridViewPagerMode.Dynamic;
+      // Client mode counts and shows the rows of ItemsSource without a NeedData handler.
+      this.RunningMode = GridViewRunningMode.Client;
       this.ColumnResizingMode = GridViewColumnResizingMode.Normal;
       this.Indent = new GridLength(20);
       this.AutoGenerateColumns = true;
