@@ -52,7 +52,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
       public CommonPopup()
       {
         mode = PopupType.Popup;
-        innerPopup = new Popup();
+        // As a Silverlight popup, it lets transparency through: what it leaves undrawn, such as
+        // the licence watermark's empty grid, shows the window beneath and takes no click.
+        innerPopup = new Popup() { AllowsTransparency = true };
       }
 
       public void Dispose()
