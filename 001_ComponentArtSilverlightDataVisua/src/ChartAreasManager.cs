@@ -657,6 +657,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         this.X2AxisStackPanel = new CoordinateAxisStackPanel(Chart);
         this.Y1AxisStackPanel = new CoordinateAxisStackPanel(Chart);
         this.Y2AxisStackPanel = new CoordinateAxisStackPanel(Chart);
+        // No side stack takes a radar chart's panels, and its Y labels stand one above another,
+        // so the default Y labels are fitted as on a left axis.
+        if (this.Chart is RadarChart)
+          this.Y1AxisStackPanel.Position = AxisPosition.Left;
 
         if (this.CoordinatesMapping.IsHorizontal)
         {
