@@ -72,9 +72,16 @@ namespace System.Windows.Controls
                 openWindows++;
                 Application.Current.MainWindow.IsEnabled = false;
             }
-            // Opened comes first, so the window is centred at the size that OnOpened may set.
-            OnOpened();
-            window.Show();
+            // Opened comes first, so the window is centred at the size that OnOpened may set; the
+            // window shows even if OnOpened throws, so it can still be closed.
+            try
+            {
+                OnOpened();
+            }
+            finally
+            {
+                window.Show();
+            }
         }
 
         protected virtual void OnOpened()
