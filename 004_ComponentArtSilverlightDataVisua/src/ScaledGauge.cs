@@ -454,15 +454,15 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
                 {
                     // New scales take the gauge's layout at the moment they are added.
                     item.ScaleLayout = this.ScaleLayout;
-                    // The first scale added while the gauge has no visual parent (XAML parsing)
-                    // replaces the default scale: a new collection is made and every old item
-                    // except scale0 is copied into it. Adds after that go to the new collection
-                    // and take the normal path.
+                    // The first scale added while XAML is read (the gauge has no visual parent
+                    // or is not yet initialized) replaces the default scale: a new collection is
+                    // made and every old item except scale0 is copied into it. Adds after that go
+                    // to the new collection and take the normal path.
                     if (hasDefaultScale || (scales0 != scales && sender == scales0))
                     {
-                        // Once the gauge has a parent, added scales are kept alongside the default
-                        // one instead of replacing it.
-                        if (VisualTreeHelper.GetParent(this) == null)
+                        // Once the gauge has a parent and is initialized, added scales are kept
+                        // alongside the default one instead of replacing it.
+                        if (VisualTreeHelper.GetParent(this) == null || !IsInitialized)
                         {
                             hasDefaultScale = false;
                             CreateScalesCollection();
