@@ -195,6 +195,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
         private void ChartAnimatorCompleted(object sender, EventArgs e)
         {
+            ((Animator)sender).Completed -= ChartAnimatorCompleted;
             // Reactivate animations for Axis instances if axes could be
             // updated while rendering the initial frame.
             this.HandleOnLoadAnimationCompleted(); 
