@@ -88,11 +88,12 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                 NativeSize = Utils.MeaningFulSize(Visual);
             }
 			double w = NativeSize.Width, h = NativeSize.Height;
-			// These are the midpoints of the four sides, not the corners, so the rotated enclosing
-			// rectangle is the diamond's bounds. For a 40 x 10 label rotated by 90, the points
+			// These are the midpoints of the four sides followed by the corners, so the rotated
+			// enclosing rectangle covers the whole label. For a 40 x 10 label rotated by 90, the points
 			// span 10 wide and 40 high.
 			mainPoints = new Point[]
-			{ new Point(w / 2, 0), new Point(w, h / 2), new Point(w / 2, h), new Point(0, h / 2) };
+			{ new Point(w / 2, 0), new Point(w, h / 2), new Point(w / 2, h), new Point(0, h / 2),
+			  new Point(0, 0), new Point(w, 0), new Point(w, h), new Point(0, h) };
 
 			mainPointsRotated = new Point[mainPoints.Length];
         }
