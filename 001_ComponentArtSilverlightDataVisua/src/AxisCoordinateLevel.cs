@@ -165,7 +165,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 						label.MoveToTheRightOf(new Point(elementMargin, m.Logical2Device(logicalPosition, m.Depth)));
 						break;
 					case AxisPosition.Top:
-						label.MoveAbove(new Point(m.Logical2Device(logicalPosition, m.Depth), maximumHeight - elementMargin));
+						label.MoveAbove(new Point(m.Logical2Device(logicalPosition, m.Depth), maximumHeight));
 						break;
 					case AxisPosition.Bottom:
 						label.MoveBelow(new Point(m.Logical2Device(logicalPosition, 0), elementMargin));
