@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Data;
 using System.Collections;
+using System.Collections.Generic;
 
 namespace ComponentArt.Silverlight.DataVisualization.Charting
 {
@@ -634,6 +635,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             // The true flag builds the dimension from the source values, and its min and max
             // become the global range.
             this.dimension = DataDimension.CreateDimension(val, true);
+            List<object> items = new List<object>();
+            foreach (object item in source)
+                items.Add(item);
+            this.dimension.Initialize(items, xValueBinding.Path.Path);
 
             RegisteredGlobalMaxValue = dimension.MaxValue;
             RegisteredGlobalMinValue = dimension.MinValue;
@@ -652,8 +657,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         {
             get
             {
-                // The larger end of the front and back planes is taken, which is used as the full
-                // axis length in the 3D blend.
+                // The larger end of the front and back planes is taken as the axis length.
                 return Math.Max(this.maxTargetAtDepth0, this.maxTargetAtFullDepth);
             }
         }
@@ -778,7 +782,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         {
             // The fraction along the axis is blended between the front plane (depth 0) and the
             // back plane (full depth) according to depthRatio.
-            double fraction = targetCoord / this.TargetLength;
+            double frontLength = this.maxTargetAtDepth0 - this.minTargetAtDepth0;
+            double fraction = frontLength == 0.0 ? 0.0 : (targetCoord - this.minTargetAtDepth0) / frontLength;
             // Zero depth means a 2D axis, so only the front plane is used.
             double depthRatio = this.Depth == 0.0 ? 0.0 : depth / this.Depth;
             double position = depthRatio * (fraction * this.maxTargetAtFullDepth + (1.0 - fraction) * this.minTargetAtFullDepth) + (1.0 - depthRatio) * (fraction * this.maxTargetAtDepth0 + (1.0 - fraction) * this.minTargetAtDepth0);
