@@ -104,7 +104,12 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         private static void OnVisibilityChanged(System.Windows.DependencyObject o, System.Windows.DependencyPropertyChangedEventArgs e)
         {
             ChartAreaMember instance = (ChartAreaMember)o;
-            instance.Visible = ((System.Windows.Visibility)(e.NewValue) == System.Windows.Visibility.Visible);
+            bool visible = ((System.Windows.Visibility)(e.NewValue) == System.Windows.Visibility.Visible);
+            instance.OnVisibleChanged(visible);
+            if (instance.Chart != null)
+            {
+                instance.Chart.InvalidateCoordinateRanges("Visibility of a(n) '" + instance.GetType().Name + "' changed ");
+            }
         }
 
         internal bool Visible 
@@ -115,17 +120,12 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             }
             set
             {
-                // Acts only on an actual change. It then updates the Visual through
-                // OnVisibleChanged and invalidates the chart's coordinate ranges, which may depend
-                // on visible members.
+                // Acts only on an actual change. The Visibility change callback then updates the
+                // Visual through OnVisibleChanged and invalidates the chart's coordinate ranges,
+                // which may depend on visible members.
                 if (Visibility == System.Windows.Visibility.Visible != value)
                 {
                     Visibility = (value) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
-                    OnVisibleChanged(value);
-                    if (Chart != null)
-                    {
-                        Chart.InvalidateCoordinateRanges("Visibility of a(n) '" + GetType().Name + "' changed ");
-                    }
                 }
             }
         }
