@@ -414,9 +414,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         storedAxis.UpdateFrom(axis);
       }
 
-      // When the same instance is passed again, storedAxis == axis, so nothing is added and
-      // duplicates are avoided.
-      if (storedAxis != axis) { this.AllAxes.Add(axis); }
+      // An axis whose Id is already stored (the same instance included) was merged above and is
+      // not added again.
+      if (storedAxis == null) { this.AllAxes.Add(axis); }
     }
 
     internal void RemoveAxis(Axis axis)
