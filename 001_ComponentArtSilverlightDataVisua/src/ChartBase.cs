@@ -2342,6 +2342,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             if (this.backgroundWorkerActive)
             {
                 this.ScheduleUpdate(this.updateLevel, this.updateReason);
+                this.updateLevel = ChartUpdateLevel.None;
+                this.updateReason = "";
                 return;
             }
             if (this.updateLevel != ChartUpdateLevel.None)
