@@ -140,6 +140,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting {
                 visualCanvas.Children.Add(this.shadowCanvas);
             }
 
+            if (this.backCanvas.Parent is Panel)
+                ((Panel)this.backCanvas.Parent).Children.Remove(this.backCanvas);
+            if (this.frontCanvas.Parent is Panel)
+                ((Panel)this.frontCanvas.Parent).Children.Remove(this.frontCanvas);
             visualCanvas.Children.Add(this.backCanvas);
             visualCanvas.Children.Add(this.frontCanvas);
 
