@@ -549,8 +549,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                     }
                 }
                 // Outputs stay null when no sub-series contributed, because yMin then remains
-                // Double.MaxValue, which is above yMax. The visible pair is gated on the same yMin
-                // <= yMax test.
+                // Double.MaxValue, which is above yMax. The visible pair is gated on its own
+                // yVisibleMin <= yVisibleMax test.
                 if (!TryToSetCurrentYRanges(yMin, yMax, yVisibleMin, yVisibleMax))
                 {
                     if (yMin <= yMax)
@@ -558,7 +558,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                         minY = yMin;
                         maxY = yMax;
                     }
-                    if (yMin <= yMax)
+                    if (yVisibleMin <= yVisibleMax)
                     {
                         minYVisible = yVisibleMin;
                         maxYVisible = yVisibleMax;
@@ -644,7 +644,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                                     // PoropagateTopOfTheStackPoint updates the positive side.
                                     if (InternalCompositionKind == ComponentArt.Silverlight.DataVisualization.Charting.CompositionKind.Stacked100)
                                     {
-                                        prevNegPoint[jj].TopOfDataPointStack = dp;
+                                        dp.StackingDataPoint.TopOfDataPointStack = dp;
                                         dp.TopOfDataPointStack = dp;
                                     }
                                 }
@@ -1513,6 +1513,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                         // depend on how many sub-series there are.
                         ObjectModelNode.AddCollectionPropertyChild(s.ObjectModelNode, "SubSeries");
                         s.Owner = this;
+                        if (this.Context != null)
+                        {
+                            s.Context = this.Context;
+                        }
                     }
                 }
             }
