@@ -214,10 +214,13 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 				}
 				else
 				{
-					// Label coordinate changes trigger a rebuild. The handler is added on every
-					// call and never removed, so repeated builds attach it again.
+					// Label coordinate changes trigger a rebuild. Any earlier subscription is
+					// removed first, so repeated builds attach the handler only once.
 					if (annotation.ActualLabelCoordinates != null)
+					{
+						annotation.ActualLabelCoordinates.PropertyChanged -= LabelCoordinates_PropertyChanged;
 						annotation.ActualLabelCoordinates.PropertyChanged += LabelCoordinates_PropertyChanged;
+					}
 				}
 				if (annotation == null)
 				{
@@ -244,7 +247,12 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 			// notification.
 			Dispatcher.BeginInvoke(delegate
 			{
+				Visual.Children.Clear();
 				BuildVisual();
+				if (visual != null)
+				{
+					Visual.Children.Add(visual);
+				}
 			});
 		}
 
