@@ -153,8 +153,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
         /// <summary>
         /// Fills the collection with evenly stepped values covering [min, max]. From and To
-        /// override the axis values; an explicit From and To without Step yield just the two end
-        /// points.
+        /// override the axis values; an explicit From and To without Step or NumberOfPoints yield
+        /// just the two end points.
         /// </summary>
         internal void PopulateCoordinatesArithmetic(System.Collections.IList collection, double minLogicalDistance)
         {
@@ -215,7 +215,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
             //If min and max are set, and step and number of points are not,
             //return only 2 coordinates, for minimum and maximum
-            if (IsSet(From) && IsSet(To) && !IsSet(Step))
+            if (IsSet(From) && IsSet(To) && !IsSet(Step) && !IsSet(NumberOfPoints))
             {
                 collection.Add(new Coordinate(From, Dimension, FormattingString));
                 collection.Add(new Coordinate(To, Dimension, FormattingString));
