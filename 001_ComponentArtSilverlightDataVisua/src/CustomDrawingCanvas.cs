@@ -46,8 +46,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                 // use this series' axis until another series is passed.
                 coordinateSystem.YAxisMapping = series.ActualYAxis.AxisMapping;
             }
-            // series.Z0 is read even when series is null, so a null series fails here.
-            return coordinateSystem.Data2Device(xCoordinate, yCoordinate, series.Z0);
+            // With no series, no z projection is applied.
+            return coordinateSystem.Data2Device(xCoordinate, yCoordinate, series != null ? series.Z0 : 0);
         }
 
         /// <summary>
@@ -58,8 +58,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         /// <returns>Point in canvas</returns>
         public System.Windows.Point Data2Canvas(object xCoordinate, object yCoordinate)
         {
-            // Uses ReferentSeries, which must be set before either overload without a series is
-            // called.
+            // Uses ReferentSeries; when it is null, the current Y axis and no z projection are used.
             return Data2Canvas(xCoordinate, yCoordinate, this.ReferentSeries);
         }
 
