@@ -208,7 +208,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         private void OrderCoordinates()
         {
             // Sorting is done once per registration cycle; InitializeValuesRegistration clears the
-            // collection but not this flag.
+            // collection and this flag.
             if (coordinatesAreOrdered || XCoordinates.Count <= 1)
             {
                 return; 
@@ -391,6 +391,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         internal override object Logical2Data(double logical)
         {
             //Binary search in horizontal coordinates
+            this.OrderCoordinates();
             return this.BinaryLogical2Data(logical, 0, this.XCoordinates.Count - 1);
         }
 
@@ -415,11 +416,11 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
                 // Reached when no node's range contains the coordinate, such as a value before the
                 // first node or in a gap between nodes.
-                throw new Exception("Something in implementation wrong here!");
+                return null;
             }
 
             int ixm = (ix0 + ix1) / 2;
-            // Relies on XCoordinates being ordered by start; it is not sorted here.
+            // Relies on XCoordinates being ordered by start, as Logical2Data ensures.
             if (LogicalMin(XCoordinates[ixm]) <= logical)
             {
                 return this.BinaryLogical2Data(logical, ixm, ix1);
@@ -607,9 +608,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             maxTimeUnit = TimeUnit.None;
             minTimeUnit = TimeUnit.Millennium;
 
-            // Clearing leaves coordinatesAreOrdered unchanged, so a second cycle may skip the sort
+            // Clearing also resets coordinatesAreOrdered, so a second cycle sorts again
             // in OrderCoordinates.
             XCoordinates.Clear();
+            coordinatesAreOrdered = false;
         }
         #endregion
     }
