@@ -275,7 +275,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             DependencyPropertyChangedEventArgs e)
         {
             DataPoint dp = (DataPoint)o;
-            double logY = Convert.ToDouble(dp.Y);
+            double logY;
+            try { logY = Convert.ToDouble(dp.Y); }
+            catch { logY = double.NaN; }
         }
 
         /// <summary>Gets or sets data point Z (this propertyis used only with marker and financial charts).</summary>
@@ -522,7 +524,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         {
             DataPoint dp = (DataPoint)o;
             // The handler is attached only to values that raise change notifications. The previous
-            // InputData is not detached here.
+            // InputData is detached here.
+            if (e.OldValue is INotifyPropertyChanged)
+                (e.OldValue as INotifyPropertyChanged).PropertyChanged -= dp.inpc_PropertyChanged;
             if (e.NewValue is INotifyPropertyChanged)
                 dp.RegisterPropetyChangeHandling(e.NewValue as INotifyPropertyChanged);
         }
@@ -538,7 +542,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         void inpc_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             Chart.InvalidateSeriesAndChartVisual("Property changed :" + e.PropertyName);
-            (InputData as INotifyPropertyChanged).PropertyChanged -= inpc_PropertyChanged;
+            (sender as INotifyPropertyChanged).PropertyChanged -= inpc_PropertyChanged;
         }
 
         /// <summary>Gets value relative to series total value</summary>
