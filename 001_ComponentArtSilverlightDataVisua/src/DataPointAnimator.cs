@@ -66,10 +66,13 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                         anim2.EasingFunction = null;
                         anim2.Duration = 1000;
 
-                        // Positions come from MainVisual even when the annotation visual is
-                        // animated.
-                        double left = (double)dataPoint.MainVisual.GetValue(Canvas.LeftProperty);
-                        double top = (double)dataPoint.MainVisual.GetValue(Canvas.TopProperty);
+                        // Positions come from the visual being animated.
+                        double left = (double)dataPointVisual.GetValue(Canvas.LeftProperty);
+                        double top = (double)dataPointVisual.GetValue(Canvas.TopProperty);
+                        // An unplaced visual, such as the annotation canvas, sits at 0, 0; WPF
+                        // reports its Canvas.Left and Top as NaN, which an animation cannot take.
+                        if (double.IsNaN(left)) left = 0;
+                        if (double.IsNaN(top)) top = 0;
 
                         // Points drop from twice the chart height above the area to their placed
                         // position, with the X position kept.
