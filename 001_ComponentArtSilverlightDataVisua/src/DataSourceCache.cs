@@ -82,6 +82,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                 throw new Exception("Implementation: Items cannot be added to a finished data source casche."); 
             }
             items.Add(item);
+            if (!this.SubsamplingEnabled)
+            {
+                WorkingSetSize = items.Count;
+            }
         }
 
         /// <summary>
