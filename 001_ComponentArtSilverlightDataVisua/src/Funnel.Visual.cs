@@ -306,12 +306,12 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         }
 
         /// <summary>
-        /// Only redraws the existing segments. Items that are added or removed are not turned into
-        /// segments here.
+        /// Rebuilds the segments from the data source, so items that are added or removed are
+        /// reflected in the funnel.
         /// </summary>
         void Funnel_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            QueueUpdateVisual();
+            CreateSegmentsFromDataSource();
         }
 
         /// <summary>
