@@ -147,7 +147,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             // the cone's share of the profile area. Both are normalised by IJ, the total area, so
             // the value runs from 0 to 1.
             var betaStar = (FunnelHNeck - FunnelH0) / (FunnelH1 - FunnelH0);
-            var A = -0.5 * (FunnelR0 - FunnelR1);
+            var A = -0.5 * (FunnelR0 - FunnelR1) / betaStar;
             var B = FunnelR0;
             var deltaStar = A * betaStar * betaStar + B * betaStar;
             var IJ = (deltaStar) + (1 - betaStar) * FunnelR1;
