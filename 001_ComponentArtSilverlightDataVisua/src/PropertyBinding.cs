@@ -66,7 +66,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                     }
                     if (pi != null)
                     {
-                        this.Value = pi.GetValue(this.dataContext, null);
+                        this.Value = this.dataContext != null ? pi.GetValue(this.dataContext, null) : null;
                     }
                     else if(!SetVauleUsinCalc())
                     {
