@@ -86,15 +86,14 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
     /// <summary>
     /// Utils.Clone copies this series, but the copy gets a fresh, empty point collection with its
-    /// own handler so it does not share points with this series. Note that this series' own
-    /// ObjectModelNode is the one replaced.
+    /// own handler so it does not share points with this series. The copy also gets its own
+    /// ObjectModelNode.
     /// </summary>
     internal Series Clone()
     {
       Series result = Utils.Clone(this) as Series;
-      objectModelNode = new ObjectModelNode(this);
-      result.dataPoints = new DataPointCollection();
-      result.dataPoints.CollectionChanged += new NotifyCollectionChangedEventHandler(result.dataPoints_CollectionChanged);
+      result.objectModelNode = new ObjectModelNode(result);
+      result.DataPoints = new DataPointCollection();
       return result;
     }
 
@@ -195,8 +194,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
       if (Chart as XYChart != null) {
         xRangeStart = (Chart as XYChart).ActualXRangeStart;
         xRangeEnd = (Chart as XYChart).ActualXRangeEnd;
-        // When ActualXRangeEnd is null on an XY chart, the cache is never set and the method
-        // returns (bool)null, which throws.
+        // When ActualXRangeEnd is null on an XY chart, the even-spacing estimate below is used.
         if (Chart as XYChart != null && xRangeEnd != null) {
           double rangeLogical = Math.Abs(XAxisMapping.Data2Logical(xRangeEnd) - XAxisMapping.Data2Logical(xRangeStart));
           double data2PixelScale = (margin * rangeLogical) / length;
@@ -220,6 +218,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             }
           }
           toShowDefaultLineMarkers = true;
+        }
+        else {
+          toShowDefaultLineMarkers = (length / Math.Max(dataPoints.Count - 1, 1) > margin);
         }
       }
       else {
@@ -476,7 +477,13 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
     public DataPointCollection DataPoints {
       get { return dataPoints; }
       set {
+        if (dataPoints != null) {
+          dataPoints.CollectionChanged -= new NotifyCollectionChangedEventHandler(dataPoints_CollectionChanged);
+        }
         dataPoints = value;
+        if (dataPoints != null) {
+          dataPoints.CollectionChanged += new NotifyCollectionChangedEventHandler(dataPoints_CollectionChanged);
+        }
       }
     }
 
@@ -651,7 +658,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         }
 
         seriesNameBP.DataContext = item;
-        string childName = seriesNameBP.GetString;
+        string childName = seriesNameBP.GetString ?? "";
 
         // Consecutive items often belong to the same child, so the last child is reused without a
         // dictionary lookup.
@@ -660,8 +667,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
           child = oldChild;
         }
         else {
-          // A null value from GetString would make TryGetValue throw, because Dictionary does not
-          // accept null keys.
+          // A null value from GetString is grouped under the empty name, because Dictionary does
+          // not accept null keys.
           if (!dynamicChildren.TryGetValue(childName, out child)) {
             child = CreateAndCopyProperties(childName);
             // handle this case after the dynamic child was created!
