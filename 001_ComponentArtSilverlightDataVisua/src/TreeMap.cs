@@ -125,8 +125,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
             this.Popup = this.GetTemplateChild("Popup") as DashboardPopup;
 
-            // A popup is optional in the template. Other handlers use Popup without checking it
-            // for null.
+            // A popup is optional in the template. The mouse handlers check Popup for null.
             if (this.Popup != null)
             {
                 this.Popup.Hide();
@@ -146,7 +145,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             // pointer. In that case the event args carry a null node.
             if (this.MouseEnterTreeMapNode != null)
             {
-                TreeMapNode node = this.RootMapNode.GetLeafNodeAt(e.GetPosition(this));
+                TreeMapNode node = this.RootMapNode != null ? this.RootMapNode.GetLeafNodeAt(e.GetPosition(this)) : null;
                 this.MouseEnterTreeMapNode(this, new TreeMapNodeEventArgs(node, e));
             }
 
@@ -163,13 +162,16 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
             // Leave is raised only for the node recorded in Popup.Tag, which is the one the popup
             // last showed. Tag is then cleared, so the next entry counts as a fresh node.
-            if (this.MouseLeaveTreeMapNode != null && this.Popup.Tag != null)
+            if (this.MouseLeaveTreeMapNode != null && this.Popup != null && this.Popup.Tag != null)
             {
                 this.MouseLeaveTreeMapNode(this, new TreeMapNodeEventArgs(this.Popup.Tag as TreeMapNode, e));
             }
 
-            this.Popup.Tag = null;
-            this.Popup.Hide();
+            if (this.Popup != null)
+            {
+                this.Popup.Tag = null;
+                this.Popup.Hide();
+            }
         }
 
 
@@ -179,7 +181,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
             if (this.MouseMoveOverTreeMapNode != null)
             {
-                TreeMapNode node = this.RootMapNode.GetLeafNodeAt(e.GetPosition(this));
+                TreeMapNode node = this.RootMapNode != null ? this.RootMapNode.GetLeafNodeAt(e.GetPosition(this)) : null;
                 if (node != null)
                 {
                     this.MouseMoveOverTreeMapNode(this, new TreeMapNodeEventArgs(node, e));
@@ -199,7 +201,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
             if (this.MouseLeftButtonDownAtTreeMapNode != null)
             {
-                TreeMapNode node = this.RootMapNode.GetLeafNodeAt(e.GetPosition(this));
+                TreeMapNode node = this.RootMapNode != null ? this.RootMapNode.GetLeafNodeAt(e.GetPosition(this)) : null;
                 if (node != null)
                 {
                     this.MouseLeftButtonDownAtTreeMapNode(this, new TreeMapNodeEventArgs(node, e));
@@ -214,7 +216,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
             if (this.MouseLeftButtonUpAtTreeMapNode != null)
             {
-                TreeMapNode node = this.RootMapNode.GetLeafNodeAt(e.GetPosition(this));
+                TreeMapNode node = this.RootMapNode != null ? this.RootMapNode.GetLeafNodeAt(e.GetPosition(this)) : null;
                 if (node != null)
                 {
                     this.MouseLeftButtonUpAtTreeMapNode(this, new TreeMapNodeEventArgs(node, e));
@@ -228,7 +230,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
             if (this.MouseRightButtonDownAtTreeMapNode != null)
             {
-                TreeMapNode node = this.RootMapNode.GetLeafNodeAt(e.GetPosition(this));
+                TreeMapNode node = this.RootMapNode != null ? this.RootMapNode.GetLeafNodeAt(e.GetPosition(this)) : null;
                 if (node != null)
                 {
                     this.MouseRightButtonDownAtTreeMapNode(this, new TreeMapNodeEventArgs(node, e));
@@ -243,7 +245,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
             if (this.MouseRightButtonUpAtTreeMapNode != null)
             {
-                TreeMapNode node = this.RootMapNode.GetLeafNodeAt(e.GetPosition(this));
+                TreeMapNode node = this.RootMapNode != null ? this.RootMapNode.GetLeafNodeAt(e.GetPosition(this)) : null;
                 if (node != null)
                 {
                     this.MouseRightButtonUpAtTreeMapNode(this, new TreeMapNodeEventArgs(node, e));
@@ -254,6 +256,11 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
         private void HandlePopupAt(Point point, MouseEventArgs e)
         {
+            if (this.RootMapNode == null || this.Popup == null)
+            {
+                return;
+            }
+
             TreeMapNode node = this.RootMapNode.GetLeafNodeAt(point);
 
             // Equals handles a null on either side. Moving between two nodes raises Leave for the
@@ -271,10 +278,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                 }
             }
 
-            // The previous node stays in Popup.Tag when the pointer is over no node. The popup is
-            // hidden, but Tag still names the last node.
+            // Popup.Tag is cleared when the pointer is over no node, and the popup is hidden.
             if (node == null)
             {
+                this.Popup.Tag = null;
                 this.Popup.Hide();
                 return;
             }
