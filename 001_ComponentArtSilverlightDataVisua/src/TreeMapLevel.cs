@@ -93,6 +93,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             // Linear mode blends colors between mapping entries rather than stepping from one
             // entry to the next.
             this.ValueToBackgroundColorMapping.InterpolationMode = ValueToColorInterpolationMode.Linear;
+            this.NodeAnnotation = new TreeMapNodeAnnotation { };
         }
 
         /// <summary>
