@@ -761,6 +761,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                 if (this.Children == null || this.Children.Count == 0)
                 {
                     this.rectangle = new Rectangle { Fill = this.Brush };
+                    this.rectangle.Margin = new Thickness(0, headerHeight, 0, 0);
                     grid.Children.Add(this.rectangle);
                 }
             }
@@ -780,10 +781,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             }
 
             // Small nodes get only their fill, with no annotation or template. The rectangle is
-            // added a second time here for leaves with a brush.
+            // added here only for leaves without a brush.
             if (smallSize)
             {
-                if (!hasChildren)
+                if (!hasChildren && this.Brush == null)
                 {
                     this.rectangle = new Rectangle { Fill = this.Brush };
                     this.rectangle.Margin = new Thickness(0, headerHeight, 0, 0);
