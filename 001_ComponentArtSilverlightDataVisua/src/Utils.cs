@@ -490,8 +490,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                     }
                     else if (pValue is UIElement)
                     {
-                        object clonedElement = pi.PropertyType.GetConstructors()[0].Invoke(null);
-                        Clone(clonedElement);
+                        object clonedElement = Clone(pValue);
                         pi.SetValue(newObj, clonedElement, null);
                     }
                     else
