@@ -81,7 +81,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                     // used unblended.
                     if (colorBefore == null)
                     {
-                        res = colorAfter.Color;
+                        res = (colorAfter ?? this[0]).Color;
                     }
                     else if (colorAfter == null)
                     {
