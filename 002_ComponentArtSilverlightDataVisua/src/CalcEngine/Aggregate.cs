@@ -29,6 +29,10 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
 
         public double Sum2 { get; private set; }
 
+        private double runningMean;
+
+        private double sumSquaredDeviations;
+
         public double Variance { get; private set; }
 
         public double StdDev { get; private set; }
@@ -41,10 +45,12 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
             Sum += x;
             Sum2 += x * x;
             Avg = Sum / Count;
-            // Sample variance (n-1) from the running sums, for example 1,2,3: (14 - 3*4)/2 = 1.
-            // One value gives 0. Rounding can make this slightly negative, in which case StdDev is
-            // NaN.
-            Variance = (Count > 1) ? (Sum2 - Count * Avg * Avg) / (Count - 1) : 0;
+            double delta = x - runningMean;
+            runningMean += delta / Count;
+            sumSquaredDeviations += delta * (x - runningMean);
+            // Sample variance (n-1) from the running sum of squared deviations from the mean, for
+            // example 1,2,3: 2/2 = 1. One value gives 0.
+            Variance = (Count > 1) ? sumSquaredDeviations / (Count - 1) : 0;
             StdDev = Math.Sqrt(Variance);
         }
     }
