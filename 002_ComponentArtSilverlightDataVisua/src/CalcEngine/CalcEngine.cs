@@ -53,6 +53,7 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
             // when AutoRefresh is false.
             BindingOperations.SetBinding(this, CalcEngine._DataContextProperty, new Binding("DataContext") { Source = this });
 
+            Inputs.CollectionChanged -= Inputs_CollectionChanged;
             Inputs.CollectionChanged += Inputs_CollectionChanged;			
 		}
 
@@ -385,6 +386,15 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
         private static void Inputs_PropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			CalcEngine ctl = d as CalcEngine;
+			var oldInputs = e.OldValue as ObservableCollection<CalcEngineInput>;
+			if (oldInputs != null)
+				oldInputs.CollectionChanged -= ctl.Inputs_CollectionChanged;
+			var newInputs = e.NewValue as ObservableCollection<CalcEngineInput>;
+			if (newInputs != null)
+			{
+				newInputs.CollectionChanged -= ctl.Inputs_CollectionChanged;
+				newInputs.CollectionChanged += ctl.Inputs_CollectionChanged;
+			}
 			if (ctl.AutoRefresh)
 				ctl._refresh(false);
 		}
@@ -437,7 +447,8 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
 
         /// <summary>
         /// Places the input elements inside the template grid. At run time the control collapses
-        /// once it is templated, and RegisterError makes it visible again when an error occurs.
+        /// once it is templated unless an error is already shown, and RegisterError makes it
+        /// visible again when an error occurs.
         /// </summary>
         public override void OnApplyTemplate()
         {
@@ -458,7 +469,7 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
                 }
             }
 
-            if (!System.ComponentModel.DesignerProperties.GetIsInDesignMode(this))
+            if (!System.ComponentModel.DesignerProperties.GetIsInDesignMode(this) && Error == null)
                 Visibility = System.Windows.Visibility.Collapsed;
         }
 
