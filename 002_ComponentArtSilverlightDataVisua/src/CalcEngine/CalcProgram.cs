@@ -54,6 +54,7 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
 		private void Compile()
 		{
 			errorMessage = null;
+			this.Children.Clear();
 			Parser parser = new Parser();
 			try
 			{
