@@ -19,8 +19,8 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
     public static class CustomOperators
     {
         /// <summary>
-        /// Cache of run-time generated types, keyed by a signature built from property names (and
-        /// for grouping, key value type names). A repeated shape reuses the type instead of
+        /// Cache of run-time generated types, keyed by a signature built from property names and
+        /// property value type names. A repeated shape reuses the type instead of
         /// emitting a new dynamic assembly. Static and unsynchronized, so it is shared across all
         /// callers.
         /// </summary>
@@ -797,10 +797,9 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
 				ProcessGroupingItem(groupByValues, computingValues, allDistinctKeys, allAggregates);
 			}
 			evaluator.ExitScope();
-			// The property types come from the first group's keys, so an empty set throws here
-			// because index 0 is out of range. A null key value throws in GetType. Later groups
-			// whose key types differ fail in SetValue.
-			Type t = GetGrouppingType(groupByNames, allDistinctKeys[0] as object[], computingNames);
+			// Each key property takes the type shared by that key's non-null values across all
+			// groups, or object when they are all null, their types differ or there are no groups.
+			Type t = GetGrouppingType(groupByNames, GetKeySamples(allDistinctKeys, groupCount), computingNames);
 			PropertyInfo[] pis = t.GetProperties();
 			ConstructorInfo ci = t.GetConstructor(new Type[0]);
 
@@ -874,6 +873,41 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
 				propertyInfos[keys.Length + i].SetValue(item, values[i], null);
 			}
 			return item;
+		}
+
+		/// <summary>
+		/// Returns one sample value per key whose runtime type fits every group's key value.
+		/// </summary>
+		private static object[] GetKeySamples(Collection<object> allDistinctKeys, int count)
+		{
+			object[] samples = new object[count];
+			foreach (object keysObject in allDistinctKeys)
+			{
+				object[] keys = keysObject as object[];
+				for (int i = 0; i < count; i++)
+				{
+					if (keys[i] == null)
+					{
+						continue;
+					}
+					if (samples[i] == null)
+					{
+						samples[i] = keys[i];
+					}
+					else if (samples[i].GetType() != keys[i].GetType())
+					{
+						samples[i] = new object();
+					}
+				}
+			}
+			for (int i = 0; i < count; i++)
+			{
+				if (samples[i] == null)
+				{
+					samples[i] = new object();
+				}
+			}
+			return samples;
 		}
 
 		/// <summary>
@@ -1219,23 +1253,11 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
 		/// <returns>Return the generated type.</returns>
 		private static Type GetGrouppingType(Collection<string> fieldNames, Collection<object> result)
 		{
-			// The cache key holds only field names. A later Select with the same names but
-			// different value types reuses the first type and fails when setting values.
+			// The cache key holds the field names and the type chosen for each field.
 			string typeSigniture = "Generated_";
 			int i;
-			for (i = 0; i < fieldNames.Count; i++)
-			{
-				typeSigniture = typeSigniture + "_" + fieldNames[i];
-			}
 		
-			Type generatedType;
-			if (generatedTypes.TryGetValue(typeSigniture, out generatedType))
-			{
-				return generatedType;
-			}
-
-			// A field that is null in every row keeps a null type, and CreateProperty then fails
-			// on it. An empty set therefore also fails when the type is not already cached.
+			// A field that is null in every row, or any field of an empty set, is typed as object.
 			Type[] fieldTypes = new Type[fieldNames.Count];
 			int fieldsLeftToAssign = fieldNames.Count;
 			foreach (object itemObject in result)
@@ -1255,6 +1277,21 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
 						break;
 					}
 				}
+			}
+
+			for (i = 0; i < fieldNames.Count; i++)
+			{
+				if (fieldTypes[i] == null)
+				{
+					fieldTypes[i] = typeof(object);
+				}
+				typeSigniture = typeSigniture + "_" + fieldTypes[i].Name + "_" + fieldNames[i];
+			}
+
+			Type generatedType;
+			if (generatedTypes.TryGetValue(typeSigniture, out generatedType))
+			{
+				return generatedType;
 			}
 
 			TypeBuilder tb = GetTypeBuilder(typeSigniture);
