@@ -583,11 +583,16 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
                     newContext[paramName] = argNodes[i].RValue;
                 }
                 this.evalContext = newContext;
-                this.Evaluate(node2);
+                // The context is restored whether the body completes or throws.
+                try
+                {
+                    this.Evaluate(node2);
+                }
+                finally
+                {
+                    this.evalContext = oldContext;
+                }
                 var rval = node2.RValue;
-                // The context is restored only on success; when the body throws, evalContext stays
-                // on the function's context.
-                this.evalContext = oldContext;
 
                 return rval;
             }
@@ -701,16 +706,22 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
 
             var enumator = list.GetEnumerator();
             // The loop variable lives in a child scope so it does not collide with an outer
-            // declaration. If the body throws, ExitScope is skipped.
+            // declaration. The scope is exited even if the body throws.
             this.EnterNewScope(null);
-            while (enumator.MoveNext())
+            try
             {
-                // Assigned directly, not through DeclareVariable, so each iteration overwrites the
-                // loop variable without a duplicate-definition error.
-                Context[name.Name] = enumator.Current;
-                Evaluate(node[2]);
+                while (enumator.MoveNext())
+                {
+                    // Assigned directly, not through DeclareVariable, so each iteration overwrites the
+                    // loop variable without a duplicate-definition error.
+                    Context[name.Name] = enumator.Current;
+                    Evaluate(node[2]);
+                }
             }
-            this.ExitScope();
+            finally
+            {
+                this.ExitScope();
+            }
         }
 
         void EvaluateTryCatch(ASNode node)
