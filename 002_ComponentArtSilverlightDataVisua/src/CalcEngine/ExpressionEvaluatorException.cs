@@ -143,9 +143,8 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
             int ni = sourceLine.IndexOf('\n');
             if (ni > 0)
             {
-                // Substring(0, ni - 1) also drops the character before the newline, which is meant
-                // to be the '\r' of a CRLF ending.
-                sourceLine = sourceLine.Substring(0, ni - 1);
+                // Also drops the '\r' before the newline when the line has a CRLF ending.
+                sourceLine = sourceLine.Substring(0, sourceLine[ni - 1] == '\r' ? ni - 1 : ni);
             }
 
             // Cuts the line after the first ';' at or after the column, so only the failing
