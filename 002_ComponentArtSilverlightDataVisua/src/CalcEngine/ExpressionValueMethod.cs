@@ -190,8 +190,8 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine {
                             Type t = pm[i].ParameterType;
                             // An exact type match is needed here; a null argument only matches a
                             // reference-type parameter.
-                            compatible = (parameters[i] == null && t.IsClass) || 
-                                parameters[i].GetType() == t || parameters[i].GetType().IsInstanceOfType(t);
+                            compatible = parameters[i] == null ? t.IsClass :
+                                (parameters[i].GetType() == t || parameters[i].GetType().IsInstanceOfType(t));
                             if (!compatible)
                                 break;
                         }
@@ -250,10 +250,12 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine {
                         parameterType != methodParameterType && 
                         !parameterType.IsSubclassOf(methodParameterType)) {
                         try {
-                            // A failed conversion keeps the original value and still counts as
-                            // compatible, so Invoke may fail later.
+                            // A failed conversion makes the method incompatible unless the
+                            // parameter accepts the original value as it is.
                             newParams[i] = Convert.ChangeType(parameters[i], methodParameterType, CultureInfo.InvariantCulture);
                         } catch {
+                            if (!methodParameterType.IsInstanceOfType(parameters[i]))
+                                return false;
                         }
                     }
                 } else {
