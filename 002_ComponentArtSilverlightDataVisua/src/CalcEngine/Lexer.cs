@@ -134,7 +134,7 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
             string value = "";
 
             int posit = loc + 1;
-            while (input[posit] != quote && ! EOF(input, posit)) {
+            while (! EOF(input, posit) && input[posit] != quote) {
                 // A backslash keeps the next character whatever it is, so \' puts a quote in the
                 // value without closing the string.
                 if (input[posit] == '\\') 
