@@ -32,6 +32,7 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine {
         internal ASNode Parse(string input) {
             this.input = input;
             lexer = new Lexer(input);
+            stack = new SyntaxStack();
             try {
                 bool result=Program();
                 if (!result || !lexer.EOF()) {
@@ -648,9 +649,15 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine {
         /// appended to the FunctionArguments node.
         /// </summary>
         internal bool ExtendedFunctionCallTail() {
-            return  Name() && 
-                    AppendChild() && 
-                    Txt("(") &&
+            int savedLocation = lexer.Location;
+            bool named = Name();
+            if (!named || !Txt("(")) {
+                if (named)
+                    stack.Pop();
+                lexer.Location = savedLocation;
+                return true;
+            }
+            return  AppendChild() && 
                     (ExpressionList() || E() && PushNode(OpKind.ExpressionList)) &&
                     Txt(")") &&
                     AppendToParent() &&
