@@ -186,6 +186,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
       {
         if (string.IsNullOrEmpty(Computing)) return;
         Compile();
+        if (evaluator.RootNode == null) return;
       }
 
       if (ChildFrameworkElement == null || ChildContainer == null)
