@@ -158,9 +158,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
           double max = Math.Max(Math.Max(RNorm, GNorm), BNorm);
           double min = Math.Min(Math.Min(RNorm, GNorm), BNorm);
           double c = max - min;
-          // A grey colour has no saturated form, so an opaque black is returned and the input
-          // alpha is not kept.
-          if (c == 0) return new ColorNorm();
+          // A grey colour has no saturated form, so the grey itself is returned with its alpha.
+          if (c == 0) return new ColorNorm { ANorm = ANorm, RNorm = RNorm, GNorm = GNorm, BNorm = BNorm };
           double R = Round((RNorm - min) / c);
           double G = Round((GNorm - min) / c);
           double B = Round((BNorm - min) / c);
@@ -242,7 +241,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
         shift = Math.Max(-1, Math.Min(1, shift));
         if (shift >= 0) {
           // A positive shift moves toward the fully saturated colour. A shift of 1 gives
-          // Saturated, which for a grey is black.
+          // Saturated, which for a grey is the grey itself.
           return Interpolate(this, Saturated, shift);
         }
         // A negative shift blends toward the grey with the same channel mean. A shift of -1 gives
