@@ -229,6 +229,15 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
           get { return _child; }
           set {
 
+              // Handlers on the previous child are detached before the new one is stored.
+              if (mode == PopupType.Popup && _child != null)
+              {
+                _child.MouseMove -= innerPopup_MouseMove;
+                _child.MouseLeftButtonDown -= innerPopup_MouseLeftButtonDown;
+                _child.MouseLeftButtonUp -= innerPopup_MouseLeftButtonUp;
+                _child.MouseEnter -= innerPopup_MouseEnter;
+                _child.MouseLeave -= innerPopup_MouseLeave;
+              }
               // The value is stored in every mode, but only Popup mode hands it to the native
               // popup.
               _child = value;
@@ -238,8 +247,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
                 innerPopup.Child = _child;
                 if (_child != null)
                   {
-                    // Handlers are attached each time a child is assigned and never detached, so
-                    // assigning the same element twice makes its events fire twice.
+                    // Handlers are attached each time a child is assigned; those on the previous
+                    // child were detached above, so each child is subscribed once.
                     innerPopup.Child.MouseMove += innerPopup_MouseMove;
                     innerPopup.Child.MouseLeftButtonDown += innerPopup_MouseLeftButtonDown;
                     innerPopup.Child.MouseLeftButtonUp += innerPopup_MouseLeftButtonUp;
@@ -369,10 +378,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
             if (cComp.mode == PopupType.Popup)
               if (cComp.innerPopup != null) {
                   cComp.innerPopup.IsOpen = cComp.IsOpen;
-                  // Opened or Closed is raised here on every IsOpen change, and again from the
-                  // native popup's own events once the template has attached them, so handlers can
-                  // run twice.
-                  if (cComp.IsOpen) cComp.OnOpened(); else cComp.OnClosed();
+                  // Opened or Closed is raised here only until the template has attached the
+                  // native popup's own events, which raise them afterwards.
+                  if (!cComp._templateApplied)
+                    if (cComp.IsOpen) cComp.OnOpened(); else cComp.OnClosed();
               };
         }
 
