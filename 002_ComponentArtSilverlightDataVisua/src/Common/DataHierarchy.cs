@@ -618,22 +618,31 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
         protected bool isRefreshDataSetScheduled;
         bool isRefreshInProgress;
         Type resultingDataItemType;
+        static Dictionary<string, Type> generatedTypes = new Dictionary<string, Type>();
 
         /// <summary>
-        /// Types are cached by the ordered property names only, so later inputs with the same names
-        /// but different property types reuse the first generated type.
+        /// Types are cached by the ordered property names and types, so each distinct shape is
+        /// generated once.
         /// </summary>
         Type CreateType(Dictionary<string, Type> propertyDictionary)
         {
             // make the signiture based on the property names
             string signiture = "Generated_";
+            string typesKey = "";
 
             foreach (var entry in propertyDictionary)
             {
                 signiture += "_" + entry.Key;
+                typesKey += "|" + entry.Value.FullName;
             }
 
             // look for an existing type and return it
+            Type generatedType;
+            if (generatedTypes.TryGetValue(signiture + typesKey, out generatedType))
+            {
+                return generatedType;
+            }
+
             Assembly asm = Assembly.GetExecutingAssembly();
 
             Type[] availableTypes = asm.GetTypes();
@@ -641,7 +650,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
             {
                 // Only the executing assembly is searched, and generated types live in separate
                 // dynamic assemblies with a "TempDataObjectType" prefix, so this check may never
-                // match and a new assembly may be emitted on each refresh.
+                // match; generated types are found in generatedTypes above instead.
                 if (type.Name == signiture)
                 {
                     return type;
@@ -658,6 +667,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
             }
 
             var objectType = tb.CreateType();
+
+            generatedTypes[signiture + typesKey] = objectType;
 
             return objectType;
         }
