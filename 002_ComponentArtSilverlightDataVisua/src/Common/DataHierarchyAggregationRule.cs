@@ -85,6 +85,14 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
                 for (int iItem = 1; iItem < collection.Count; iItem++)
                 {
                     IComparable value = readingPropertyInfo.GetValue(collection[iItem], null) as IComparable;
+                    if (value == null)
+                    {
+                        continue;
+                    }
+                    if (min == null)
+                    {
+                        min = max = value;
+                    }
                     if (value.CompareTo(min) < 0)
                     {
                         min = value;
