@@ -28,6 +28,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
         private static void OnDatePropertyNameChanged( DependencyObject o, DependencyPropertyChangedEventArgs e )
         {
             DataHierarchyLevelDateTime level = o as DataHierarchyLevelDateTime;
+            if( level != null ) level.itemType = null;
             if( ( level != null ) && ( level.Hierarchy != null ) )
             {
                 level.Hierarchy.InvalidateLevels();
