@@ -161,11 +161,15 @@ namespace ComponentArt.Silverlight.DataVisualization.Common {
             if (object.ReferenceEquals(a, null) || object.ReferenceEquals(b, null))
                 return false;
 
-            // Equality uses only the Start and End of the TimeNode labels; width, caption and
+            // Equality uses only the labels (Start and End when both are TimeNodes); width, caption and
             // children are ignored.
+            var ta = a.Label as TimeNode;
+            var tb = b.Label as TimeNode;
+            if (object.ReferenceEquals(ta, null) || object.ReferenceEquals(tb, null))
+                return object.Equals(a.Label, b.Label);
             return
-                (a.Label as TimeNode).Start == (b.Label as TimeNode).Start &&
-                (a.Label as TimeNode).End == (b.Label as TimeNode).End;
+                ta.Start == tb.Start &&
+                ta.End == tb.End;
 
         }
     }
