@@ -158,6 +158,15 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
         private static void OnLegendItemsChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             Legend l = (Legend)o;
+            LegendItemCollection oldItems = e.OldValue as LegendItemCollection;
+            if (oldItems != null)
+                oldItems.CollectionChanged -= new NotifyCollectionChangedEventHandler(l.LegendItems_CollectionChanged);
+            LegendItemCollection newItems = e.NewValue as LegendItemCollection;
+            if (newItems != null)
+            {
+                newItems.CollectionChanged -= new NotifyCollectionChangedEventHandler(l.LegendItems_CollectionChanged);
+                newItems.CollectionChanged += new NotifyCollectionChangedEventHandler(l.LegendItems_CollectionChanged);
+            }
             l.Render();
         }
 
@@ -312,11 +321,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
             DefaultStyleKey = typeof(Legend);
             // Each instance gets its own collection; the property's metadata has no default, and a
             // shared default instance would be shared by every legend.
+            // OnLegendItemsChanged hooks this collection and any collection assigned later.
             LegendItems = new LegendItemCollection();
-            // Only this first collection is watched. A collection assigned later through
-            // LegendItems renders once via OnLegendItemsChanged, but its later adds and removes
-            // are not hooked here.
-            LegendItems.CollectionChanged += new NotifyCollectionChangedEventHandler(LegendItems_CollectionChanged);
 
             this.Loaded += new RoutedEventHandler(Legend_Loaded);
 
@@ -355,9 +361,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
         {
             // Every property callback and collection change ends up here, often before the
             // template exists, so rendering waits for OnApplyTemplate. An empty or null item list
-            // also returns early, which leaves the previous children, grid definitions and opacity
-            // as they were.
-            if (!_templateApplied || LegendItems == null || LegendItems.Count == 0)
+            // removes the previous children and grid definitions and then returns, leaving the
+            // opacity as it was.
+            if (!_templateApplied)
                 return;
             // The template must contain a Grid named LegendGrid; without it rendering does nothing
             // and the legend keeps opacity 0.
@@ -365,12 +371,16 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
             if (root == null)
                 return;
 
+            // Remove old renderings
+            root.Children.Clear();
+            root.RowDefinitions.Clear();
+            root.ColumnDefinitions.Clear();
+            if (LegendItems == null || LegendItems.Count == 0)
+                return;
+
             // The constructor starts the legend at opacity 0; the first successful render makes it
             // visible, so a legend with no items stays invisible.
             this.Opacity = 1;
-
-            // Remove old renderings
-            root.Children.Clear();
 
             // Arrange grid
             if (Orientation == LegendItemOrientation.Vertical)
