@@ -128,6 +128,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
             this.StrokeThickness = original.StrokeThickness;
             this.Fill = original.Fill;
             this.ScaleStrokeThickness = original.ScaleStrokeThickness;
+            this.UseHotSpot = original.UseHotSpot;
             SizeChanged += new SizeChangedEventHandler( Marker_SizeChanged );
         }
 
@@ -174,6 +175,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
         private static void OnTemplateChanged( DependencyObject o, DependencyPropertyChangedEventArgs e )
         {
             Marker marker = (Marker)o;
+            marker.CreateVisual();
         }
 
         /// <summary>
@@ -353,12 +355,12 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
                 scaleY = height / hTemplate;
 
                 double scale = Math.Max( scaleX, scaleY );
-                // The transform scales outlines along with the shape, so this is divided by the
-                // larger scale to bring a template outline drawn with InternalStrokeThickness back
+                // The transform scales outlines along with the shape, so unless ScaleStrokeThickness
+                // is set this is divided by the larger scale to bring a template outline drawn with InternalStrokeThickness back
                 // to about StrokeThickness. Example: template 10x10, marker 40x20, StrokeThickness
                 // 2 gives scales 4 and 2, so 2 / 4 = 0.5. A zero size gives 0 instead of dividing
                 // by zero.
-                InternalStrokeThickness = scale <= 0 ? 0 : StrokeThickness / scale;
+                InternalStrokeThickness = ScaleStrokeThickness ? StrokeThickness : ( scale <= 0 ? 0 : StrokeThickness / scale );
                 if ( UseHotSpot )
                 {
                     ScaleTransform st = new ScaleTransform();
