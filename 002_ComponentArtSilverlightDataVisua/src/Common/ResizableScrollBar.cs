@@ -335,7 +335,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
             // Value is rescaled by the ratio of the free range before and after, so the Minimum
             // edge holds. When the viewport fills the whole range, Value pins to Maximum to avoid
             // dividing by zero.
-            actualValue = (newViewportOffset == 0) ? max : (actualValue * oldViewportOffset / newViewportOffset);
+            actualValue = (newViewportOffset == 0) ? max : (min + (actualValue - min) * oldViewportOffset / newViewportOffset);
 
             double valueClamp = Math.Max(min, Math.Min(max, actualValue));
 
@@ -392,7 +392,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
             double range = max - min;
             // Pixel position of the thumb's far end, taken from the current Value; the drag must
             // keep this position fixed.
-            double thumbOffset = (Value * (trackLengthInitial - thumbLength)) / range + thumbLength;
+            double thumbOffset = ((Value - min) * (trackLengthInitial - thumbLength)) / range + thumbLength;
 
             // Movement is negated: dragging this handle toward Minimum widens the viewport.
             double change = -1 * (this.Orientation == System.Windows.Controls.Orientation.Horizontal ? e.HorizontalChange : e.VerticalChange) / trackLengthAdjusted;
@@ -410,7 +410,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
             // Value is solved so that the far end stays at thumbOffset with the new viewport
             // length. A viewport that fills the track leaves no free space, so Value becomes
             // Minimum.
-            actualValue = (trackLengthInitial == viewportLength) ? min : ((range * (thumbOffset - viewportLength)) / (trackLengthInitial - viewportLength));
+            actualValue = (trackLengthInitial == viewportLength) ? min : (min + (range * (thumbOffset - viewportLength)) / (trackLengthInitial - viewportLength));
 
             double valueClamp = Math.Max(min, Math.Min(max, actualValue));
 
