@@ -76,7 +76,15 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
         {
             if (_rotation != null)
             {
-                _rotation.Resume();
+                if (_rotation.GetCurrentState() == ClockState.Stopped)
+                    _rotation.Begin();
+                else
+                    _rotation.Resume();
+            }
+
+            if (_removeSpinner != null)
+            {
+                _removeSpinner.Stop();
             }
 
             Visibility = Visibility.Visible;
