@@ -113,6 +113,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Data
                 }
                 // Subscribed before Refresh so a DataChanged raised during Refresh is still
                 // handled.
+                DataProvider.DataChanged -= new EventHandler(DataProvider_DataChanged);
                 DataProvider.DataChanged += new EventHandler(DataProvider_DataChanged);
                 DataProvider.Refresh();
             }
