@@ -236,7 +236,22 @@ namespace ComponentArt.Silverlight.DataVisualization.Data
         public DrillDownLevelCollection Levels
         {
             get { return levels; }
-            set { levels = value; }
+            set
+            {
+                if (levels != null)
+                {
+                    levels.CollectionChanged -= new NotifyCollectionChangedEventHandler(levels_CollectionChanged);
+                }
+                levels = value;
+                if (levels != null)
+                {
+                    levels.CollectionChanged += new NotifyCollectionChangedEventHandler(levels_CollectionChanged);
+                    if (levels.Count > 0)
+                    {
+                        levels_CollectionChanged(levels, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, levels[0], 0));
+                    }
+                }
+            }
         }
 
         /// <summary>
