@@ -167,7 +167,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Data.Olap.Xmla.Client
 
                     if (axisHierarchies.Contains(rowFilter.Hierarchy.UniqueName))
                     {
-                        hfs.Add(rowFilter.Hierarchy.UniqueName, rowFilter);
+                        hfs[rowFilter.Hierarchy.UniqueName] = rowFilter;
                     }
                 }
             }
