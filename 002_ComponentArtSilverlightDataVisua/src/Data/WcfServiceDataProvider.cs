@@ -16,6 +16,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Data
     private int requestId = 0;
     private string endPointConfigurationName = null;
     private string remoteAddress = null;
+    private EventInfo completedEvent = null;
+    private object completedEventSource = null;
+    private Delegate completedHandler = null;
     /// <summary>
     /// Initializes an instance of the WcfServiceDataProvider class.
     /// </summary>
@@ -130,9 +133,17 @@ namespace ComponentArt.Silverlight.DataVisualization.Data
         // args) signature.
         Delegate handler = d.CreateDelegate(eventHandlerType, this);
 
-        // A handler is added on every query and never removed, so a reused proxy raises the
-        // callback once per earlier query.
+        // The handler added by the previous query is removed first, so the proxy raises the
+        // callback once per response.
+        if (completedHandler != null)
+        {
+          completedEvent.RemoveEventHandler(completedEventSource, completedHandler);
+          completedHandler = null;
+        }
         eventInfo.AddEventHandler(ObjectInstance, handler);
+        completedEvent = eventInfo;
+        completedEventSource = ObjectInstance;
+        completedHandler = handler;
 
         ObjectType.InvokeMember(string.Format("{0}Async", MethodName),
           BindingFlags.InvokeMethod, null, ObjectInstance, newParameters);
