@@ -13,6 +13,9 @@ namespace ComponentArt.Silverlight.DataVisualization
   {
     public enum DataGenerationAlgorithm { Fractal = 0, Incremental, Sine, Random };
 
+    [ThreadStatic]
+    private static HashSet<Type> _typesInProgress;
+
     /// <summary>
     /// Infers the record type from a DomainDataSource query, a CollectionViewSource's source or a
     /// Type, then builds Records sample items; an unrecognised source returns an empty list.
@@ -176,7 +179,18 @@ namespace ComponentArt.Silverlight.DataVisualization
             }
             else
             {
-              PI.SetValue(objLocal, TypeToObject(objType, count, adjustedcount, total), null);
+              if (_typesInProgress == null) _typesInProgress = new HashSet<Type>();
+              if (_typesInProgress.Add(objType))
+              {
+                try
+                {
+                  PI.SetValue(objLocal, TypeToObject(objType, count, adjustedcount, total), null);
+                }
+                finally
+                {
+                  _typesInProgress.Remove(objType);
+                }
+              }
             }
           }
           catch { }
