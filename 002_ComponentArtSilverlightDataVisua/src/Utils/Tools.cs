@@ -145,7 +145,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Utils
             // Capture all properties that are dependency properties and copy them
             // from the source to the new clone
 
-            while (currentType.BaseType != typeof (DependencyObject))
+            while (currentType != typeof (DependencyObject))
             {
                 // examine the child
 
@@ -211,16 +211,20 @@ namespace ComponentArt.Silverlight.DataVisualization.Utils
                     !props[propIndex].PropertyType.IsSubclassOf (typeof (DependencyObject)) &&
                     props[propIndex].GetIndexParameters ().Length == 0 &&
                     props[propIndex].GetValue (source, null) !=null &&
-                    props[propIndex].GetValue (source, null) == (object)0 &&
-                    props[propIndex].GetValue (source, null) == (object)0.0 &&
-                    props[propIndex].GetValue (source, null) == (object)0.0f
+                    !(props[propIndex].GetValue (source, null) is DependencyObject) &&
+                    props[propIndex].PropertyType.GetInterface ("IList", true) == null &&
+                    props[propIndex].GetValue (source, null) != (object)0 &&
+                    props[propIndex].GetValue (source, null) != (object)0.0 &&
+                    props[propIndex].GetValue (source, null) != (object)0.0f
 
                 )
                 {
                     if(props[propIndex].GetValue (source, null)!= null)
                        props[propIndex].SetValue (clone, props[propIndex].GetValue (source, null), null);
                 }
-                else if (props[propIndex].PropertyType.GetInterface ("IList", true) != null)
+                else if (props[propIndex].PropertyType.GetInterface ("IList", true) != null &&
+                         props[propIndex].GetValue (source, null) != null &&
+                         props[propIndex].GetValue (clone, null) != null)
                 {
                     // This is an IList.  We will want to enumerate and clone the objects
                     // in the collection so we don't have references clashes.
