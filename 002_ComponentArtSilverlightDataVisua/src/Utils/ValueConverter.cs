@@ -14,9 +14,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Utils
     /// </summary>
     public class ConvertToThickness : IValueConverter
     {
-        private static readonly Regex quadValueRegex = new Regex(@"^(-?\d?\.?\d?),(-?\d?\.?\d?),(-?\d?\.*\d*),(-?\d?\.*\d*)$", RegexOptions.Singleline);
-        private static readonly Regex doubleValueRegex = new Regex(@"^(-?\d?\.*\d*),(-?\d?\.*\d*)$", RegexOptions.Singleline);
-        private static readonly Regex singleValueRegex = new Regex(@"^(-?\d?\.*\d*)$", RegexOptions.Singleline);
+        private static readonly Regex quadValueRegex = new Regex(@"^(-?\d*\.*\d*),(-?\d*\.*\d*),(-?\d*\.*\d*),(-?\d*\.*\d*)$", RegexOptions.Singleline);
+        private static readonly Regex doubleValueRegex = new Regex(@"^(-?\d*\.*\d*),(-?\d*\.*\d*)$", RegexOptions.Singleline);
+        private static readonly Regex singleValueRegex = new Regex(@"^(-?\d*\.*\d*)$", RegexOptions.Singleline);
         /// <summary>
         /// \s* also matches empty spans, but replacing with "" still just removes every whitespace
         /// character.
@@ -77,9 +77,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Utils
     /// </summary>
     public class ConvertToCornerRadius : IValueConverter
     {
-        private static readonly Regex quadValueRegex = new Regex(@"^(-?\d?\.?\d?),(-?\d?\.?\d?),(-?\d?\.*\d*),(-?\d?\.*\d*)$", RegexOptions.Singleline);
-        private static readonly Regex doubleValueRegex = new Regex(@"^(-?\d?\.*\d*),(-?\d?\.*\d*)$", RegexOptions.Singleline);
-        private static readonly Regex singleValueRegex = new Regex(@"^(-?\d?\.*\d*)$", RegexOptions.Singleline);
+        private static readonly Regex quadValueRegex = new Regex(@"^(-?\d*\.*\d*),(-?\d*\.*\d*),(-?\d*\.*\d*),(-?\d*\.*\d*)$", RegexOptions.Singleline);
+        private static readonly Regex doubleValueRegex = new Regex(@"^(-?\d*\.*\d*),(-?\d*\.*\d*)$", RegexOptions.Singleline);
+        private static readonly Regex singleValueRegex = new Regex(@"^(-?\d*\.*\d*)$", RegexOptions.Singleline);
         private static readonly Regex whitespaceRegex = new Regex(@"\s*", RegexOptions.Singleline);
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
