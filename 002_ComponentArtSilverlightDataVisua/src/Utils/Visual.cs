@@ -196,6 +196,10 @@ namespace ComponentArt.Silverlight.DataVisualization.Utils
             UIElement last = el;
             while ((last != null) || (seclast is Popup))
             {
+                if (last == null)
+                    last = (seclast as Popup).Parent as UIElement;
+                if (last == null)
+                    break;
                 seclast = last;	  // will be part of the visual tree in case the last is a popup
                 // (thus not connected to the visual tree)
                 try
