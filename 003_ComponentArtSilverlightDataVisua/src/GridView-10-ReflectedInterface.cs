@@ -825,7 +825,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
             // Pages are located through the group index by RecordOffset.
             if (_groupAccessIndex != null)
             {
-              if (_groupAccessIndex.Count <= RecordOffset)
+              if (RecordOffset < 0 || _groupAccessIndex.Count <= RecordOffset)
               {
                 bShouldRefreshOnNeedGroups = false;
               }
@@ -861,7 +861,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 
             GridViewNeedGroupsCancelEventArgs args = new GridViewNeedGroupsCancelEventArgs(this, this.Groupings);
             // Without a group index the record offset is used directly as the group offset.
-            int iGlobalIndex = _groupAccessIndex != null ? _groupAccessIndex[RecordOffset].GroupIndex : RecordOffset;
+            int iGlobalIndex = _groupAccessIndex != null && RecordOffset >= 0 && RecordOffset < _groupAccessIndex.Count ? _groupAccessIndex[RecordOffset].GroupIndex : RecordOffset;
             args.Offset = iGlobalIndex;
             args.Count = this.PageSize;
 
