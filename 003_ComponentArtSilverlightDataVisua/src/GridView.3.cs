@@ -782,10 +782,9 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 
                 if (group.IsExpanded)
                 {
-                    if (group.Items.Contains(dataItem))
+                    if (group.Groups.Count == 0 && group.Items.Contains(dataItem))
                     {
-                        // Items are checked before subgroups, so an item directly under a group is
-                        // found before nested ones.
+                        // Only a leaf group shows its items as rows; any other shows its subgroups.
                         return rtn + group.Items.IndexOf(dataItem);
                     }
                     else
@@ -796,6 +795,9 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
                         {
                             return rtn + idx;
                         }
+
+                        // The lines under this group's header: its rows or its subgroups.
+                        rtn += group.RenderCount - 1;
                     }
                 }
             }
