@@ -270,6 +270,8 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
                                     // fully opaque to 85% of the width, then fades to transparent
                                     // at the right edge.
                                     LinearGradientBrush b = new LinearGradientBrush();
+                                    b.StartPoint = new Point(0, 0.5);
+                                    b.EndPoint = new Point(1, 0.5);
                                     b.GradientStops.Add(new GradientStop());
                                     b.GradientStops.Add(new GradientStop());
                                     b.GradientStops.Add(new GradientStop());
