@@ -64,9 +64,9 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids {
 
 		public GridViewNeedDataCancelEventArgs(GridView oGridView) {
 			this._GridView = oGridView;
-			// Client mode requests one page from RecordOffset; every other mode requests
+			// Non-client modes request one page from RecordOffset; client mode requests
 			// everything from offset 0 with Count Int32.MaxValue.
-			if(oGridView.RunningMode == GridViewRunningMode.Client) {
+			if(oGridView.RunningMode != GridViewRunningMode.Client) {
 				Offset = this._GridView.RecordOffset; 
 				Count = this._GridView.PageSize;
 			} else {
