@@ -23,8 +23,29 @@ namespace DigitalDashboard.Tests
                 new GridViewDataCondition("Age]", 40, GridViewDataConditionOperand.GreaterThanOrEqual)
             };
 
-            Assert.Equal("[Name] LIKE '%O''Neil%' OR [City] LIKE 'Ro%' AND [Manager] IS NULL AND [Region] IN ('North','East') AND [Age]]] >= 40", filters.ToSqlString());
+            Assert.Equal("([Name] LIKE '%O''Neil%' OR [City] LIKE 'Ro%') AND ([Manager] IS NULL) AND ([Region] IN ('North','East')) AND ([Age]]] >= 40)", filters.ToSqlString());
             Assert.Equal("1", new GridViewDataConditionCollection().ToSqlString());
+        }
+
+        [Fact]
+        public void AFilterNumberIsWrittenWithAPointWhateverTheCulture()
+        {
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                GridViewDataConditionCollection filters = new GridViewDataConditionCollection
+                {
+                    new GridViewDataCondition("Price", 2.5, GridViewDataConditionOperand.LessThan),
+                    new GridViewDataCondition("Cost", 2.5m, GridViewDataConditionOperand.LessThan)
+                };
+
+                Assert.Equal("([Price] < 2.5) AND ([Cost] < '2.5')", filters.ToSqlString());
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 
 namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 {
@@ -24,7 +25,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
                     {
                         sResult += " AND ";
                     }
-                    sResult += this.Items[i].ToSqlString();
+                    sResult += "(" + this.Items[i].ToSqlString() + ")";
                 }
 
                 return sResult;
@@ -66,7 +67,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
             // Only int and double are written without quotes; other numbers, such as decimal or
             // long, are quoted as strings.
             if(this.DataFieldValue is int || this.DataFieldValue is double)
-                dataFieldValue = this.DataFieldValue.ToString();
+                dataFieldValue = Convert.ToString(this.DataFieldValue, CultureInfo.InvariantCulture);
             else if (this.DataFieldValue is DateTime)
                 dataFieldValue = '\'' + this.DataFieldValue.ToString() + '\'';
             else if (this.DataFieldValue is object[])
@@ -76,11 +77,11 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
                 {
                     if(dataFieldValue.Length > 1)
                         dataFieldValue += ",";
-                    dataFieldValue += '\'' + q.ToString().Replace("'", "''") + '\'';
+                    dataFieldValue += '\'' + Convert.ToString(q, CultureInfo.InvariantCulture).Replace("'", "''") + '\'';
                 }
                 dataFieldValue += ")";
             } else if (this.DataFieldValue != null)
-                dataFieldValue = '\'' + this.DataFieldValue.ToString().Replace("'", "''") + '\'';
+                dataFieldValue = '\'' + Convert.ToString(this.DataFieldValue, CultureInfo.InvariantCulture).Replace("'", "''") + '\'';
             else
                 dataFieldValue = "NULL";
 
