@@ -49,15 +49,19 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
                         value1 = x;
                         value2 = y;
                         // Follows a dotted binding path by reflection. Each property is looked up
-                        // on x's type and then read from y too. A step with no matching property
-                        // is skipped, and the current value stays.
+                        // on x's type (y's when x's value is null) and read from both; a null value
+                        // stays null. A step with no matching property is skipped, and the current
+                        // value stays.
                         foreach (string path in b.Path.Path.Split(new char[] { '.' }))
                         {
-                            PropertyInfo pi = value1.GetType().GetProperty(path);
+                            object current = value1 ?? value2;
+                            if (current == null)
+                                break;
+                            PropertyInfo pi = current.GetType().GetProperty(path);
                             if (pi != null)
                             {
-                                value1 = pi.GetValue(value1, null);
-                                value2 = pi.GetValue(value2, null);
+                                value1 = value1 == null ? null : pi.GetValue(value1, null);
+                                value2 = value2 == null ? null : pi.GetValue(value2, null);
                             }
                         }
                     }
