@@ -44,7 +44,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
                     // RecordOffset turns it into a position over all records: a local index of 3
                     // with an offset of 40 gives 43.
                     int index = OwningGrid._itemsList.IndexOf(DataContext);
-                    if (OwningGrid.RunningMode == GridViewRunningMode.Server)
+                    if (OwningGrid.RunningMode == GridViewRunningMode.Server && index >= 0)
                     {
                         return index + OwningGrid.RecordOffset;
                     }
