@@ -23,12 +23,17 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
                 string sResult = "";
                 for (int i = 0; i < this.Items.Count; i++)
                 {
-                    if (i > 0)
+                    // A rule with no column name adds nothing, and no separator is written for it.
+                    string sItem = this.Items[i].ToSqlString();
+                    if (string.IsNullOrEmpty(sItem))
+                    {
+                        continue;
+                    }
+                    if (sResult != "")
                     {
                         sResult += ", ";
                     }
-                    // A rule with no column name adds nothing, yet its separator is still written.
-                    sResult += this.Items[i].ToSqlString();
+                    sResult += sItem;
                 }
 
                 return sResult;
