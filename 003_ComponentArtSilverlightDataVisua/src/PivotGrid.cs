@@ -758,7 +758,16 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
                     {
                         if (nodeData is Measure)
                         {
-                            this.Measures.Add(nodeData as Measure);
+                            Measure measure = nodeData as Measure;
+                            if (this.Measures.Contains(measure))
+                            {
+                                if (this.Measures.IndexOf(measure) < this._nodeDropPoint.Y)
+                                {   // removing node before insertion point, 
+                                    this._nodeDropPoint.Y -= 1;
+                                }
+                                this.Measures.Remove(measure);
+                            }
+                            this.Measures.Insert((int)Math.Min(this.Measures.Count, this._nodeDropPoint.Y), measure);
                             return;
                         }
                     }
@@ -1460,21 +1469,24 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
                 return;
             }
 
+            Double horizontalOffset = this._horizontalScrollBar != null ? this._horizontalScrollBar.Value : 0;
+            Double verticalOffset = this._verticalScrollBar != null ? this._verticalScrollBar.Value : 0;
+
             // update clip and margins for columns, rows, and data grid
-            this._columnGrid.Clip = new RectangleGeometry { Rect = new Rect(this._horizontalScrollBar.Value, -this._columnGrid.Margin.Top, this.ActualWidth, this.ActualHeight) };
-            this._columnGrid.Margin = new Thickness(-this._horizontalScrollBar.Value, this._columnGrid.Margin.Top, 0, 0);
-            this._rowGrid.Clip = new RectangleGeometry { Rect = new Rect(-this._rowGrid.Margin.Left, this._verticalScrollBar.Value, this.ActualWidth, this.ActualHeight) };
-            this._rowGrid.Margin = new Thickness(this._rowGrid.Margin.Left, -this._verticalScrollBar.Value, 0, 0);
+            this._columnGrid.Clip = new RectangleGeometry { Rect = new Rect(horizontalOffset, -this._columnGrid.Margin.Top, this.ActualWidth, this.ActualHeight) };
+            this._columnGrid.Margin = new Thickness(-horizontalOffset, this._columnGrid.Margin.Top, 0, 0);
+            this._rowGrid.Clip = new RectangleGeometry { Rect = new Rect(-this._rowGrid.Margin.Left, verticalOffset, this.ActualWidth, this.ActualHeight) };
+            this._rowGrid.Margin = new Thickness(this._rowGrid.Margin.Left, -verticalOffset, 0, 0);
             // The data grid only holds enough cells to fill the viewport, so it is shifted by the
             // remainder of the scroll offset within one cell and clipped back by the same amount.
             // With a width of 90 and a horizontal value of 200, the grid moves 20 to the left and
             // the first visible column is leaf column 2.
-            this._dataGrid.Clip = new RectangleGeometry { Rect = new Rect(this._horizontalScrollBar.Value % DataCellWidth, this._verticalScrollBar.Value % DataCellHeight, this._dataGrid.ActualWidth, this._dataGrid.ActualHeight) };
-            this._dataGrid.Margin = new Thickness(-this._horizontalScrollBar.Value % DataCellWidth, -this._verticalScrollBar.Value % DataCellHeight, 0, 0);
+            this._dataGrid.Clip = new RectangleGeometry { Rect = new Rect(horizontalOffset % DataCellWidth, verticalOffset % DataCellHeight, this._dataGrid.ActualWidth, this._dataGrid.ActualHeight) };
+            this._dataGrid.Margin = new Thickness(-horizontalOffset % DataCellWidth, -verticalOffset % DataCellHeight, 0, 0);
 
             // conditionally update data cell data
-            Int32 newTopLeftRow = (Int32)Math.Floor(this._verticalScrollBar.Value / this.DataCellHeight);
-            Int32 newTopLeftColumn = (Int32)Math.Floor(this._horizontalScrollBar.Value / this.DataCellWidth);
+            Int32 newTopLeftRow = (Int32)Math.Floor(verticalOffset / this.DataCellHeight);
+            Int32 newTopLeftColumn = (Int32)Math.Floor(horizontalOffset / this.DataCellWidth);
             // Refilling every cell is skipped when the top-left leaf is unchanged and no refresh
             // is forced. Scrolling within one cell then only moves the clip and the margin.
             if (bForce == false && this._lastUpdatedForPoint.X == newTopLeftColumn && this._lastUpdatedForPoint.Y == newTopLeftRow)
