@@ -1,4 +1,5 @@
 using System;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using ComponentArt.Silverlight.DataVisualization.Data.MD;
@@ -76,6 +77,13 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
             // Set even without a grid, which starts a drag selection.
             isSelecting = true;
 
+            UIElement root = Application.Current != null ? Application.Current.RootVisual : null;
+            if (root != null)
+            {
+                root.RemoveHandler(UIElement.MouseLeftButtonUpEvent, new MouseButtonEventHandler(OnRootMouseLeftButtonUp));
+                root.AddHandler(UIElement.MouseLeftButtonUpEvent, new MouseButtonEventHandler(OnRootMouseLeftButtonUp), true);
+            }
+
             e.Handled = true;
         }
 
@@ -108,10 +116,16 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
-            // Dragging stops only when the button is released over a cell.
+            // Releasing the button over a cell stops dragging.
             isSelecting = false;
 
             e.Handled = true;
+        }
+
+        private static void OnRootMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            isSelecting = false;
+            ((UIElement)sender).RemoveHandler(UIElement.MouseLeftButtonUpEvent, new MouseButtonEventHandler(OnRootMouseLeftButtonUp));
         }
     }
 }
