@@ -778,9 +778,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
 
     /// <summary>
     /// Scales the template parts from the control's current size. Example, horizontal at 300x50:
-    /// major = 300, minor = 50, barThickness = 2, pointerWidth ≈ 280 and tickThickness = 20. That
+    /// major = 300, minor = 50, barThickness = 2, pointerWidth ≈ 47 and tickThickness = 20. That
     /// gives range tick and strip sizes of 20, an annotation offset of -11, a bar pointer Size of
-    /// 10 and a marker of 224 x 1.6.
+    /// 10 and a marker of about 37 x 1.6.
     /// </summary>
     private void ResizeControlInternals()
     {
@@ -811,9 +811,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
       // bullet graph's bounds:
 
       double barThickness = minorDimension / 25; // base on carriage tick 5 proportion
-      // This is proportional to the length of the axis, not its thickness. Example: a major
-      // dimension of 300 gives about 280.
-      double pointerWidth = majorDimension * 0.9333333;
+      // This is proportional to the thickness across the axis, not its length. Example: a minor
+      // dimension of 50 gives about 47.
+      double pointerWidth = minorDimension * 0.9333333;
       double tickThickness = minorDimension / 2.5;
 
       // The template must supply all three parts under exactly these names and types. The lines
