@@ -479,7 +479,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
                 double offset = (cs.Offset - minValue) / (maxValue - minValue);
 
                 //  Create a gradient stop from the color stop.
-                GradientStop gs = new GradientStop() { Offset = offset, Color = cs.Color ?? GetColor(offset) };
+                GradientStop gs = new GradientStop() { Offset = offset, Color = cs.Color ?? GetColor(cs.Offset) };
                 rv.Add(gs);
             }
             return rv;
