@@ -201,7 +201,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges {
 			if (mappingMode == RangeMappingMode.RelativeToRangeSize) {
 				// In relative mode size and offset are fractions of the range: 0.1 with
 				// CalculatedSize 50 becomes 5.
-				size *= rangeSize;
+				if (stretch != TickMarkStretch.UniformToSize) { size *= rangeSize; }
 				offset *= rangeSize;
 			}
 
