@@ -204,12 +204,12 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
             if (IsReversed)
                 rotation += 180.00;
 
-            // Vertical gauges turn the marker a quarter turn, so its height runs along the scale
-            // and centres it on both axes; horizontal centres width on X and height on Y.
+            // Vertical gauges turn the marker a quarter turn about its centre, so its height runs
+            // along the scale; both orientations centre width on X and height on Y.
             if ((ctx.Gauge as LinearGauge).Orientation == System.Windows.Controls.Orientation.Vertical)
             {
                 rotation += 90.0;
-                this.SetValue(Canvas.LeftProperty, point.X - height / 2.0);
+                this.SetValue(Canvas.LeftProperty, point.X - width / 2.0);
                 this.SetValue(Canvas.TopProperty, point.Y - height / 2.0);
             }
             else
