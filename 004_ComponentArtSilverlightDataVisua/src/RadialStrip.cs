@@ -360,7 +360,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
 
             //when transition is absolute val there colors cannot be calculated until here because range values are not known
             Color[] colors = colorStops.MappingMode == ColorStopMappingMode.AbsoluteValues
-                ? colorStops.GetColorRange(scale.Minimum, scale.Maximum, (width + height) * 2, ColorStopTransition.Gradient)
+                ? colorStops.GetColorRange(range.Minimum, range.Maximum, (width + height) * 2, ColorStopTransition.Gradient)
                 : colorStops.GetColorRange((width + height) * 2, ColorStopTransition.Gradient);
             int colorStopMax = colors.Length - 1;
 
