@@ -236,7 +236,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
             double rangeSize = range.CalculatedSize;
             if(mappingMode == RangeMappingMode.RelativeToRangeSize)
             {
-                size *= rangeSize;
+                if (stretch != TickMarkStretch.None)
+                    size *= rangeSize;
                 offset *= rangeSize;
             }
 
