@@ -98,9 +98,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
                     {
                         case "CenterPoint":
                             // x and y may be separated by a space or a comma, for example
-                            // "0.5,0.5". Two separators in a row produce an empty token and a
-                            // format error.
-                            string[] xy = propertyValue.Split(new char[] { ' ', ',' });
+                            // "0.5,0.5". Empty tokens between adjacent separators are skipped.
+                            string[] xy = propertyValue.Split(
+                                    new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
                             scaleLayout.CenterPoint = new Point(
                                 Convert.ToDouble(xy[0].Trim(), CULTURE),
                                 Convert.ToDouble(xy[1].Trim(), CULTURE));
