@@ -480,6 +480,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Gauges
                     if (canvasScales != null)
                         canvasScales.Children.Add(item);
                     item.GaugeContext = this.Context;                                                
+                    if (templateApplied)
+                        CreateDefaultBindings(item);
                 }
             }
         }
