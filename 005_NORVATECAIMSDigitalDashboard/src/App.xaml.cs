@@ -101,8 +101,14 @@ namespace NORVATEC.AIMS.DigitalDashboard
         /// </summary>
         private static void LoadDataSync(ChartView oView)
         {
-            oView.Refresh();
-            m_oLoadChartTimer.Start();
+            try
+            {
+                oView.Refresh();
+            }
+            finally
+            {
+                m_oLoadChartTimer.Start();
+            }
         }
         /// <summary>
         /// Marking the exception handled keeps the application running; the user sees the error
