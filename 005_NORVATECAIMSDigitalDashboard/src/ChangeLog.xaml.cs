@@ -137,9 +137,9 @@ namespace NORVATEC.AIMS.DigitalDashboard
 
                 foreach (Paragraph oBlock in this.Content.Blocks)
                 {
-                    // Counts paragraphs starting at 1 and adds that count to the offset within the
-                    // run, which skips the element markers before the text. For example, a match
-                    // at index 3 in the second paragraph gives a start offset of 5.
+                    // Counts paragraphs starting at 1. The offset within the run is shifted by one,
+                    // which skips the run's start marker before the text. For example, a match
+                    // at index 3 in any paragraph gives a start offset of 4.
                     iBlockCount++;
 
                     foreach (Inline oInline in oBlock.Inlines)
@@ -157,8 +157,8 @@ namespace NORVATEC.AIMS.DigitalDashboard
                                     // Only the first occurrence in each run is found; any later
                                     // occurrences in the same run are not highlighted.
                                     iBlockBegin = sText.IndexOf(sFind);
-                                    iMatchStart = iBlockBegin + iBlockCount;
-                                    iMatchEnd = iBlockBegin + this.Find.Text.Length + iBlockCount;
+                                    iMatchStart = iBlockBegin + 1;
+                                    iMatchEnd = iBlockBegin + this.Find.Text.Length + 1;
 
                                     oBlockStart = oRun.ElementStart.GetPositionAtOffset(iMatchStart, LogicalDirection.Forward);
                                     oBlockEnd = oRun.ElementStart.GetPositionAtOffset(iMatchEnd, LogicalDirection.Forward);
