@@ -93,7 +93,10 @@ namespace NORVATEC.AIMS.DigitalDashboard
 
 		public void ClearDetails()
 		{
-			m_oRecords.Clear();
+			lock (m_oRecords)
+			{
+				m_oRecords.Clear();
+			}
 		}
 
 		/// <summary>
@@ -146,28 +149,34 @@ namespace NORVATEC.AIMS.DigitalDashboard
 		/// </summary>
 		private void AddToLog(ConsoleRecord oRecord)
 		{
-			while (m_oRecords.Count >= 100)
+			lock (m_oRecords)
 			{
-				m_oRecords.RemoveAt(0);
-			}
+				while (m_oRecords.Count >= 100)
+				{
+					m_oRecords.RemoveAt(0);
+				}
 
-			m_oRecords.Add(oRecord);
+				m_oRecords.Add(oRecord);
+			}
 		}
 
 		private void UpdateToLog(string sID, int iResponseSize, Exception e)
 		{
-			ConsoleRecord oConsoleItem = m_oRecords.SingleOrDefault(a => a.ID == sID);
-
-			if (oConsoleItem != null)
+			lock (m_oRecords)
 			{
-				oConsoleItem.Finish = DateTime.Now;
-				oConsoleItem.ResponseSize = iResponseSize;
+				ConsoleRecord oConsoleItem = m_oRecords.SingleOrDefault(a => a.ID == sID);
 
-				oConsoleItem.Exception = e;
-
-				if (e != null)
+				if (oConsoleItem != null)
 				{
-					m_oErrors.Add(oConsoleItem);
+					oConsoleItem.Finish = DateTime.Now;
+					oConsoleItem.ResponseSize = iResponseSize;
+
+					oConsoleItem.Exception = e;
+
+					if (e != null)
+					{
+						m_oErrors.Add(oConsoleItem);
+					}
 				}
 			}
 		}
@@ -183,9 +192,12 @@ namespace NORVATEC.AIMS.DigitalDashboard
 			{
 				List<ConsoleRecord> oList = new List<ConsoleRecord>();
 
-				foreach (ConsoleRecord oRecord in m_oRecords)
+				lock (m_oRecords)
 				{
-					oList.Add(oRecord);
+					foreach (ConsoleRecord oRecord in m_oRecords)
+					{
+						oList.Add(oRecord);
+					}
 				}
 
 				oList.Reverse();
@@ -200,9 +212,12 @@ namespace NORVATEC.AIMS.DigitalDashboard
 			{
 				List<ConsoleRecord> oList = new List<ConsoleRecord>();
 
-				foreach (ConsoleRecord oRecord in m_oErrors)
+				lock (m_oRecords)
 				{
-					oList.Add(oRecord);
+					foreach (ConsoleRecord oRecord in m_oErrors)
+					{
+						oList.Add(oRecord);
+					}
 				}
 
 				oList.Reverse();
