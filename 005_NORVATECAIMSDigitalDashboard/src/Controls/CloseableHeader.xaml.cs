@@ -11,8 +11,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
     public partial class CloseableHeader : UserControl
     {
         /// <summary>
-        /// Raised only when Enter commits an edit; losing focus also saves the title but does not
-        /// raise this event.
+        /// Raised when an edit is committed, either by Enter or by losing focus.
         /// </summary>
         public event EventHandler ChangedTitle;
 
@@ -35,6 +34,10 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
             if (EditTitle.Visibility == Visibility.Visible)
             {
                 SaveEdit();
+                if (ChangedTitle != null)
+                {
+                    ChangedTitle(this, new EventArgs());
+                }
             }
         }
 
