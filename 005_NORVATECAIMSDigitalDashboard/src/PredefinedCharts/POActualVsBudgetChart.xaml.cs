@@ -75,7 +75,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.PredefinedCharts
             TargetField.ItemsSource = codes;
             GroupBy.ItemsSource = codes;
 
-            if (View.ChartType == "Gauge")
+            if (View.ChartType != "Gauge")
             {
                 Group.Visibility = Visibility.Visible;
             }
