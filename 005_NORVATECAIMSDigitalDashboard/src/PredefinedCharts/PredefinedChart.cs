@@ -507,7 +507,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.PredefinedCharts
                     if (sValue == sValue2 || sValue == sValue3 || sValue == sValue4)
                     {
                         MessageBox.Show("Filter already chosen.", "Error", MessageBoxButton.OK);
-                        oBox.SelectedValue = ((CodeItem)e.RemovedItems[0]).Code;
+                        RestoreFilter(oBox, e);
                         return;
                     }
                 }
@@ -521,7 +521,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.PredefinedCharts
                     if (sValue == sValue1 || sValue == sValue3 || sValue == sValue4)
                     {
                         MessageBox.Show("Filter already chosen.", "Error", MessageBoxButton.OK);
-                        oBox.SelectedValue = ((CodeItem)e.RemovedItems[0]).Code;
+                        RestoreFilter(oBox, e);
                         return;
                     }
                 }
@@ -535,7 +535,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.PredefinedCharts
                     if (sValue == sValue1 || sValue == sValue2 || sValue == sValue4)
                     {
                         MessageBox.Show("Filter already chosen.", "Error", MessageBoxButton.OK);
-                        oBox.SelectedValue = ((CodeItem)e.RemovedItems[0]).Code;
+                        RestoreFilter(oBox, e);
                         return;
                     }
                 }
@@ -549,7 +549,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.PredefinedCharts
                     if (sValue == sValue1 || sValue == sValue2 || sValue == sValue3)
                     {
                         MessageBox.Show("Filter already chosen.", "Error", MessageBoxButton.OK);
-                        oBox.SelectedValue = ((CodeItem)e.RemovedItems[0]).Code;
+                        RestoreFilter(oBox, e);
                         return;
                     }
 
@@ -746,6 +746,18 @@ namespace NORVATEC.AIMS.DigitalDashboard.PredefinedCharts
         private void ProcessUI()
         {
             EnableUI(true);
+        }
+
+        private void RestoreFilter(ComboBox oBox, SelectionChangedEventArgs e)
+        {
+            if (e.RemovedItems.Count > 0)
+            {
+                oBox.SelectedValue = ((CodeItem)e.RemovedItems[0]).Code;
+                return;
+            }
+            oBox.SelectionChanged -= OnSelectionChangedFilter;
+            oBox.SelectedItem = null;
+            oBox.SelectionChanged += OnSelectionChangedFilter;
         }
 
         private void EnableUI(bool bEnable)
