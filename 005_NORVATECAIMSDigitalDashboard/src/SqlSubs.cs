@@ -21,9 +21,9 @@ namespace NORVATEC.AIMS.DigitalDashboard
         {
             string sReturn = string.Empty;
 
-            // When every item (or none, with an empty list) is selected, no filter is returned;
+            // When every item or none is selected, no filter is returned;
             // selecting all means no restriction.
-            if (oListBox.SelectedItems.Count != oListBox.Items.Count)
+            if (oListBox.SelectedItems.Count > 0 && oListBox.SelectedItems.Count != oListBox.Items.Count)
             {
                 // Get the filter criteria from the combo box.
                 string sCriteria = oComboBox.SelectedValue as string;
