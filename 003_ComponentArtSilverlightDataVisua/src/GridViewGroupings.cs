@@ -23,11 +23,16 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
                 string sResult = "";
                 for (int i = 0; i < this.Items.Count; i++)
                 {
-                    if (i > 0)
+                    string sItem = this.Items[i].ToSqlString();
+                    if (string.IsNullOrEmpty(sItem))
+                    {
+                        continue;
+                    }
+                    if (sResult != "")
                     {
                         sResult += ", ";
                     }
-                    sResult += this.Items[i].ToSqlString();
+                    sResult += sItem;
                 }
 
                 return sResult;
