@@ -61,6 +61,13 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
         private static void OnDatePropertyNameChanged( DependencyObject o, DependencyPropertyChangedEventArgs e )
         {
             DataHierarchyDateTime thisHierarchy = o as DataHierarchyDateTime;
+            // Time levels without their own DatePropertyName read this one, so their cached item
+            // type is reset.
+            foreach( DataHierarchyLevel level in thisHierarchy.Levels )
+            {
+                DataHierarchyLevelDateTime timeLevel = level as DataHierarchyLevelDateTime;
+                if( timeLevel != null ) timeLevel.itemType = null;
+            }
         }
         #endregion /// DatePropertyName PROPERTY
 

@@ -50,7 +50,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
         public TimeUnit TimeUnit { get; set; }
 
         PropertyInfo propertyInfo;
-        Type itemType;
+        internal Type itemType;
 
         public override object GetLabel( object inputDataItem )
         {
