@@ -1024,7 +1024,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
               minY = overalMinY;
               maxY = overalMaxY;
             }
-            if (overalMinY <= overalMaxY) {
+            if (visibleMinY <= visibleMaxY) {
               minYVisible = visibleMinY;
               maxYVisible = visibleMaxY;
             }
