@@ -73,6 +73,17 @@ namespace DigitalDashboard.Tests
                 + "NON EMPTY { HIERARCHIZE( { [Product].[Category] }, POST ) } DIMENSION PROPERTIES CHILDREN_CARDINALITY, PARENT_UNIQUE_NAME ON 1 "
                 + "FROM [Orders] WHERE CROSSJOIN( [Store].[Region].[FilterSet0], { [Measures].[Amount] } )",
                 XmlaQueryBuilder.ConstructQuery(source));
+
+            // Two filters on a hierarchy that sits on an axis: the later one, which the header last
+            // edited, applies.
+            foreach (string excluded in new[] { "Road", "Mountain" })
+            {
+                MemberFilter categories = new MemberFilter() { Hierarchy = new Hierarchy() { UniqueName = "[Product].[Category]" } };
+                categories.Items.Add(new MemberFilterItem() { Member = new Member() { UniqueName = "[Product].[Category].&[" + excluded + "]" }, FilterType = MemberFilterType.NotMatch });
+                source.Filters.Add(categories);
+            }
+            Assert.Contains("NON EMPTY { HIERARCHIZE( INTERSECT( { [Product].[Category] }, VISUALTOTALS( EXCEPT( DESCENDANTS( [Product].[Category],, SELF_AND_AFTER), { DESCENDANTS( [Product].[Category].&[Mountain],, SELF_AND_AFTER) } ) ) ), POST ) } DIMENSION PROPERTIES CHILDREN_CARDINALITY, PARENT_UNIQUE_NAME ON 1",
+                XmlaQueryBuilder.ConstructQuery(source));
         }
 
         [Fact]
