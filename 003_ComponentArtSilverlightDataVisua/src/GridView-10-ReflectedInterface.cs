@@ -493,13 +493,13 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 
     internal void OnRowDetailsLoaded(GridViewRowDetailsEventArgs args)
     {
-      if (this.af != null)
-        this.af(this, args);
+      if (this._rowDetailsLoaded != null)
+        this._rowDetailsLoaded(this, args);
     }
     internal void OnRowDetailsVisibilityChanged(GridViewRowDetailsEventArgs args)
     {
-      if (this.ag != null)
-        this.ag(this, args);
+      if (this._rowDetailsVisibilityChanged != null)
+        this._rowDetailsVisibilityChanged(this, args);
     }
 
     internal void RaiseCellClicked(GridViewCell cell)
@@ -539,20 +539,20 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 
     internal void RaiseRowClicked(GridViewRow oRow)
     {
-      if (this.ah != null)
-        this.ah(this, new GridViewRowEventArgs(oRow));
+      if (this._rowClicked != null)
+        this._rowClicked(this, new GridViewRowEventArgs(oRow));
     }
 
     internal void RaiseRowDoubleClicked(GridViewRow oRow)
     {
-      if (this.ai != null)
-        this.ai(this, new GridViewRowEventArgs(oRow));
+      if (this._rowDoubleClicked != null)
+        this._rowDoubleClicked(this, new GridViewRowEventArgs(oRow));
     }
 
     internal void RaiseRowDropped(GridViewRow oRow, GridViewRow oTargetRow, FrameworkElement target)
     {
-      if (this.aj != null)
-        this.aj(this, new GridViewRowDropEventArgs(oRow) { TargetRow = oTargetRow, TargetElement = target });
+      if (this._rowDropped != null)
+        this._rowDropped(this, new GridViewRowDropEventArgs(oRow) { TargetRow = oTargetRow, TargetElement = target });
     }
 
     internal void ReactToFilterChange(bool bProgressive)
@@ -759,8 +759,8 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
       }
       Refresh();
 
-      if (ak != null)
-        ak(this, new GridViewSortingChangedEventArgs(Sortings));
+      if (_sortingChanged != null)
+        _sortingChanged(this, new GridViewSortingChangedEventArgs(Sortings));
     }
 
     internal void RefreshRows()

@@ -257,8 +257,8 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids {
                     }
                 }
 
-                if (ad != null) {
-                    ad(this, new GridViewRecordOffsetChangedEventArgs(RecordOffset));
+                if (_recordOffsetChanged != null) {
+                    _recordOffsetChanged(this, new GridViewRecordOffsetChangedEventArgs(RecordOffset));
                 }
             }
         }

@@ -16,8 +16,8 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 		{
 			// Each event stores its handlers in a separately named private delegate field, so code
 			// that raises an event must invoke that field and not a different one.
-			add { ad += value; }
-			remove { ad -= value; }
+			add { _recordOffsetChanged += value; }
+			remove { _recordOffsetChanged -= value; }
 		}
 
 		/// <summary>
@@ -26,8 +26,8 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 		/// </summary>
 		public event EventHandler<EventArgs> Rendered
 		{
-			add { ae += value; }
-			remove { ae -= value; }
+			add { _rendered += value; }
+			remove { _rendered -= value; }
 		}
 
 		/// <summary>
@@ -36,38 +36,38 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 		/// </summary>
 		public event EventHandler<GridViewRowDetailsEventArgs> RowDetailsLoaded
 		{
-			add { af += value; }
-			remove { af -= value; }
+			add { _rowDetailsLoaded += value; }
+			remove { _rowDetailsLoaded -= value; }
 		}
 
 		public event EventHandler<GridViewRowDetailsEventArgs> RowDetailsVisibilityChanged
 		{
-			add { ag += value; }
-			remove { ag -= value; }
+			add { _rowDetailsVisibilityChanged += value; }
+			remove { _rowDetailsVisibilityChanged -= value; }
 		}
 
 		public event EventHandler<GridViewRowEventArgs> RowClicked
 		{
-			add { ah += value; }
-			remove { ah -= value; }
+			add { _rowClicked += value; }
+			remove { _rowClicked -= value; }
 		}
 
 		public event EventHandler<GridViewRowEventArgs> RowDoubleClicked
 		{
-			add { ai += value; }
-			remove { ai -= value; }
+			add { _rowDoubleClicked += value; }
+			remove { _rowDoubleClicked -= value; }
 		}
 
 		public event EventHandler<GridViewRowDropEventArgs> RowDropped
 		{
-			add { aj += value; }
-			remove { aj -= value; }
+			add { _rowDropped += value; }
+			remove { _rowDropped -= value; }
 		}
 
 		public event EventHandler<GridViewSortingChangedEventArgs> SortingChanged
 		{
-			add { ak += value; }
-			remove { ak -= value; }
+			add { _sortingChanged += value; }
+			remove { _sortingChanged -= value; }
 		}
 
 		// Fields

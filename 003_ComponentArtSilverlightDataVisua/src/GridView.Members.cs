@@ -15,14 +15,14 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
   public partial class GridView
   {
     // Handlers of the events declared in GridView.4.cs.
-    private EventHandler<GridViewRecordOffsetChangedEventArgs> ad;
-    private EventHandler<EventArgs> ae;
-    private EventHandler<GridViewRowDetailsEventArgs> af;
-    private EventHandler<GridViewRowDetailsEventArgs> ag;
-    private EventHandler<GridViewRowEventArgs> ah;
-    private EventHandler<GridViewRowEventArgs> ai;
-    private EventHandler<GridViewRowDropEventArgs> aj;
-    private EventHandler<GridViewSortingChangedEventArgs> ak;
+    private EventHandler<GridViewRecordOffsetChangedEventArgs> _recordOffsetChanged;
+    private EventHandler<EventArgs> _rendered;
+    private EventHandler<GridViewRowDetailsEventArgs> _rowDetailsLoaded;
+    private EventHandler<GridViewRowDetailsEventArgs> _rowDetailsVisibilityChanged;
+    private EventHandler<GridViewRowEventArgs> _rowClicked;
+    private EventHandler<GridViewRowEventArgs> _rowDoubleClicked;
+    private EventHandler<GridViewRowDropEventArgs> _rowDropped;
+    private EventHandler<GridViewSortingChangedEventArgs> _sortingChanged;
 
     // Template parts.
     private Panel _root;
@@ -395,8 +395,8 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
       UpdateFooterInfo();
       UpdatePager();
       UpdateVerticalScrollbar();
-      if (ae != null)
-        ae(this, EventArgs.Empty);
+      if (_rendered != null)
+        _rendered(this, EventArgs.Empty);
     }
 
     /// <summary>
