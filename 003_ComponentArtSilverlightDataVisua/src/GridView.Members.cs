@@ -14,7 +14,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids
 {
   public partial class GridView
   {
-    // Handlers of the events declared in GridView.4.cs.
+    // Handlers of the events declared in GridView.EventsAndProperties.cs.
     private EventHandler<GridViewRecordOffsetChangedEventArgs> _recordOffsetChanged;
     private EventHandler<EventArgs> _rendered;
     private EventHandler<GridViewRowDetailsEventArgs> _rowDetailsLoaded;
