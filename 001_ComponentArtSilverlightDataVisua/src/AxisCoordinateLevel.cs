@@ -113,11 +113,11 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 							var occupiedEnd = actualDevicePosition + axisCoordinateLabel.OccupiedAxisWidth(axisCoordinates.AxisStackPanel.Position == AxisPosition.Top
 								|| axisCoordinates.AxisStackPanel.Position == AxisPosition.Bottom);
 
-							var intervaloAdicional = Math.Min(previousOccupationEnd, occupiedEnd) - Math.Max(previousOccupationStart, actualDevicePosition);
+							var overlapLength = Math.Min(previousOccupationEnd, occupiedEnd) - Math.Max(previousOccupationStart, actualDevicePosition);
 							// Labels count as overlapping when the gap between intervals is less
 							// than LabelGap, so touching labels fail whenever the gap is positive.
 							// The first label has NaN bounds and is never rejected.
-							if (intervaloAdicional > -elementGap && !double.IsNaN(previousOccupationStart))
+							if (overlapLength > -elementGap && !double.IsNaN(previousOccupationStart))
 							{
 								// On overlap the canvas is emptied so nothing stays partly laid
 								// out.

@@ -648,11 +648,11 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                 }
             }
 
-            public void SetMinimumRelativeViewportSize(double mrvps)
+            public void SetMinimumRelativeViewportSize(double minimumRelativeViewportSize)
             {
                 // For example, with the 0..1 bar and a relative size of 0.05, the minimum viewport
                 // is 0.05.
-                this.minimumViewportSize = (scrollBar.Maximum - scrollBar.Minimum) * mrvps;
+                this.minimumViewportSize = (scrollBar.Maximum - scrollBar.Minimum) * minimumRelativeViewportSize;
             }
 
 

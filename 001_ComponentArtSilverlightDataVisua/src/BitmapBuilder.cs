@@ -265,7 +265,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             float alpha=alpha0;
             PointF outerPointPrev = new PointF();
             PointF innerPointPrev = new PointF();
-            PointF smooth0OuterPointPrev = new PointF();
+            PointF smooth0InnerPointPrev = new PointF();
             PointF smooth1OuterPointPrev = new PointF();
             PointF innerPoint = new PointF();
             PointF smooth0InnerPoint = new PointF();
@@ -296,14 +296,14 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                 {
                     if (innerSmoothWidth > 0)
                     {
-                        DrawQuadrilateral(innerPoint, smooth0InnerPoint, smooth0OuterPointPrev, innerPointPrev,
+                        DrawQuadrilateral(innerPoint, smooth0InnerPoint, smooth0InnerPointPrev, innerPointPrev,
                             ntStop, zeroN, zeroN, ntStartPrev, color);
                     }
                     if (solidWidth > 0)
                     {
                         DrawTriangle(smooth0InnerPoint, smooth1OuterPoint, smooth1OuterPointPrev, zeroN, zeroN, zeroN,
                             color);
-                        DrawTriangle(smooth0InnerPoint, smooth1OuterPointPrev, smooth0OuterPointPrev, zeroN, zeroN, zeroN,
+                        DrawTriangle(smooth0InnerPoint, smooth1OuterPointPrev, smooth0InnerPointPrev, zeroN, zeroN, zeroN,
                                                  color);
                     }
                     if (outerSmoothWidth > 0)
@@ -314,9 +314,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
                 }
                 //save values for next pass  
                 innerPointPrev = innerPoint;
-                // Despite its name this keeps the inner smooth-band point and is used as the
-                // previous inner band corner.
-                smooth0OuterPointPrev = smooth0InnerPoint;
+                // The inner smooth-band point is the previous inner band corner.
+                smooth0InnerPointPrev = smooth0InnerPoint;
                 smooth1OuterPointPrev = smooth1OuterPoint;
                 outerPointPrev = outerPoint;
                 ntStartPrev = new SizeF(ntStop.Width, ntStop.Height);

@@ -1223,37 +1223,37 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
     }
 
     /// <summary>
-    /// H1 is the bottom strip and H2 the top one, despite the local names. The rules mirror the
-    /// vertical case, applied to heights.
+    /// H1 is the bottom strip and H2 the top one. The rules mirror the vertical case, applied to
+    /// heights.
     /// </summary>
     private bool ResizeBasedOnActualSizeOfHorizontalAreas()
     {
-      double topMeasure = H1.ActualSize.Height;
-      double bottomMeasure = H2.ActualSize.Height;
+      double bottomMeasure = H1.ActualSize.Height;
+      double topMeasure = H2.ActualSize.Height;
       bool adjusted = false;
 
       // Adjust sizes if required.
-      if (bottomMeasure > availableTop && IsResizingAxisAreasToFitAnnotationRequired)
+      if (topMeasure > availableTop && IsResizingAxisAreasToFitAnnotationRequired)
       {
-        availableTop = bottomMeasure;
+        availableTop = topMeasure;
         if (availableCenterWidth > 0 && availableTop >= 0)
         {
           H2.AvailableSize = new Size(availableCenterWidth, availableTop);
           adjusted = true;
         }
       }
-      else { H2.Margin = new Thickness(0, availableTop - bottomMeasure, 0, 0); }
+      else { H2.Margin = new Thickness(0, availableTop - topMeasure, 0, 0); }
 
-      if (topMeasure > availableBottom && IsResizingAxisAreasToFitAnnotationRequired)
+      if (bottomMeasure > availableBottom && IsResizingAxisAreasToFitAnnotationRequired)
       {
-        availableBottom = topMeasure;
+        availableBottom = bottomMeasure;
         if (availableCenterWidth > 0 && availableBottom >= 0)
         {
           H1.AvailableSize = new Size(availableCenterWidth, availableBottom);
           adjusted = true;
         }
       }
-      else { H1.Margin = new Thickness(0, 0, 0, availableBottom - topMeasure); }
+      else { H1.Margin = new Thickness(0, 0, 0, availableBottom - bottomMeasure); }
 
       if (adjusted)
       {

@@ -352,7 +352,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 			// With string dimensions, each category spans two boundaries. Adjacent categories
 			// share a boundary, so a start equal to the previous end is skipped. For example,
 			// categories [0,1] and [1,2] give lines at 0, 1 and 2, with 1 drawn only once.
-			double lastLine = double.MinValue; // Prevent multiple consecutive identical line for compound str dim (#346)
+			double lastLine = double.MinValue; // Prevent multiple consecutive identical line for compound str dim
 			for (int i = 0; i < nLines; i++)
 			{
 				if (AxisMapping.Dimension is DataDimensionString)
@@ -369,7 +369,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 					{
 						if (start != lastLine)
 						{
-							CreateFullLine(canvas, start, true, majorLines); //#346
+							CreateFullLine(canvas, start, true, majorLines);
 						}
 						CreateFullLine(canvas, end, true, majorLines);
 						lastLine = end;
@@ -377,7 +377,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 				}
 				else
 				{
-					CreateFullLine(canvas, annotationValues[i].LogicalValue, true, majorLines); //#346
+					CreateFullLine(canvas, annotationValues[i].LogicalValue, true, majorLines);
 				}
 			}
 		}

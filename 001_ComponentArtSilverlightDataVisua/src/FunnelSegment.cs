@@ -266,12 +266,12 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
         }
 
         /// <summary>
-        /// Scales each channel by darkness/255, so 0 gives black and 255 keeps the color. Alpha is
+        /// Scales each channel by brightness/255, so 0 gives black and 255 keeps the color. Alpha is
         /// kept.
         /// </summary>
-        private Color Dark(Color c, int darkness)
+        private Color Dark(Color c, int brightness)
         {
-            return Color.FromArgb(c.A, (byte)(c.R * darkness / 255), (byte)(c.G * darkness / 255), (byte)(c.B * darkness / 255));
+            return Color.FromArgb(c.A, (byte)(c.R * brightness / 255), (byte)(c.G * brightness / 255), (byte)(c.B * brightness / 255));
         }
 
         /// <summary>

@@ -574,18 +574,18 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
 
         internal bool TryToSetCurrentYRanges(double minY, double maxY, double minYVisible, double maxYVisible)
         {
-            AxisCoordinatesMapping ayam = null;
+            AxisCoordinatesMapping yAxisMapping = null;
             // The root series uses the chart's Y axis. A sub-series uses only its own Y axis, and
             // without one it returns false and registers nothing.
             if (OwningSeries == null)
-                ayam = Chart.YAxis.AxisMapping;
+                yAxisMapping = Chart.YAxis.AxisMapping;
             else
             {
                 if (OwnYAxis != null)
-                    ayam = OwnYAxis.AxisMapping;
+                    yAxisMapping = OwnYAxis.AxisMapping;
             }
 
-            if (ayam == null)
+            if (yAxisMapping == null)
                 return false;
 
             // A range is registered only when min <= max. Any comparison involving NaN is false,
@@ -593,14 +593,14 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             // values; the visible range is added on top of them.
             if (minY <= maxY)
             {
-                ayam.InitializeRegisteredValues(false);
-                ayam.RegisterValue(minY, false);
-                ayam.RegisterValue(maxY, false);
+                yAxisMapping.InitializeRegisteredValues(false);
+                yAxisMapping.RegisterValue(minY, false);
+                yAxisMapping.RegisterValue(maxY, false);
             }
             if (minYVisible <= maxYVisible)
             {
-                ayam.RegisterValue(minYVisible, true);
-                ayam.RegisterValue(maxYVisible, true);
+                yAxisMapping.RegisterValue(minYVisible, true);
+                yAxisMapping.RegisterValue(maxYVisible, true);
             }
             return true;
         }
