@@ -73,11 +73,11 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
                 }
         }
 
-        private void DesignDataTimerTick(object o, EventArgs sender)
+        private void DesignDataTimerTick(object sender, EventArgs e)
         {
             if (this == null)
             {
-                DispatcherTimer t = (DispatcherTimer)o;
+                DispatcherTimer t = (DispatcherTimer)sender;
                 t.Stop();
                 return;
             }

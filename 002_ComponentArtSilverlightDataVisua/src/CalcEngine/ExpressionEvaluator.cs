@@ -465,10 +465,10 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
             {
                 methodName = ((ASNodeName)node[0]).Name;
                 var strBld = methodName;
-                ASNode funBody;
+                ASNode functionArguments;
                 // A call may mix name pieces and argument lists (keyword-style names); the pieces
                 // are joined into the lookup key and the arguments are gathered into one node.
-                CollectNamePartsAndArgumentsForFunctionCall(node[1], ref strBld, out funBody);
+                CollectNamePartsAndArgumentsForFunctionCall(node[1], ref strBld, out functionArguments);
 
                 var tuple = Context.GetObjectByName(strBld);
 
@@ -487,7 +487,7 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
 
                 if (fun != null)
                 {
-                    node.Value = EvaluateCalcFunctionCall(fun, funBody);
+                    node.Value = EvaluateCalcFunctionCall(fun, functionArguments);
                     return;
                 }
                 else
@@ -502,13 +502,13 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
             {
                 var lib = target as CalcLibrary;
                 ASNode nd;
-                ASNode funBody = null;
+                ASNode functionArguments = null;
                 var strBld = methodName;
                 
-                CollectNamePartsAndArgumentsForFunctionCall(node[1], ref strBld, out funBody);
+                CollectNamePartsAndArgumentsForFunctionCall(node[1], ref strBld, out functionArguments);
                 if (lib.TryGetValue(strBld, out nd))
                 {
-                    node.Value = EvaluateCalcFunctionCall(nd, funBody);
+                    node.Value = EvaluateCalcFunctionCall(nd, functionArguments);
                     return;
                 }
             }

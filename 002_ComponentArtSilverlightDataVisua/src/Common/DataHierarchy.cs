@@ -698,7 +698,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
 
             PropertyBuilder propertyBuilder = tb.DefineProperty(propertyName, PropertyAttributes.HasDefault, propertyType, null);
 
-            MethodBuilder custNameGetPropMthdBldr =
+            MethodBuilder getterBuilder =
                 tb.DefineMethod("get_" + propertyName,
                       MethodAttributes.Public |
                       MethodAttributes.SpecialName |
@@ -706,28 +706,28 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
                       propertyType,
                       Type.EmptyTypes);
 
-            ILGenerator custNameGetIL = custNameGetPropMthdBldr.GetILGenerator();
+            ILGenerator getterIL = getterBuilder.GetILGenerator();
 
-            custNameGetIL.Emit(OpCodes.Ldarg_0);
-            custNameGetIL.Emit(OpCodes.Ldfld, fieldBuilder);
-            custNameGetIL.Emit(OpCodes.Ret);
+            getterIL.Emit(OpCodes.Ldarg_0);
+            getterIL.Emit(OpCodes.Ldfld, fieldBuilder);
+            getterIL.Emit(OpCodes.Ret);
 
-            MethodBuilder custNameSetPropMthdBldr =
+            MethodBuilder setterBuilder =
                 tb.DefineMethod("set_" + propertyName,
                   MethodAttributes.Public |
                   MethodAttributes.SpecialName |
                   MethodAttributes.HideBySig,
                   null, new Type[] { propertyType });
 
-            ILGenerator custNameSetIL = custNameSetPropMthdBldr.GetILGenerator();
+            ILGenerator setterIL = setterBuilder.GetILGenerator();
 
-            custNameSetIL.Emit(OpCodes.Ldarg_0);
-            custNameSetIL.Emit(OpCodes.Ldarg_1);
-            custNameSetIL.Emit(OpCodes.Stfld, fieldBuilder);
-            custNameSetIL.Emit(OpCodes.Ret);
+            setterIL.Emit(OpCodes.Ldarg_0);
+            setterIL.Emit(OpCodes.Ldarg_1);
+            setterIL.Emit(OpCodes.Stfld, fieldBuilder);
+            setterIL.Emit(OpCodes.Ret);
 
-            propertyBuilder.SetGetMethod(custNameGetPropMthdBldr);
-            propertyBuilder.SetSetMethod(custNameSetPropMthdBldr);
+            propertyBuilder.SetGetMethod(getterBuilder);
+            propertyBuilder.SetSetMethod(setterBuilder);
         }
         #endregion
     }

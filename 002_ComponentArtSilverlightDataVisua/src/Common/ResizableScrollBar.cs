@@ -403,8 +403,8 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
             
             // The viewport may only grow up to the space between the track start and the fixed far
             // end.
-            double minViewport = Math.Min(vMax, (range * (thumbOffset - thumbMin)) / ((trackLengthInitial) - (thumbMin)));
-            double viewportClamp = Math.Max(vMin, Math.Min(minViewport, actualViewportSize));
+            double maxViewport = Math.Min(vMax, (range * (thumbOffset - thumbMin)) / ((trackLengthInitial) - (thumbMin)));
+            double viewportClamp = Math.Max(vMin, Math.Min(maxViewport, actualViewportSize));
 
             double viewportLength = GetViewportLength(trackLengthInitial, viewportClamp);
             // Value is solved so that the far end stays at thumbOffset with the new viewport

@@ -243,19 +243,19 @@ namespace ComponentArt.Silverlight.DataVisualization.Utils
                     {
                         // get a sample item with a dependency property and clone it onto a new instance
 
-                        object antiCrocker = props[propIndex].PropertyType.InvokeMember ("get_Item",
+                        object item = props[propIndex].PropertyType.InvokeMember ("get_Item",
                                                                                      BindingFlags.InvokeMethod,
                                                                                      null, props[propIndex].GetValue (source, null), new object[]{x});
 
                         // inspect the object.  if it is a dependency object and no deep copy
                         // was requested, clone it.
 
-                        var antiNat = antiCrocker as DependencyObject;
-                        object sampleObj = antiCrocker;
+                        var dependencyItem = item as DependencyObject;
+                        object itemToAdd = item;
 
-                        if (antiNat != null && !deep)
+                        if (dependencyItem != null && !deep)
                         {
-                            sampleObj = Clone<DependencyObject> (antiNat, true);
+                            itemToAdd = Clone<DependencyObject> (dependencyItem, true);
                         }
 
 
@@ -263,7 +263,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Utils
                         props[propIndex].PropertyType.InvokeMember ("Add",
                                                                     BindingFlags.InvokeMethod,
                                                                     null, props[propIndex].GetValue (clone, null),
-                                                                    new object[] { sampleObj });
+                                                                    new object[] { itemToAdd });
                     }
                 }
             }
