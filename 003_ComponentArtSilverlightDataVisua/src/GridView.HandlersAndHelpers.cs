@@ -536,7 +536,7 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids {
             // New widths are all worked out before any is applied, so that setting one column's
             // width can't change the ActualWidth used for the shares of the rest. A -1 entry marks
             // a column that stays as it is.
-            List<double> inactiveColumnCache = new List<double>();
+            List<double> newWidths = new List<double>();
             for (int i = iStartDisplayIndex; i < _displayColumns.Count; i++) {
                 double index_wi = _displayColumns[i]._header.ActualWidth;
 
@@ -547,14 +547,14 @@ namespace ComponentArt.Silverlight.DataVisualization.DataGrids {
                     double index_pi = index_wi / variableWidth;
                     double di = diff * index_pi;
                     
-                    inactiveColumnCache.Add(index_wi + di);
+                    newWidths.Add(index_wi + di);
                 } else {
-                    inactiveColumnCache.Add(-1);
+                    newWidths.Add(-1);
                 }
             }
 
             for (int i = iStartDisplayIndex; i < _displayColumns.Count; i++) {
-                double updatedWidth = inactiveColumnCache[i - iStartDisplayIndex];
+                double updatedWidth = newWidths[i - iStartDisplayIndex];
                 if (updatedWidth >= 0) {
                     SetColumnWidth(_displayColumns[i], updatedWidth, GridUnitType.Pixel);
                 }

@@ -231,11 +231,11 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
 
         private ChartContainer CreateChart(ChartView oView)
         {
-            bool bFlag = false;
+            bool bIsNewChart = false;
 
             if (oView == null)
             {
-                bFlag = true;
+                bIsNewChart = true;
 
                 oView = new ChartView();
                 oView.ChartType = "Column";
@@ -259,7 +259,7 @@ namespace NORVATEC.AIMS.DigitalDashboard.Controls
             ChartContainer oChart = this.LoadChart(oView);
 
             // Refresh Chart data and UI
-            if (bFlag)
+            if (bIsNewChart)
             {
                 oChart.Chart.UpdateChartData();
                 oChart.Chart.UpdateChartUI();
