@@ -135,14 +135,16 @@ namespace NORVATEC.AIMS.DigitalDashboard
                 Int32 iMatchStart = 0;
                 Int32 iMatchEnd = 0;
 
-                foreach (Paragraph oBlock in this.Content.Blocks)
+                // Highlighting a match splits its run, so the loops walk copies of the paragraph
+                // and run lists.
+                foreach (Paragraph oBlock in new List<Block>(this.Content.Blocks))
                 {
                     // Counts paragraphs starting at 1. The offset within the run is shifted by one,
                     // which skips the run's start marker before the text. For example, a match
                     // at index 3 in any paragraph gives a start offset of 4.
                     iBlockCount++;
 
-                    foreach (Inline oInline in oBlock.Inlines)
+                    foreach (Inline oInline in new List<Inline>(oBlock.Inlines))
                     {
                         if (oInline.GetType() == typeof(Run))
                         {
