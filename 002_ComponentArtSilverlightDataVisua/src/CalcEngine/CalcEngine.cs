@@ -40,7 +40,7 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
             DefaultStyleKey = typeof(CalcEngine);
 
 	        // Each instance gets its own collection. A default placed in the property metadata
-	        // would be shared by every instance.
+	        // would be shared by every instance. Inputs_PropertyChanged hooks its CollectionChanged.
 	        this.SetValue(CalcEngine.InputsProperty, new ObservableCollection<CalcEngineInput>());
 
             // Outside the designer the control starts transparent and shows itself only when
@@ -52,9 +52,6 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
             // callback. That callback refreshes whenever the inherited data context changes, even
             // when AutoRefresh is false.
             BindingOperations.SetBinding(this, CalcEngine._DataContextProperty, new Binding("DataContext") { Source = this });
-
-            Inputs.CollectionChanged -= Inputs_CollectionChanged;
-            Inputs.CollectionChanged += Inputs_CollectionChanged;			
 		}
 
 		#endregion
