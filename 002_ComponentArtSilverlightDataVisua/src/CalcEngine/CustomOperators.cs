@@ -657,19 +657,19 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
 		}
 
 		/// <summary>
-		/// Returns the leading elements of a collection as long as a specified condition is true.
+		/// Bypasses the elements of a collection as long as a specified condition is true and
+		/// then returns the remaining elements.
 		/// </summary>
 		/// <param name="set1">A collection to return elements from.</param>
 		/// <param name="scriptObj">A function to test each element for a condition.</param>
 		/// <returns>
-		/// A collection that contains the elements from the input collection
-		/// that occur before the first element that does not pass the test.
+		/// A collection that contains the elements from the input collection starting at the
+		/// first element that does not pass the test.
 		/// </returns>
 		public static GenericArray SkipWhile(ExpressionEvaluator evaluator, IEnumerable set1, object scriptObj)
 		{
-			// The returned elements are the leading run that satisfies the condition; the method
-			// stops at the first failure. Despite its name, the method returns the kept prefix
-			// rather than what follows it.
+			// The condition is tested only until it first fails; that element and every one after
+			// it are returned.
 			ASNode code = (scriptObj as ASNode)[0];
 			if (code == null)
 			{
@@ -678,16 +678,19 @@ namespace ComponentArt.Silverlight.DataVisualization.CalcEngine
 			evaluator.EnterNewScope(null);
 			GenericArray newArray = new GenericArray();
 			IEnumerator obj = set1.GetEnumerator();
+			bool skipping = true;
 			while (obj.MoveNext())
 			{
-				evaluator.Context.Self = obj.Current;
-				evaluator.Evaluate(code);
-				bool tempVar = (bool)(code.RValue);
-				if (!tempVar)
+				if (skipping)
 				{
-					break;
+					evaluator.Context.Self = obj.Current;
+					evaluator.Evaluate(code);
+					skipping = (bool)(code.RValue);
 				}
-				newArray.Add(obj.Current);
+				if (!skipping)
+				{
+					newArray.Add(obj.Current);
+				}
 			}
 			evaluator.ExitScope();
 			return newArray;
