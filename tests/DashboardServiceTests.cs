@@ -57,7 +57,7 @@ namespace DigitalDashboard.Tests
         }
 
         [Fact]
-        public void ACommandToAServiceWhereNothingListensAnswersAnError()
+        public void ACommandToAServiceWhereNothingListensOrNothingAnswersInTimeAnswersAnError()
         {
             Uri address;
             using (LoopbackServer server = new LoopbackServer(request => ""))
@@ -72,6 +72,23 @@ namespace DigitalDashboard.Tests
                 Assert.False(payload.Response.IsSuccessful);
                 Assert.NotEmpty(payload.Response.Errors);
             }
+
+            // A service that takes the connection but never answers is given up on after the
+            // configured timeout; the aborted request's own error comes after and is ignored.
+            System.Net.Sockets.TcpListener silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            silent.Start();
+            using (ManualResetEvent answered = new ManualResetEvent(false))
+            {
+                ApiConfiguration configuration = new ApiConfiguration(Guid.NewGuid(), "http://127.0.0.1:" + ((System.Net.IPEndPoint)silent.LocalEndpoint).Port);
+                configuration.SetTimeout(300);
+                RequestPayload payload = null;
+                new AimsAPI(configuration).Command("DigitalDashboard", "Process", new Dictionary<string, string>(),
+                    result => { if (Interlocked.CompareExchange(ref payload, result, null) == null) answered.Set(); }, "state");
+
+                Assert.True(answered.WaitOne(5000), "no answer");
+                Assert.Equal(new[] { "Request Timeout" }, payload.Response.Errors);
+            }
+            silent.Stop();
         }
 
         [Fact]

@@ -127,9 +127,9 @@ namespace NORVATEC.AIMS.DigitalDashboard
 			oPostData.Data = sFormData;
 			oPostData.ResponseCallback = OnGetResponse;
 			oPostData.UserState = oUserState;
-			// A one-shot timer fires once after one minute; a period of -1 ms means it never
-			// repeats. This is separate from ApiConfiguration.Timeout, which is not read here.
-			oPostData.Timer = new System.Threading.Timer( OnTimeout, oPostData, new TimeSpan( 0, 1, 0 ), new TimeSpan( 0, 0, 0, 0, -1 ) );
+			// A one-shot timer fires once after the configuration's timeout; a period of -1 ms
+			// means it never repeats.
+			oPostData.Timer = new System.Threading.Timer( OnTimeout, oPostData, new TimeSpan( 0, 0, 0, 0, m_oConfiguration.Timeout ), new TimeSpan( 0, 0, 0, 0, -1 ) );
 
 			oRequest.BeginGetRequestStream( new AsyncCallback( CreatePostCallback ), oPostData );
 		}
