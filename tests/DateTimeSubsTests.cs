@@ -34,7 +34,7 @@ namespace DigitalDashboard.Tests
         public void PeriodFilterSpansTheFiscalYear()
         {
             System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
-            System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
             string filter;
             try
             {
@@ -45,7 +45,8 @@ namespace DigitalDashboard.Tests
                 System.Threading.Thread.CurrentThread.CurrentCulture = culture;
             }
 
-            Assert.Equal("between '07/01/2022 00:00:00' and '06/30/2023 23:59:59'", filter);
+            // A day-first culture changes nothing, and the last millisecond of the end day counts.
+            Assert.Equal("between '2022-07-01T00:00:00.000' and '2023-06-30T23:59:59.999'", filter);
             Assert.Equal(3, new DateTimeSubs().GetMonthsCovered("Prior Qtr"));
         }
     }

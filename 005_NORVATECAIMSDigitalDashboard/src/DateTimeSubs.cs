@@ -175,9 +175,9 @@ namespace NORVATEC.AIMS.DigitalDashboard
                 dtmEnd = new DateTime(dtmEnd2.Year, dtmEnd2.Month, dtmEnd2.Day, 23, 59, 59, 999);
             }
 
-            // The dates go through the current culture's default DateTime format, so the filter
-            // text depends on the client's culture and drops the 23:59:59.999 milliseconds.
-            return string.Format("between '{0}' and '{1}'", dtmStart, dtmEnd);
+            // The dates are written in the ISO 8601 form, whatever the client's culture, and keep
+            // the 23:59:59.999 milliseconds.
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "between '{0:yyyy-MM-ddTHH:mm:ss.fff}' and '{1:yyyy-MM-ddTHH:mm:ss.fff}'", dtmStart, dtmEnd);
         }
 
         public int GetMonthsCovered(string sPeriod)
