@@ -70,8 +70,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
             lTargetFilter.Add("Building");
             lTargetFilter.Add("Cost Center");
 
-            // The target choices are built into a new collection that is not assigned to any
-            // control here.
+            // The target choices get a collection of their own.
             oCodes = new ObservableCollection<CodeItem>();
             foreach (string sCode in lTargetFilter)
             {
@@ -80,6 +79,7 @@ namespace NORVATEC.AIMS.DigitalDashboard
                 oCode.Code = sCode;
                 oCodes.Add(oCode);
             }
+            TargetField.ItemsSource = oCodes;
         }
         #endregion
     }
