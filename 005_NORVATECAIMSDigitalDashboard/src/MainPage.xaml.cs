@@ -1888,7 +1888,10 @@ namespace NORVATEC.AIMS.DigitalDashboard
 					Guid oIDTemp = oID;
 					oUser.DeleteCharts.Add(oIDTemp);
 				}
-				App.DeletedCharts.Clear();
+				// While a save is in flight this model is not sent, so the IDs of all three lists
+				// wait for the next one
+				if (m_bIsSaving == false)
+					App.DeletedCharts.Clear();
 			}
 
 			lock (App.DeletedPages)
@@ -1900,7 +1903,8 @@ namespace NORVATEC.AIMS.DigitalDashboard
 					Guid oIDTemp = oID;
 					oUser.DeletePages.Add(oIDTemp);
 				}
-				App.DeletedPages.Clear();
+				if (m_bIsSaving == false)
+					App.DeletedPages.Clear();
 			}
 
 			lock (App.DeletedDashboards)
@@ -1912,7 +1916,8 @@ namespace NORVATEC.AIMS.DigitalDashboard
 					Guid oIDTemp = oID;
 					oUser.DeleteDashboards.Add(oIDTemp);
 				}
-				App.DeletedDashboards.Clear();
+				if (m_bIsSaving == false)
+					App.DeletedDashboards.Clear();
 			}
 
 			// Serialize to measure the payload size
