@@ -846,6 +846,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting
             }
             catch (Exception)
             {
+                // BuildTree's message names the path or item at fault, so it goes on to the caller
+                // or, from the dispatcher, to the application's UnhandledException.
+                throw;
             }
         }
 
