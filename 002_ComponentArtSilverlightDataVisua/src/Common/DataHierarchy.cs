@@ -228,11 +228,12 @@ namespace ComponentArt.Silverlight.DataVisualization.Common
         internal DataHierarchyNode Root { get; private set; }
 
         /// <summary>
-        /// Records are added to the existing tree without clearing it, so setting DataSource again
-        /// adds them beside the earlier groups.
+        /// The tree of an earlier DataSource is cleared first, so setting DataSource again groups
+        /// only the new records.
         /// </summary>
         internal void PopuateFromInputData(IList inputData)
         {
+            Root.Children.Clear();
             PrepareLevels();
 
             if (inputData != null)
