@@ -147,8 +147,9 @@ namespace ComponentArt.Silverlight.DataVisualization.Charting {
             visualCanvas.Children.Add(this.backCanvas);
             visualCanvas.Children.Add(this.frontCanvas);
 
-            // Annotations and selection shapes go on this.canvas, which is not added to the
-            // returned visual.
+            // Selection shapes go on this.canvas, above the slices; each data point builds its own
+            // annotations.
+            visualCanvas.Children.Add(this.canvas);
             this.BuildDataPointAnnotations(this.canvas);
             this.BuildSelectionIndicator(this.canvas);
 
