@@ -160,7 +160,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Data
             {
                 DrillDownLevelChanged(this, new DrillDownLevelChangedEventArgs()
                 {
-                    DrillStep = new DrillStep() { Direction = DrillDirection.DrillDown }
+                    DrillStep = new DrillStep() { Direction = DrillDirection.DrillDown, DrillDownTarget = target }
                 });
             }
         }
