@@ -247,13 +247,13 @@ namespace ComponentArt.Silverlight.DataVisualization.Utils
                                                                                      BindingFlags.InvokeMethod,
                                                                                      null, props[propIndex].GetValue (source, null), new object[]{x});
 
-                        // inspect the object.  if it is a dependency object and no deep copy
+                        // inspect the object.  if it is a dependency object and a deep copy
                         // was requested, clone it.
 
                         var dependencyItem = item as DependencyObject;
                         object itemToAdd = item;
 
-                        if (dependencyItem != null && !deep)
+                        if (dependencyItem != null && deep)
                         {
                             itemToAdd = Clone<DependencyObject> (dependencyItem, true);
                         }
