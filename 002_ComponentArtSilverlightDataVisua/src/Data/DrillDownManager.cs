@@ -146,6 +146,7 @@ namespace ComponentArt.Silverlight.DataVisualization.Data
             // handlers see the new level.
             currentLevel = currentLevel.NextLevel;
             currentIndex += 1;
+            NotifyPropertyChanged("CurrentLevel");
 
             foreach (IDrillable child in ManagedControlsCollection)
             {
